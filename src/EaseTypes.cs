@@ -1,0 +1,14 @@
+using System;
+
+[Serializable]
+public enum EaseTypes
+{
+	QuadOut,
+	QuadIn,
+	QuadInOut,
+	CubicOut,
+	CubicIn,
+	Linear,
+	BounceOut,
+	BackOut
+}

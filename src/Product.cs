@@ -1,0 +1,29 @@
+using UnityEngine;
+using System;
+
+[System.Serializable] 
+public class Product {
+
+	public string name;
+	public Texture2D iconImage;
+	public Texture2D coverImage;
+	public string panelType;
+	public string url;        
+	public int appleID;
+	public string urlScheme;
+    public int swerveStagingDefaultGameID;
+    public string swerveStagingDefaultAPIKey;
+    public int swerveProductionGameID;
+    public string swerveProductionAPIKey;
+	public string strapImageName; 
+	public bool isInstalledOnDevice;
+	
+	/// <summary>
+	/// An empty strapImageName marks a product that shows no strap image.
+	/// </summary>
+	public Product()
+	{
+		/* Default item has no strap */
+		strapImageName = string.Empty;
+	}
+}

@@ -1,0 +1,189 @@
+using UnityEngine;
+
+/// <summary>
+/// Easing functions. t is the elapsed time, b the start value, c the total change and d the
+/// duration. At t = 0 they return b, and at t = d they return b + c. A d of 0 divides by zero.
+/// </summary>
+public static class Tween
+{
+    public static float QuadOut (float time, float startValue, float changeInValue, float duration)
+    {
+        time /= duration;
+        return -changeInValue * time * (time - 2) + startValue;
+    }
+
+    public static Vector3 QuadOut (float time, Vector3 startValue, Vector3 changeInValue, float duration)
+    {
+        time /= duration;
+        return -changeInValue * time * (time - 2) + startValue;
+    }
+
+    public static float QuadIn (float time, float startValue, float changeInValue, float duration)
+    {
+        time /= duration;
+        return changeInValue * time * time + startValue;
+    }
+
+    public static Vector3 QuadIn (float time, Vector3 startValue, Vector3 changeInValue, float duration)
+    {
+        time /= duration;
+        return changeInValue * time * time + startValue;
+    }
+
+    public static float QuadInOut (float t, float b, float c, float d)
+    {
+        // Time is scaled to the range 0..2. The first half accelerates and the second half
+        // decelerates, and the halves meet at b + c/2.
+        t /= d / 2;
+        if (t < 1)
+            return c / 2 * t * t + b;
+        return -c / 2 * ((--t) * (t - 2) - 1) + b;
+    }
+
+    public static Vector3 QuadInOut (float t, Vector3 b, Vector3 c, float d)
+    {
+        t /= d / 2;
+        if (t < 1)
+            return c / 2 * t * t + b;
+        return -c / 2 * ((--t) * (t - 2) - 1) + b;
+    }
+
+    public static float CubicOut (float t, float b, float c, float d)
+    {
+        t /= d;
+        t--;
+        return c * (t * t * t + 1) + b;
+    }
+
+    public static Vector3 CubicOut (float t, Vector3 b, Vector3 c, float d)
+    {
+        t /= d;
+        t--;
+        return c * (t * t * t + 1) + b;
+    }
+
+    public static float CubicIn (float t, float b, float c, float d)
+    {
+        t /= d;
+        return c * t * t * t + b;
+    }
+
+    public static Vector3 CubicIn (float t, Vector3 b, Vector3 c, float d)
+    {
+        t /= d;
+        return c * t * t * t + b;
+    }
+
+    /// <summary>
+    /// Example: Linear(0.5, 0, 1, 2) returns 0.25.
+    /// </summary>
+    public static float Linear (float t, float b, float c, float d)
+    {
+        return c * t / d + b;
+    }
+
+    public static Vector3 Linear (float t, Vector3 b, Vector3 c, float d)
+    {
+        return c * t / d + b;
+    }
+
+    public static float BounceOut (float t, float b, float c, float d)
+    {
+        t /= d;
+        // Four parabolic arcs with rising floors of 0, .75, .9375 and .984375. The last arc lands
+        // exactly on 1 at t = d.
+        if (t < (1 / 2.75f)) {
+            return c * (7.5625f * t * t) + b;
+        } else if (t < (2 / 2.75f)) {
+            t -= (1.5f / 2.75f);
+            return c * (7.5625f * t * t + .75f) + b;
+        } else if (t < (2.5f / 2.75f)) {
+            t -= (2.25f / 2.75f);
+            return c * (7.5625f * t * t + .9375f) + b;
+        } else {
+            t -= (2.625f / 2.75f);
+            return c * (7.5625f * t * t + .984375f) + b;
+        }
+    }
+
+    public static Vector3 BounceOut (float t, Vector3 b, Vector3 c, float d)
+    {
+        t /= d;
+        if (t < (1 / 2.75f)) {
+            return c * (7.5625f * t * t) + b;
+        } else if (t < (2 / 2.75f)) {
+            t -= (1.5f / 2.75f);
+            return c * (7.5625f * t * t + .75f) + b;
+        } else if (t < (2.5f / 2.75f)) {
+            t -= (2.25f / 2.75f);
+            return c * (7.5625f * t * t + .9375f) + b;
+        } else {
+            t -= (2.625f / 2.75f);
+            return c * (7.5625f * t * t + .984375f) + b;
+        }
+    }
+
+    public static float BackOut (float t, float b, float c, float d)
+    {
+        // A fixed overshoot of 1.70158 makes the value pass b + c before settling on it at t = d.
+        t = t / d - 1;
+        return c * (t * t * (2.70158f * t + 1.70158f) + 1) + b;
+    }
+
+    public static Vector3 BackOut (float t, Vector3 b, Vector3 c, float d)
+    {
+        t = t / d - 1;
+        return c * (t * t * (2.70158f * t + 1.70158f) + 1) + b;
+    }
+
+    public static Vector3 BackOut (float t, Vector3 b, Vector3 c, float d, float overshoot)
+    {
+        t = t / d - 1;
+        // A larger overshoot gives a bigger excursion past the target. An overshoot of 0 gives a
+        // plain cubic ease-out.
+        return c * (t * t * ((overshoot + 1) * t + overshoot) + 1) + b;
+    }
+
+    public static float BackOut (float t, float b, float c, float d, float overshoot)
+    {
+        t = t / d - 1;
+        return c * (t * t * ((overshoot + 1) * t + overshoot) + 1) + b;
+    }
+
+    public static float SineIn (float t, float b, float c, float d)
+    {
+        // Adding c makes the cosine curve start at b instead of b - c.
+        return -c * Mathf.Cos (t / d * (Mathf.PI / 2)) + c + b;
+    }
+
+    public static float SineOut (float t, float b, float c, float d)
+    {
+        return c * Mathf.Sin (t / d * (Mathf.PI / 2)) + b;
+    }
+
+    public static Vector3 QuartIn (float t, Vector3 b, Vector3 c, float d)
+    {
+        t /= d;
+        return c * t * t * t * t + b;
+    }
+
+    public static float QuartIn (float t, float b, float c, float d)
+    {
+        t /= d;
+        return c * t * t * t * t + b;
+    }
+
+    public static float QuartOut (float t, float b, float c, float d)
+    {
+        t /= d;
+        t--;
+        return -c * (t * t * t * t - 1) + b;
+    }
+
+    public static Vector3 QuartOut (float t, Vector3 b, Vector3 c, float d)
+    {
+        t /= d;
+        t--;
+        return -c * (t * t * t * t - 1) + b;
+    }
+}
