@@ -506,4 +506,9 @@ public partial class BookShelfContent : MonoBehaviour
 		}
 		return appleID;
 	}
+
+	bool isNumber(char c)
+	{
+		return c >= '0' && c <= '9';
+	}
 }

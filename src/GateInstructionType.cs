@@ -7,5 +7,5 @@ public enum GateInstructionType
     Up,
     Right,
     Down,
-    None
+    Invalid
 }

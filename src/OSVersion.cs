@@ -19,4 +19,8 @@ public static partial class OSVersion {
 		}
 		return iOSVerFloat;
 	}
+
+	static bool isNumber (char c) {
+		return c >= '0' && c <= '9';
+	}
 }

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>
+    /// The start: loads level 0 and runs frames while it reads one command a line from standard input
+    /// or from the file named as an argument.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var options = new GameOptions();
+            string commandFile = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--version":
+                        options.Version = (ProductVersion)Enum.Parse(typeof(ProductVersion), args[++i]);
+                        if (options.Version == ProductVersion.iOS_Global) throw new ArgumentException("--version takes Google_Global, Google_SE or iOS_SE");
+                        break;
+                    case "--scene": options.Scene = args[++i]; break;
+                    case "--data": options.DataPath = args[++i]; break;
+                    case "--products-url": options.ProductsUrl = args[++i]; break;
+                    default: commandFile = args[i]; break;
+                }
+            }
+            Game game = Game.Start(options);
+            TextReader input = commandFile == null ? Console.In : new StreamReader(commandFile);
+            string line;
+            while (!game.Quit && (line = input.ReadLine()) != null)
+            {
+                try { game.Execute(line); }
+                catch (Exception ex) { Console.WriteLine("! " + ex.Message); }
+            }
+            return 0;
+        }
+    }
+}

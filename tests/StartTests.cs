@@ -1,0 +1,46 @@
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void SplashHandsOverToLevelOneWhereTheCaterpillarWalksInAndSits()
+        {
+            Game game = Run.Start();
+            Assert.Equal(0, Application.loadedLevel);
+            game.Wait(6);
+            Assert.Equal(1, Application.loadedLevel);
+            Assert.Null(Run.Find("SplashScreen"));
+            GameObject caterpillar = GameObject.FindGameObjectWithTag("Caterpillar");
+            float startX = caterpillar.transform.position.x;
+            game.Wait(6);
+            Assert.True(caterpillar.transform.position.x > startX + 5);
+            Assert.Equal("Sitting", CaterpillarAI.currentActivity);
+        }
+
+        [Fact]
+        public void ATapDuringTheSplashHandsOverAtOnce()
+        {
+            Game game = Run.Start();
+            game.Wait(0.5f);
+            game.Tap("512,384");
+            game.Wait(1.2f);
+            Assert.Equal(1, Application.loadedLevel);
+        }
+
+        [Fact]
+        public void SeEditionShowsItsSplashBeforeLevelOne()
+        {
+            Game game = Run.Start(ProductVersion.Google_SE);
+            game.Wait(5.2f);
+            Assert.Equal(0, Application.loadedLevel);
+            Assert.NotNull(Run.Find("SplashSE"));
+            Assert.Null(Run.Find("SplashLogo"));
+            game.Wait(5);
+            Assert.Equal(1, Application.loadedLevel);
+        }
+    }
+}
