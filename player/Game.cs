@@ -47,11 +47,10 @@ namespace Player
             return game;
         }
 
+        /// <summary>The checkout the player was built from, where src/Resources lies.</summary>
         public static string RepoRoot()
         {
-            string dir = AppContext.BaseDirectory;
-            while (dir != null && !File.Exists(Path.Combine(dir, "Games.sln"))) dir = Path.GetDirectoryName(dir);
-            return dir ?? Directory.GetCurrentDirectory();
+            return typeof(Game).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepoRoot").Value;
         }
 
         static SystemLanguage LanguageFromEnvironment()
