@@ -24,7 +24,19 @@ namespace Player
         static readonly Dictionary<int, Action<Level>> levels = new Dictionary<int, Action<Level>>
         {
             [1] = l => Basics(l, false),
+            [2] = Tangrams,
+            [3] = Patterns,
+            [4] = l => PatternsColor(l, false),
+            [5] = Buckets,
+            [6] = ColorBuckets,
+            [7] = BucketsAndShadedBalls,
+            [8] = Domino,
+            [9] = Bridge,
+            [10] = Garden,
+            [11] = l => Machines(l, false),
+            [12] = l => Machines(l, true),
             [13] = l => Basics(l, true),
+            [14] = l => PatternsColor(l, true),
         };
 
         public static void Register(GameOptions gameOptions)
