@@ -80,6 +80,7 @@ namespace Player
                 case "look": Print(Look()); break;
                 case "tap": Tap(words[1]); break;
                 case "drag": Drag(words[1], words[2]); break;
+                case "flick": Drag(ScreenPoint(words[1]), ScreenPoint(words[2]), 10, false); break;
                 case "swipe": Swipe(words[1]); break;
                 case "click": Click(words[1]); break;
                 case "key": Key(words[1]); break;
@@ -191,7 +192,8 @@ namespace Player
 
         public void Drag(string from, string to) { Drag(ScreenPoint(from), ScreenPoint(to)); }
 
-        public void Drag(Vector2 from, Vector2 to, int steps = 30)
+        /// <summary>Moves one finger from one point to the other; unless held, it lets go while still moving (a flick).</summary>
+        public void Drag(Vector2 from, Vector2 to, int steps = 30, bool hold = true)
         {
             Touches(from, true, Finger(0, from, Vector2.zero, TouchPhase.Began));
             Vector2 last = from;
@@ -201,7 +203,7 @@ namespace Player
                 Touches(p, true, Finger(0, p, p - last, TouchPhase.Moved));
                 last = p;
             }
-            for (int i = 0; i < 10; i++) Touches(to, true, Finger(0, to, Vector2.zero, TouchPhase.Stationary));
+            for (int i = 0; i < (hold ? 10 : 0); i++) Touches(to, true, Finger(0, to, Vector2.zero, TouchPhase.Stationary));
             Touches(to, false, Finger(0, to, Vector2.zero, TouchPhase.Ended));
             Release();
         }
@@ -240,8 +242,17 @@ namespace Player
         {
             GameObject go = Find(target) ?? throw new ArgumentException("no active object " + target);
             if (value == null) go.SendMessage(message);
-            else go.SendMessage(message, ParseValue(value));
+            else go.SendMessage(message, EnumFor(go, message, ParseValue(value)));
             Frames(1);
+        }
+
+        /// <summary>A word that names a value of the receiver's enum parameter (switchLanguage fr) becomes that value.</summary>
+        static object EnumFor(GameObject go, string message, object value)
+        {
+            foreach (Component c in go.GetComponents<Component>())
+                foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == message))
+                    if (value is string s && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsEnum && Enum.TryParse(m.GetParameters()[0].ParameterType, s, out object e)) return e;
+            return value;
         }
 
         static object ParseValue(string value)
@@ -272,8 +283,12 @@ namespace Player
                 sb.Append("  ").Append(id);
                 if (go.tag != "Untagged") sb.Append(" [").Append(go.tag).Append(']');
                 sb.Append(" at ").Append(go.transform.position).Append(" screen ").Append(screen);
+                if (go.transform.localEulerAngles != Vector3.zero) sb.Append(" angles ").Append(go.transform.localEulerAngles);
+                if (go.transform.localScale != Vector3.one) sb.Append(" scale ").Append(go.transform.localScale);
                 string text = TextOf(go);
                 if (!string.IsNullOrEmpty(text)) sb.Append(" text \"").Append(text.Replace("\n", "\\n")).Append('"');
+                Material mat = go.GetComponent<Renderer>()?.sharedMaterial;
+                if (mat != null && mat.mainTexture != null) sb.Append(" material \"").Append(mat.name).Append("\" texture ").Append(mat.mainTexture.name);
                 sb.AppendLine();
             }
             return sb.ToString();

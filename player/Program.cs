@@ -14,6 +14,7 @@ namespace Player
         {
             var options = new GameOptions();
             string commandFile = null;
+            bool serveProducts = false;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -25,9 +26,11 @@ namespace Player
                     case "--scene": options.Scene = args[++i]; break;
                     case "--data": options.DataPath = args[++i]; break;
                     case "--products-url": options.ProductsUrl = args[++i]; break;
+                    case "--products-server": serveProducts = true; break;
                     default: commandFile = args[i]; break;
                 }
             }
+            if (serveProducts) new ProductsServer(options.ProductsUrl, Path.Combine(Game.RepoRoot(), "stubs", "ProductsServer", "files"));
             Game game = Game.Start(options);
             TextReader input = commandFile == null ? Console.In : new StreamReader(commandFile);
             string line;

@@ -11,7 +11,7 @@ public class BookShelfAssetsLoader : MonoBehaviour
 	
 	public AndroidPlatforms androidPlatform;
 	public string bundleIdentifier;
-	private string allProductsUrl = "https://cdn.example/global.production/utopia/products";
+	public string allProductsUrl = "https://cdn.example/global.production/utopia/products";
 	private XMLParser parser = new XMLParser();
 	private int screenScale = 1;
 	private bool bookShelfUpdated = false;
@@ -40,6 +40,11 @@ public class BookShelfAssetsLoader : MonoBehaviour
 	
 	public virtual IEnumerator Start()
 	{
+		screenScale = 1;
+		if (Screen.height > 400)
+			screenScale = 2;
+		if (Screen.height > 1000)
+			screenScale = 3;
 		// Waits five seconds before the first download.
 		yield return new WaitForSeconds(5);
 		/* Fetch Assets Awake */
@@ -87,6 +92,7 @@ public class BookShelfAssetsLoader : MonoBehaviour
 			platform = "Android." + "Amazon";
 		else
 			platform = "Android." + "GooglePlay";
+		itemsXmlUrl = allProductsUrl + "/" + bundleIdentifier + "/" + platform + "/items.xml";
 
 		
 		print ("Fetching XML Files...");

@@ -65,7 +65,7 @@ public class BookShelfParentGate:MonoBehaviour{
 	}
 
 	public virtual void sendGatePassedEvent(){
-
+		Application.OpenURL(product.url);
 	}
 
 	/// <summary>

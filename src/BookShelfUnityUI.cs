@@ -278,7 +278,7 @@ public class BookShelfUnityUI:MonoBehaviour{
 		print("Clicked: "+products[productIndex].name);
 		
 		
-		Application.OpenURL(products[productIndex].url);
+		displayParentGate(productIndex);
 		
 	}
 

@@ -121,7 +121,8 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 				yield return null;
 			}
 			
-			inactiveImage.enabled = false;
+			if(doCarouselID == internalID)
+				inactiveImage.enabled = false;
 			
 			index++;
 			

@@ -887,6 +887,26 @@ public class CaterpillarAI : MonoBehaviour
         }
     }
     
+    public virtual void  checkForNextActivity ()
+    {
+        // A landed fruit sends this. Unless busy or leaving, the nearest Food is eaten, and a
+        // newer call takes over from an eat still running.
+        if (currentActivity == "DND")
+            return;
+        if (currentActivity == "ExitingLevel")
+            return;
+        GameObject  nearestFood = null;
+        float  nearestDistance = Mathf.Infinity;
+        foreach (GameObject food in GameObject.FindGameObjectsWithTag("Food"))
+            if ((food.transform.position - transform.position).sqrMagnitude < nearestDistance)
+            {
+                nearestDistance = (food.transform.position - transform.position).sqrMagnitude;
+                nearestFood = food;
+            }
+        eatID++;
+        StartCoroutine (eat(nearestFood));
+    }
+    
     public virtual void  loadNextLevel ()
     {
         StartCoroutine (fadeOutAndLoadNextlevel());

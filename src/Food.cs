@@ -346,6 +346,13 @@ public class Food : MonoBehaviour
 		}
 	}
 
+	public virtual void snapFruitBack()
+	{
+		// No free place: the drop is undone, the fruit stays where it is and can be touched again.
+		base.gameObject.tag = "Food";
+		collider.enabled = true;
+	}
+
 	public virtual bool currentPosColliding(Vector3 pos, GameObject[] foods)
 	{
 		int i = 0;

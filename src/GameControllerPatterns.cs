@@ -152,7 +152,7 @@ public class GameControllerPatterns : MonoBehaviour
 	virtual public IEnumerator endSequence() {
 		// Input stays off for the whole ending and is restored only after the next level is
 		// requested.
-		SendMessage("enableInput", false);
+		Camera.main.SendMessage("enableInput", false);
 		Vector3 startCamPos = Camera.main.transform.position;
 		Vector3 targetCamPos = new Vector3(items[items.Length - 1].transform.position.x, startCamPos.y, startCamPos.z);
 		Vector3 changeCam = targetCamPos - startCamPos;
@@ -209,7 +209,7 @@ public class GameControllerPatterns : MonoBehaviour
 		caterpillarGO.SendMessage("loadNextLevel");
 		yield return new WaitForSeconds(2f);
 
-		SendMessage("enableInput", true);
+		Camera.main.SendMessage("enableInput", true);
 	}
 
 	virtual public IEnumerator updateBalloonPos(Transform refTransform, Transform baloonTransform) {

@@ -328,8 +328,7 @@ public static class Geometry {
 
 		Vector3[] meshVerts = new Vector3[verts.Length*4];
 		Vector2[] meshUV = new Vector2[meshVerts.Length];
-		// Holds 12 indices per point because each point writes four triangles at i*9, overlapping
-		// the next point's first three; the last point's extra three land in the array tail.
+		// Holds 12 indices per point: each point writes four triangles, its quad and two joints.
 		int[] meshTris = new int[verts.Length*4*3];
 
 		Mesh result = null;
@@ -352,22 +351,22 @@ public static class Geometry {
 			meshVerts[i*4+3] = verts[(i+1)%verts.Length]-exwiseB*radius;
 
 
-			meshTris[i*9+0] = i*4+0;
-			meshTris[i*9+1] = i*4+1;
-			meshTris[i*9+2] = i*4+2;
+			meshTris[i*12+0] = i*4+0;
+			meshTris[i*12+1] = i*4+1;
+			meshTris[i*12+2] = i*4+2;
 			
-			meshTris[i*9+3] = i*4+0;
-			meshTris[i*9+4] = i*4+2;
-			meshTris[i*9+5] = i*4+3;
+			meshTris[i*12+3] = i*4+0;
+			meshTris[i*12+4] = i*4+2;
+			meshTris[i*12+5] = i*4+3;
 
-			meshTris[i*9+6] = i*4+0;
-			meshTris[i*9+7] = (i*4-2+meshVerts.Length) % meshVerts.Length;
-			meshTris[i*9+8] = i*4+1;
+			meshTris[i*12+6] = i*4+0;
+			meshTris[i*12+7] = (i*4-2+meshVerts.Length) % meshVerts.Length;
+			meshTris[i*12+8] = i*4+1;
 
 
-			meshTris[i*9+9] = i*4+0;
-			meshTris[i*9+10] = (i*4-1+meshVerts.Length) % meshVerts.Length;
-			meshTris[i*9+11] = i*4+1;
+			meshTris[i*12+9] = i*4+0;
+			meshTris[i*12+10] = (i*4-1+meshVerts.Length) % meshVerts.Length;
+			meshTris[i*12+11] = i*4+1;
 			
 
 			float distFloat = distB.magnitude;

@@ -185,7 +185,7 @@ public class ToyTrain : MonoBehaviour {
 		initWorldTapPos = argumentTouch.touch.worldPosition;
 		// Depth used to project the finger. It is kept for the whole drag so that x deltas stay at
 		// the same depth.
-		distFromCamera = (initWorldTapPos + Camera.main.transform.position).magnitude;
+		distFromCamera = (initWorldTapPos - Camera.main.transform.position).magnitude;
 		
 		initWorldTapPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, distFromCamera));
 		

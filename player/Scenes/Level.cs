@@ -49,13 +49,14 @@ namespace Player
             anim["Sit"].wrapMode = WrapMode.Loop;
             anim["HangOnBalloon"].wrapMode = WrapMode.Loop;
             c.Add<BoxCollider>().size = new Vector3(1.2f, 1.2f, 3f);
+            c.Add<AudioSource>(); // eat plays the munching on it
 
             GameObject root = Obj("Root", c.transform);
             List<Transform> segments = new List<Transform>();
             Transform parent = root.transform;
             for (int i = 1; i <= 5; i++)
             {
-                GameObject bone = Obj("Segment" + i, parent, new Vector3(0, 0.6f, i == 1 ? 1.2f : -0.6f));
+                GameObject bone = Obj("Segment" + i, parent, new Vector3(0, i == 1 ? 0.3f : 0, i == 1 ? 1.2f : -0.6f));
                 parent = bone.transform;
                 segments.Add(Obj("Floatng-Segment" + i, c.transform).transform);
             }
@@ -74,22 +75,24 @@ namespace Player
             body.shadowRenderers = new Renderer[] { Box("CaterpillarShadow", c.transform, new Vector3(0, 0.01f, 0), new Vector3(1.2f, 0.01f, 3f), false).GetComponent<Renderer>() };
 
             CaterpillarAI ai = c.Add<CaterpillarAI>();
-            ai.catRenderer = Box("CaterpillarSkin", c.transform, new Vector3(0, 0.6f, 0), new Vector3(1f, 1f, 3f), false).GetComponent<Renderer>();
+            ai.catRenderer = Box("Cat_Body", c.transform, new Vector3(0, 0.6f, 0), new Vector3(1f, 1f, 3f), false).GetComponent<Renderer>();
             ai.closedEyeMeshRenderer = Box("ClosedEyes", head, new Vector3(0, 0.1f, 0.3f), new Vector3(0.5f, 0.1f, 0.05f), false).GetComponent<Renderer>();
             ai.closedEyeMeshRenderer.enabled = false;
-            ai.balloonAnchor = Obj("BalloonAnchor", c.transform, new Vector3(0, 1.5f, 0)).transform;
+            // At the origin of its parent: flyUp holds it there through a stand-in at local zero.
+            ai.balloonAnchor = Obj("BalloonAnchor", Obj("BalloonHold", c.transform, new Vector3(0, 1.5f, 0)).transform).transform;
             ai.balloonPrefab = Balloon();
             ai.munchingSounds = new[] { Sound("sfx/munching") };
             ai.sitSound = Sound("sfx/object_slot1");
             return c;
         }
 
-        static GameObject Balloon()
+        public static GameObject Balloon()
         {
             GameObject b = Prefab("Balloon");
             Balloon balloon = b.Add<Balloon>();
             balloon.balloonPivotRigidbody = b.Add<Rigidbody>();
             balloon.balloonPivotRigidbody.mass = 0.1f;
+            balloon.balloonPivotRigidbody.isKinematic = true; // held at the anchor until releaseBalloon lets it go
             GameObject body = Box("BalloonBody", b.transform, new Vector3(0, 2.5f, 0), Vector3.one, false);
             balloon.balloonTransform = body.transform;
             balloon.balloonRigidbody = body.Add<Rigidbody>();

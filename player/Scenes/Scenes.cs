@@ -125,7 +125,7 @@ namespace Player
             UIMenu menu = k.menu;
             menu.canvasRect = (RectTransform)k.canvas.transform;
             menu.canvasScaler = k.canvas.GetComponent<CanvasScaler>();
-            menu.mainCameraCullingMask = -1;
+            menu.mainCameraCullingMask = ~(1 << 5);
             menu.openDialogues = new List<GameObject>();
             menu.priveTecSprite = Sprite.Create(Tex("MoreFromLogo"), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
             menu.SESprite = Sprite.Create(Tex("MoreFromSE"), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
@@ -153,7 +153,9 @@ namespace Player
             menu.mutePanel = Fill("MutePanel", k.canvas.transform).Inactive();
             MuteMsg mute = menu.mutePanel.Add<MuteMsg>();
             On(Button("MuteFade", menu.mutePanel.transform, Vector2.zero, new Vector2(1024, 768)).onClick, mute, "fadeTapped");
-            Label("MuteText", menu.mutePanel.transform, Vector2.zero, new Vector2(500, 100), "Music off");
+            GameObject mutePopup = UI("MutePopup", menu.mutePanel.transform, Vector2.zero, new Vector2(500, 200));
+            mutePopup.Add<AnimateIn>();
+            Label("MuteText", mutePopup.transform, Vector2.zero, new Vector2(460, 160), "No sound? Check the mute switch and the volume.");
 
             menu.fadeImage = Image(Fill("FadeImage", k.canvas.transform).Inactive(), Color.white);
             menu.fadeImage.raycastTarget = false;
@@ -176,9 +178,11 @@ namespace Player
         {
             GameObject dot = Prefab("HintDot");
             Shape(dot, new Vector3(0.3f, 0.05f, 0.3f), false);
+            dot.layer = 5; // drawn by the UI camera, in whose space HintsEngine places them
             hints.dotPrefab = dot;
             hints.dotPool = new GameObject[12];
             GameObject hand = Box("HintHand", null, new Vector3(0, -50, 0), new Vector3(0.8f, 0.1f, 0.8f), false);
+            hand.layer = 5;
             hints.handIconTransform = hand.transform;
             hints.handIconRenderer = hand.GetComponent<Renderer>();
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Utopia in-app purchase library: a plain store that owns nothing, answers
-// every purchase with FAILED and knows no prices. Only a test's own calls to the members marked
-// "for tests" change that; nothing in the game or the player calls them.
+// every purchase at once with FAILED and knows no prices. Only a test's own calls to the members
+// marked "for tests" change that (and may hold an answer back); nothing in the game or the player
+// calls them.
 using System.Collections.Generic;
 
 namespace Utopia
@@ -42,6 +43,13 @@ namespace Utopia
 		/// <summary>For tests: the answer to the next PurchaseSKU only; reset to null once used.</summary>
 		public InAppPurchaseResult? NextPurchaseResult;
 
+		/// <summary>For tests: when set, PurchaseSKU keeps the callback until AnswerPending, as a store
+		/// that answers later does.</summary>
+		public bool AnswerLater;
+
+		string pendingSku;
+		OnPurchaseCompleteDelegate pendingCallback;
+
 		/// <summary>For tests: marks a SKU owned or not.</summary>
 		public void SetOwned(string sku, bool isOwned)
 		{
@@ -62,6 +70,9 @@ namespace Utopia
 			RegisteredPurchases.Clear();
 			PurchaseRequests.Clear();
 			NextPurchaseResult = null;
+			AnswerLater = false;
+			pendingSku = null;
+			pendingCallback = null;
 		}
 
 		public bool IsSKUOwned(string sku)
@@ -74,8 +85,22 @@ namespace Utopia
 		public void PurchaseSKU(string sku, OnPurchaseCompleteDelegate callback)
 		{
 			PurchaseRequests.Add(sku);
+			if (AnswerLater) { pendingSku = sku; pendingCallback = callback; return; }
 			InAppPurchaseResult result = NextPurchaseResult ?? (IsSKUOwned(sku) ? InAppPurchaseResult.ALREADY_OWNED : InAppPurchaseResult.FAILED);
 			NextPurchaseResult = null;
+			Answer(sku, callback, result);
+		}
+
+		/// <summary>For tests: gives the purchase kept under AnswerLater its answer.</summary>
+		public void AnswerPending(InAppPurchaseResult result)
+		{
+			OnPurchaseCompleteDelegate callback = pendingCallback;
+			pendingCallback = null;
+			Answer(pendingSku, callback, result);
+		}
+
+		void Answer(string sku, OnPurchaseCompleteDelegate callback, InAppPurchaseResult result)
+		{
 			if (sku != null && (result == InAppPurchaseResult.SUCCEEDED || result == InAppPurchaseResult.ALREADY_OWNED))
 				owned.Add(sku);
 			if (callback != null)

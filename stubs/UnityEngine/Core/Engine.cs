@@ -392,7 +392,7 @@ namespace UnityEngine
         {
             Log("LoadLevel(" + index + ") " + SceneName(index));
             bool first = LoadedLevel < 0;
-            foreach (GameObject go in objects.Where(o => !o.destroyed && o.transform.parent == null && !o.keepOnLoad).ToList())
+            foreach (GameObject go in objects.Where(o => !o.destroyed && o.transform.parent == null && !o.keepOnLoad && !o.prefab).ToList())
                 DestroyNow(go);
             destroys.RemoveAll(d => d.obj.destroyed);
             LoadedLevel = index;

@@ -253,7 +253,7 @@ namespace UnityEngine
             dir.y = 0f;
             if (dir.sqrMagnitude < 1e-6f) return;
             dir.Normalize();
-            Vector3 p = mb.ClosestPoint(rb.center);
+            Vector3 p = mb.ClosestPoint(new Vector3(rb.center.x, rb.max.y, rb.center.z)); // as high as both reach: a tipping body strikes with its top
             Vector3 pointVelocity = mover.velocity + Vector3.Cross(mover.angularVelocity, p - mb.center);
             float push = Vector3.Dot(pointVelocity, dir);
             if (push <= MovingSpeed) return;
