@@ -122,5 +122,16 @@ namespace Games.Tests
             Assert.Equal(Vector3.zero, Free(0f, -1, 1));
             Assert.Equal(Vector3.zero, Free(0f, 1, -1));
         }
+            [Fact]
+        public void ScratchFruit()
+        {
+            Game game = Run.InLevel(9);
+            game.Wait(5);
+            GameObject fruit = GameObject.FindWithTag("Food");
+            if (fruit.GetComponent<NavMeshObstacle>() == null) fruit.AddComponent<NavMeshObstacle>();
+            game.Send(fruit.name, "dropFruitInLine", "-3,0,-2");
+            for (int i = 0; i < 20; i++) { game.Wait(0.5f); System.Console.WriteLine("DBG " + Time.time + " " + CaterpillarAI.currentActivity + " cat " + Caterpillar.transform.position + " fruit " + (fruit == null ? "gone" : fruit.transform.position + fruit.tag)); }
+            System.Console.WriteLine(string.Join("\n", Engine.Lines.Skip(20)));
+        }
     }
 }

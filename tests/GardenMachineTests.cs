@@ -163,7 +163,7 @@ namespace Games.Tests
                         Wagon w = train.wagons[i];
                         float jump = w.transform.position.x - before[i];
                         if (jump < length / 2) continue;
-                        if (w.IsEmpty() || fast) { Assert.InRange(jump, length - 1.5f, length); if (fast) fastWraps++; else emptyWraps++; continue; }
+                        if (w.IsEmpty() || fast) { Assert.InRange(jump, length - 1.5f, length); if (!fast) emptyWraps++; else if (!w.IsEmpty()) fastWraps++; continue; }
                         float behind = train.wagons.Where(o => o != w && (!o.IsEmpty() || o.IsVisible())).Max(o => o.transform.position.x);
                         Assert.Equal(behind + train.wagonLength, w.transform.position.x, 1);
                         if (jump < length - 1) regrouped++;

@@ -42,7 +42,10 @@ namespace Player
             return flower;
         }
 
-        /// <summary>Levels 11 and 12: two wheels with outline holes, the door to the exit and, for 12, the toy train that carries the shapes.</summary>
+        /// <summary>
+        /// Levels 11 and 12: two wheels with outline holes, the door to the exit and, for 12, the toy train that carries
+        /// eight shapes; the view is narrowed so that the train's wrap points, found from the panned-in camera, lie off screen.
+        /// </summary>
         static void Machines(Level l, bool train)
         {
             l.camera.fieldOfView = 40;

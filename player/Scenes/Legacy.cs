@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using static Player.Kit;
 
 namespace Player
@@ -45,7 +46,10 @@ namespace Player
             more.glowGuiTexture.texture = Tex("MoreFromGlow");
             more.moreFromGuiText = Obj("MoreFromText", button.transform, new Vector3(0, 0, 1)).Add<GUIText>();
             more.moreFromGuiText.anchor = TextAnchor.UpperCenter;
+            // The button puts the shelf on no canvas, so here the shelf is a canvas of its own.
             more.bookShelfPrefab = k.menu.bookShelfPrefab;
+            more.bookShelfPrefab.Add<Canvas>().sortingOrder = 1;
+            more.bookShelfPrefab.Add<GraphicRaycaster>();
 
             Obj("Demo").Add<Demo>();
         }

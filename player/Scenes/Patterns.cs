@@ -40,6 +40,7 @@ namespace Player
             GameObject disk = PatternPiece("Disk", new Vector3(2f, 0.4f, 2f));
             disk.GetComponent<Renderer>().sharedMaterial.mainTexture = Tex("diskPatterns");
             disk.Add<Rigidbody>().isKinematic = true;
+            disk.GetComponent<BoxCollider>().center = new Vector3(0, 0.2f, 0);
             disk.GetComponent<DragObject>().dynamicShadow = Box("DiskShadow", disk.transform, new Vector3(0, -0.19f, 0), new Vector3(2.2f, 0.01f, 2.2f), false);
             game.circlePrefab = disk;
             game.holePrefab = PatternHole();
@@ -50,8 +51,8 @@ namespace Player
         {
             l.camera.orthographic = true;
             l.camera.orthographicSize = 8;
-            l.camera.transform.position = new Vector3(0, 14.14f, -23.14f);
-            l.camera.transform.eulerAngles = new Vector3(45, 0, 0);
+            l.camera.transform.position = new Vector3(0, 10, -21.32f);
+            l.camera.transform.eulerAngles = new Vector3(30, 0, 0);
             l.caterpillar.transform.position = new Vector3(-9, 0, -8);
             l.caterpillar.transform.eulerAngles = new Vector3(0, 90, 0);
         }
