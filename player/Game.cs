@@ -80,7 +80,6 @@ namespace Player
                 case "look": Print(Look()); break;
                 case "tap": Tap(words[1]); break;
                 case "drag": Drag(words[1], words[2]); break;
-                case "flick": Drag(ScreenPoint(words[1]), ScreenPoint(words[2]), 10, false); break;
                 case "swipe": Swipe(words[1]); break;
                 case "click": Click(words[1]); break;
                 case "key": Key(words[1]); break;
@@ -192,8 +191,8 @@ namespace Player
 
         public void Drag(string from, string to) { Drag(ScreenPoint(from), ScreenPoint(to)); }
 
-        /// <summary>Moves one finger from one point to the other; unless held, it lets go while still moving (a flick).</summary>
-        public void Drag(Vector2 from, Vector2 to, int steps = 30, bool hold = true)
+        /// <summary>Moves one finger from one point to the other and lets go there, still moving.</summary>
+        public void Drag(Vector2 from, Vector2 to, int steps = 30)
         {
             Touches(from, true, Finger(0, from, Vector2.zero, TouchPhase.Began));
             Vector2 last = from;
@@ -203,7 +202,6 @@ namespace Player
                 Touches(p, true, Finger(0, p, p - last, TouchPhase.Moved));
                 last = p;
             }
-            for (int i = 0; i < (hold ? 10 : 0); i++) Touches(to, true, Finger(0, to, Vector2.zero, TouchPhase.Stationary));
             Touches(to, false, Finger(0, to, Vector2.zero, TouchPhase.Ended));
             Release();
         }
@@ -242,16 +240,25 @@ namespace Player
         {
             GameObject go = Find(target) ?? throw new ArgumentException("no active object " + target);
             if (value == null) go.SendMessage(message);
-            else go.SendMessage(message, EnumFor(go, message, ParseValue(value)));
+            else go.SendMessage(message, ValueFor(go, message, ParseValue(value)));
             Frames(1);
         }
 
-        /// <summary>A word that names a value of the receiver's enum parameter (switchLanguage fr) becomes that value.</summary>
-        static object EnumFor(GameObject go, string message, object value)
+        /// <summary>
+        /// The value as the receiver's parameter takes it, where none takes it as it is: a word that names a
+        /// value of its enum (switchLanguage fr), a whole number for a float, an object's component (its Transform).
+        /// </summary>
+        static object ValueFor(GameObject go, string message, object value)
         {
-            foreach (Component c in go.GetComponents<Component>())
-                foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == message))
-                    if (value is string s && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsEnum && Enum.TryParse(m.GetParameters()[0].ParameterType, s, out object e)) return e;
+            Type[] types = go.GetComponents<Component>().SelectMany(c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(m => m.Name == message && m.GetParameters().Length == 1).Select(m => m.GetParameters()[0].ParameterType).ToArray();
+            if (types.Any(t => t.IsInstanceOfType(value))) return value;
+            foreach (Type t in types)
+            {
+                if (value is string s && t.IsEnum && Enum.TryParse(t, s, out object e)) return e;
+                if (value is int i && t == typeof(float)) return (float)i;
+                if (value is GameObject g && typeof(Component).IsAssignableFrom(t) && g.GetComponent(t) != null) return g.GetComponent(t);
+            }
             return value;
         }
 

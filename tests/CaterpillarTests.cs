@@ -12,6 +12,14 @@ namespace Games.Tests
 
         static void TapFloor(Game game, Vector3 world) { game.Tap((Vector2)Camera.main.WorldToScreenPoint(world)); }
 
+        static GameObject Reload(Game game)
+        {
+            Application.LoadLevel(9);
+            game.Frames(2);
+            game.Wait(5);
+            return GameObject.FindWithTag("Food");
+        }
+
         static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0; return Vector3.Distance(a, b); }
 
         [Fact]
@@ -75,6 +83,49 @@ namespace Games.Tests
             Assert.True(yaws.Max() - yaws.Min() > 10); // glances around
         }
             [Fact]
+        public void AFruitDroppedInLineLandsOnAFreePlaceAndIsEatenAndWithTheLineFullItStaysTouchable()
+        {
+            Game game = Run.InLevel(9);
+            game.Wait(5);
+            GameObject fruit = GameObject.FindWithTag("Food");
+            game.Send(fruit.name, "dropFruitInLine", "-3,0,-2");
+            Assert.NotNull(GameObject.FindWithTag("FruitFloorPlaceHolder"));   // its place is claimed while it drops
+            game.Wait(0.2f);
+            Assert.Null(GameObject.FindWithTag("FruitFloorPlaceHolder"));
+            Assert.True(Flat(fruit.transform.position, new Vector3(-3, 0, -1.8f)) < 0.8f);
+            Assert.Equal(0f, fruit.transform.position.y);
+            Assert.Equal("Food", fruit.tag);
+            Assert.Equal("NavigatingOnFloor", CaterpillarAI.currentActivity);   // it goes to eat it
+            game.Wait(7);
+            Assert.True(Run.Logged("anim Caterpillar: Eat"));
+            Assert.True(fruit == null);
+
+            fruit = Reload(game);                                 // between the markers, given in either order
+            Food food = fruit.GetComponent<Food>();
+            food.restrictions = food.restrictions.Reverse().ToArray();
+            game.Send(fruit.name, "dropFruitBetweenRestrictions", "-20,0,5");
+            game.Wait(0.2f);
+            Assert.True(Flat(fruit.transform.position, new Vector3(-11, 0, -3)) < 0.01f);
+            Assert.Equal("Food", fruit.tag);
+
+            fruit = Reload(game);                                 // the line full: it stays and can be touched
+            food = fruit.GetComponent<Food>();
+            for (float x = food.getMinXPos(); x <= food.getMaxXPos(); x += food.foodSpread)
+                Object.Instantiate(fruit, new Vector3(x, 0, -1.8f), Quaternion.identity);
+            Vector3 at = fruit.transform.position;
+            game.Send(fruit.name, "dropFruitInLine", "-3,0,-2");
+            game.Wait(1);
+            Assert.Equal(at, fruit.transform.position);
+            Assert.Equal("Food", fruit.tag);
+            Assert.True(fruit.GetComponent<Collider>().enabled);
+            game.Send(fruit.name, "dropFruitBetweenRestrictions", "-8,0,0");
+            game.Wait(1);
+            Assert.Equal(at, fruit.transform.position);
+            Assert.Equal("Food", fruit.tag);
+            Assert.Equal("Sitting", CaterpillarAI.currentActivity);
+        }
+
+        [Fact]
         public void AFreePlaceIsAFoodSpreadFromTheNearestBlockerWithinTheScreenOrBetweenTheMarkersInEitherOrder()
         {
             Run.InLevel(1);
@@ -121,17 +172,6 @@ namespace Games.Tests
             Blockers(0f);                                        // none free between close markers
             Assert.Equal(Vector3.zero, Free(0f, -1, 1));
             Assert.Equal(Vector3.zero, Free(0f, 1, -1));
-        }
-            [Fact]
-        public void ScratchFruit()
-        {
-            Game game = Run.InLevel(9);
-            game.Wait(5);
-            GameObject fruit = GameObject.FindWithTag("Food");
-            if (fruit.GetComponent<NavMeshObstacle>() == null) fruit.AddComponent<NavMeshObstacle>();
-            game.Send(fruit.name, "dropFruitInLine", "-3,0,-2");
-            for (int i = 0; i < 20; i++) { game.Wait(0.5f); System.Console.WriteLine("DBG " + Time.time + " " + CaterpillarAI.currentActivity + " cat " + Caterpillar.transform.position + " fruit " + (fruit == null ? "gone" : fruit.transform.position + fruit.tag)); }
-            System.Console.WriteLine(string.Join("\n", Engine.Lines.Skip(20)));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Games.Tests
             }
         }
 
-        static void Flick(Game game, Vector2 from, Vector2 to) { game.Drag(from, to, 10, false); }
+        static void Flick(Game game, Vector2 from, Vector2 to) { game.Drag(from, to, 10); }
 
         [Fact]
         public void GardenHolesTakeThreeShapesThenGrowAFlowerThatWobblesOnTapAndTheLastEndsTheLevel()

@@ -171,7 +171,9 @@ namespace Games.Tests
             // a point of its shape but not its colour: snaps there, then swings back
             GameObject odd = gc.shapes.First(s => s.GetComponent<DragObject>().availableSnapPoints.Count > s.GetComponent<DragObject>().fittingSnapPoints.Count);
             Vector3 oddStart = odd.transform.position;
-            Place(game, odd, odd.GetComponent<DragObject>().availableSnapPoints[0]);
+            Vector2 oddPoint = Game.ScreenPoint(odd.GetComponent<DragObject>().availableSnapPoints[0]);
+            Hold(game, odd, oddPoint);
+            Release(game, oddPoint);
             Assert.True(Near(odd.transform.position, odd.GetComponent<DragObject>().availableSnapPoints[0].transform.position) < 0.5f);
             game.Wait(1.5f);
             Assert.True(Near(odd.transform.position, oddStart) < 0.01f);

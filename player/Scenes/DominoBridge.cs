@@ -100,6 +100,9 @@ namespace Player
             game.dragShapes = game.allShapes = shapes.ToArray();
             game.fruitPos = Obj("FruitPos", null, new Vector3(9, 0, 0)).transform;
             game.fruitPrefabs = new[] { "Apple", "Pear" }.Select(Fruit).ToArray();
+            // The markers on the floor between which dropFruitBetweenRestrictions lays a fruit.
+            Transform[] line = { Obj("FruitLineLeft", null, new Vector3(-11, 0, -3)).transform, Obj("FruitLineRight", null, new Vector3(-5, 0, -1)).transform };
+            foreach (GameObject fruit in game.fruitPrefabs) fruit.GetComponent<Food>().restrictions = line;
         }
 
         /// <summary>A fruit on its cloth (from -2.305 to 2.15 along its forward), facing along the bridge.</summary>
@@ -115,7 +118,7 @@ namespace Player
             food.meshWithHole.name = name + "WithHole";
             food.foodTransform = fruit.transform;
             Box("Cloth", fruit.transform, new Vector3(0, -0.59f, -0.0775f), new Vector3(2.5f, 0.01f, 4.455f), false);
-            Obj("NavMeshObstacle", fruit.transform).Add<NavMeshObstacle>();
+            fruit.Add<NavMeshObstacle>(); // on the fruit itself: the drops to the floor look for it there, eat looks there first
             return fruit;
         }
     }

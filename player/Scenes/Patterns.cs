@@ -40,7 +40,7 @@ namespace Player
             GameObject disk = PatternPiece("Disk", new Vector3(2f, 0.4f, 2f));
             disk.GetComponent<Renderer>().sharedMaterial.mainTexture = Tex("diskPatterns");
             disk.Add<Rigidbody>().isKinematic = true;
-            disk.GetComponent<BoxCollider>().center = new Vector3(0, 0.2f, 0);
+            disk.GetComponent<BoxCollider>().center = new Vector3(0, 0.2f, 0); // on the floor, so the knocked disk lands on it
             disk.GetComponent<DragObject>().dynamicShadow = Box("DiskShadow", disk.transform, new Vector3(0, -0.19f, 0), new Vector3(2.2f, 0.01f, 2.2f), false);
             game.circlePrefab = disk;
             game.holePrefab = PatternHole();
