@@ -85,8 +85,6 @@ namespace UnityEngine
     {
         public static void print(object message) { Debug.Log(message); }
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
         public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
@@ -111,9 +109,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
-        public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.ScheduleInvoke(this, methodName, time, repeatRate); }
+        public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
 
         public void CancelInvoke() { Engine.CancelInvokes(this, null); }
 

@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
-        static readonly List<(MonoBehaviour mb, string method, float time, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour mb, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly Dictionary<int, Action> sceneBuilders = new Dictionary<int, Action>();
         static readonly Dictionary<int, string> sceneNames = new Dictionary<int, string>();
         static int buildDepth;
@@ -298,9 +298,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleInvoke(MonoBehaviour mb, string method, float delay, float repeat)
+        internal static void ScheduleInvoke(MonoBehaviour mb, string method, float delay)
         {
-            invokes.Add((mb, method, Time.time + delay, repeat));
+            invokes.Add((mb, method, Time.time + delay));
         }
 
         internal static void CancelInvokes(MonoBehaviour mb, string method)
@@ -344,7 +344,6 @@ namespace UnityEngine
             {
                 invokes.Remove(inv);
                 if (inv.mb == null || inv.mb.destroyed) continue;
-                if (inv.repeat >= 0) invokes.Add((inv.mb, inv.method, inv.time + Math.Max(inv.repeat, 0.0001f), inv.repeat));
                 if (inv.mb.gameObject.activeInHierarchy) Messaging.Send(inv.mb.gameObject, inv.method, null, false, SendMessageOptions.DontRequireReceiver, inv.mb);
             }
             ResumeCoroutines(co => co.yieldFrame < Time.frameCount &&

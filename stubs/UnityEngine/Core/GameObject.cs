@@ -57,8 +57,6 @@ namespace UnityEngine
 
         internal bool IsPrefab { get { return transform.root.gameObject.prefab; } }
 
-        public bool isStatic { get; set; }
-
         public void SetActive(bool value)
         {
             if (value == selfActive) return;

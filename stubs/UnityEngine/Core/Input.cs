@@ -30,8 +30,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> previousKeys = new HashSet<KeyCode>();
 
-        public static bool multiTouchEnabled { get; set; } = true;
-
         public static int touchCount { get { return touches.Length; } }
 
         public static Touch GetTouch(int index) { return touches[index]; }
@@ -46,12 +44,9 @@ namespace UnityEngine
         public static bool GetButtonDown(string name) { return name == "Fire1" && GetMouseButtonDown(0); }
         public static bool GetButtonUp(string name) { return name == "Fire1" && GetMouseButtonUp(0); }
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previousKeys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && previousKeys.Contains(key); }
 
         public static bool anyKey { get { return keys.Count > 0 || buttons.Any(b => b); } }
-        public static bool anyKeyDown { get { return keys.Except(previousKeys).Any() || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
 
         /// <summary>Mouse X and Mouse Y: the mouse movement of this frame, scaled as the engine's axes are.</summary>
         public static float GetAxis(string axis)

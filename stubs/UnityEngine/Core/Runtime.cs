@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -37,14 +36,12 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
         public static void Log(object message) { Engine.Log(Text(message)); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Engine.Log("WARNING " + Text(message)); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Engine.Log("ERROR " + Text(message)); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { Engine.Report(exception); }
 
         public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white, 0f); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { DrawLine(start, end, color, 0f); }
@@ -81,10 +78,8 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static int loadedLevel { get { return Engine.LoadedLevel; } }
         public static string loadedLevelName { get { return Engine.SceneName(Engine.LoadedLevel); } }
         public static int levelCount { get { return Engine.SceneCount; } }

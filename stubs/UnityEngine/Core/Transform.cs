@@ -115,8 +115,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
@@ -137,13 +135,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) localRotation = localRot * q;
             else rotation = q * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -186,14 +177,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string name) { return Find(name); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true;
-            return false;
-        }
-
         public void DetachChildren()
         {
             foreach (Transform c in children.ToList()) c.SetParent(null, true);
@@ -211,8 +194,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }

@@ -52,7 +52,6 @@ namespace UnityEngine
             Vector3 lo = min, hi = max;
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
-        public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
 
         public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
         public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }

@@ -64,12 +64,9 @@ namespace UnityEngine
         }
 
         public static float Floor(float f) { return MathF.Floor(f); }
-        public static float Ceil(float f) { return MathF.Ceiling(f); }
         // Halves round to the even neighbour, as System.Math.Round does by default.
         public static float Round(float f) { return MathF.Round(f); }
         public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
-        public static int CeilToInt(float f) { return (int)MathF.Ceiling(f); }
-        public static int RoundToInt(float f) { return (int)MathF.Round(f); }
 
         // 1 for zero and positive values, -1 for negative ones.
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
@@ -90,31 +87,11 @@ namespace UnityEngine
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a == b) return 0f;
-            return Clamp01((value - a) / (b - a));
-        }
 
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
-        }
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            return MoveTowards(current, current + delta, maxDelta);
-        }
-
-        public static bool Approximately(float a, float b)
-        {
-            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
         }
 
         // Wraps t into [0, length).
@@ -134,13 +111,6 @@ namespace UnityEngine
             float d = Repeat(target - current, 360f);
             if (d > 180f) d -= 360f;
             return d;
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = t * t * (3f - 2f * t);
-            return from + (to - from) * t;
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
@@ -182,14 +152,6 @@ namespace UnityEngine
         {
             target = current + DeltaAngle(current, target);
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
-
-        public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-        public static int NextPowerOfTwo(int value)
-        {
-            int p = 1;
-            while (p < value) p <<= 1;
-            return p;
         }
     }
 }

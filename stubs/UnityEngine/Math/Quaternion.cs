@@ -75,15 +75,6 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, MathF.Cos(half));
         }
 
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            angle = 2f * MathF.Acos(Math.Min(q.w, 1f)) * Mathf.Rad2Deg;
-            Vector3 v = new Vector3(q.x, q.y, q.z);
-            axis = v.sqrMagnitude > 1e-12f ? v.normalized : Vector3.right;
-        }
-
         public static Quaternion Euler(float x, float y, float z)
         {
             float hx = x * Mathf.Deg2Rad * 0.5f, hy = y * Mathf.Deg2Rad * 0.5f, hz = z * Mathf.Deg2Rad * 0.5f;
@@ -183,7 +174,6 @@ namespace UnityEngine
             if (d < -1f + kEpsilon) return AngleAxis(180f, Vector3.AnyPerpendicular(f));
             return AngleAxis(Vector3.Angle(f, t), Vector3.Cross(f, t));
         }
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
         // Rotation whose local +Z points along forward and local +Y leans toward upwards.

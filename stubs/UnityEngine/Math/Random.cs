@@ -60,11 +60,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * (float)Math.Cbrt(s_Rng.NextDouble()); }
-        }
-
         // Uniformly distributed rotation.
         public static Quaternion rotation
         {
@@ -75,6 +70,5 @@ namespace UnityEngine
                 return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
             }
         }
-        public static Quaternion rotationUniform { get { return rotation; } }
     }
 }

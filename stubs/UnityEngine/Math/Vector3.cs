@@ -67,7 +67,6 @@ namespace UnityEngine
             float mag = value.magnitude;
             return mag > kEpsilon ? value / mag : zero;
         }
-        public static float Magnitude(Vector3 v) { return v.magnitude; }
         public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -101,16 +100,6 @@ namespace UnityEngine
             return vector;
         }
 
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sq = Dot(onNormal, onNormal);
-            if (sq < Mathf.Epsilon) return zero;
-            return onNormal * (Dot(vector, onNormal) / sq);
-        }
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            return vector - Project(vector, planeNormal);
-        }
         public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
         {
             return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;

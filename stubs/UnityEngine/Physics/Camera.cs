@@ -10,7 +10,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
         [SerializeField] float aspectOverride; // 0: from the screen
@@ -32,9 +31,6 @@ namespace UnityEngine
         }
 
         public Rect rect { get { return new Rect(0f, 0f, 1f, 1f); } }
-        public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         // Half the visible width and height at distance z along the view.
         void HalfSize(float z, out float halfWidth, out float halfHeight)

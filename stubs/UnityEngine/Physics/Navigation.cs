@@ -15,7 +15,6 @@ namespace UnityEngine
 
     public class NavMeshObstacle : Behaviour
     {
-        public bool carving;
     }
 
     public class NavMeshAgent : Behaviour
@@ -52,10 +51,7 @@ namespace UnityEngine
         }
 
         public void Stop() { stopped = true; currentVelocity = Vector3.zero; }
-        public void Resume() { stopped = false; }
 
-        public bool hasPath { get { return hasTarget && !arrived; } }
-        public bool pathPending { get { return false; } }
         public Vector3 velocity { get { return currentVelocity; } }
 
         public float remainingDistance

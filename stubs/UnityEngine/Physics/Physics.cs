@@ -49,22 +49,12 @@ namespace UnityEngine
             foreach (var kv in names) if (kv.Value == layerName) return kv.Key;
             return -1;
         }
-
-        public static string LayerToName(int layer) { return names.TryGetValue(layer, out string n) ? n : ""; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         static Vector3 gravityValue = new Vector3(0f, -9.81f, 0f);
         public static Vector3 gravity { get { return gravityValue; } set { gravityValue = value; } }

@@ -74,9 +74,7 @@ namespace UnityEngine
             AddTorque(Vector3.Cross(position - WorldCenterOfMass, force), mode);
         }
 
-        public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
         public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
 
         Vector3 ClampSpin(Vector3 w) { return w.magnitude > maxAngularVelocity ? w.normalized * maxAngularVelocity : w; }
 
@@ -139,7 +137,6 @@ namespace UnityEngine
     public class SpringJoint : Joint
     {
         public float spring = 2f;
-        public float damper = 0.2f;
         public float minDistance;
         public float maxDistance;
 

@@ -8,8 +8,6 @@ namespace UnityEngine
 {
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationClip : Object
@@ -132,7 +130,6 @@ namespace UnityEngine
         List<AnimationState> States { get { return states ?? (states = new List<AnimationState>()); } }
 
         public AnimationClip clip { get { return defaultClip; } set { defaultClip = value; } }
-        public bool playAutomatically { get { return autoPlay; } set { autoPlay = value; } }
         public WrapMode wrapMode { get { return animationWrapMode; } set { animationWrapMode = value; } }
 
         public AnimationState this[string name] { get { return Find(name); } }

@@ -40,7 +40,6 @@ namespace UnityEngine
         public float pitch { get { return sourcePitch; } set { sourcePitch = value; } }
         public bool loop { get { return sourceLoop; } set { sourceLoop = value; } }
         public bool mute { get { return sourceMute; } set { sourceMute = value; } }
-        public bool playOnAwake { get { return sourcePlayOnAwake; } set { sourcePlayOnAwake = value; } }
 
         public float time
         {
@@ -104,13 +103,6 @@ namespace UnityEngine
             if (paused || !(playing || OneShots.Count > 0)) return;
             paused = true;
             Engine.Log("sound paused: " + ClipName(sourceClip) + Note);
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            Engine.Log("sound resumed: " + ClipName(sourceClip) + Note);
         }
 
         protected internal override void EngineAwake()

@@ -32,7 +32,6 @@ namespace UnityEngine
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
         Material() { }
 
@@ -51,7 +50,6 @@ namespace UnityEngine
             floats = new Dictionary<string, float>(source.Floats);
             textures = new Dictionary<string, Texture>(source.Textures);
             offsets = new Dictionary<string, Vector2>(source.Offsets);
-            scales = new Dictionary<string, Vector2>(source.Scales);
         }
 
         // Fields may be missing on an object made without running constructors.
@@ -59,14 +57,12 @@ namespace UnityEngine
         Dictionary<string, float> Floats { get { return floats ?? (floats = new Dictionary<string, float>()); } }
         Dictionary<string, Texture> Textures { get { return textures ?? (textures = new Dictionary<string, Texture>()); } }
         Dictionary<string, Vector2> Offsets { get { return offsets ?? (offsets = new Dictionary<string, Vector2>()); } }
-        Dictionary<string, Vector2> Scales { get { return scales ?? (scales = new Dictionary<string, Vector2>()); } }
 
         public Shader shader { get { return materialShader; } set { materialShader = value; } }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         public void SetColor(string propertyName, Color value) { Colors[propertyName] = value; }
         public Color GetColor(string propertyName) { Color c; return Colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f); }
@@ -76,13 +72,9 @@ namespace UnityEngine
         public Texture GetTexture(string propertyName) { Texture t; return Textures.TryGetValue(propertyName, out t) ? t : null; }
         public void SetTextureOffset(string propertyName, Vector2 value) { Offsets[propertyName] = value; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return Offsets.TryGetValue(propertyName, out v) ? v : new Vector2(0f, 0f); }
-        public void SetTextureScale(string propertyName, Vector2 value) { Scales[propertyName] = value; }
-        public Vector2 GetTextureScale(string propertyName) { Vector2 v; return Scales.TryGetValue(propertyName, out v) ? v : new Vector2(1f, 1f); }
     }
 
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
 
@@ -91,14 +83,12 @@ namespace UnityEngine
         protected int texWidth;
         protected int texHeight;
         TextureWrapMode texWrapMode = TextureWrapMode.Repeat;
-        FilterMode texFilterMode = FilterMode.Bilinear;
 
         protected Texture() { }
 
         public virtual int width { get { return texWidth; } set { texWidth = value; } }
         public virtual int height { get { return texHeight; } set { texHeight = value; } }
         public TextureWrapMode wrapMode { get { return texWrapMode; } set { texWrapMode = value; } }
-        public FilterMode filterMode { get { return texFilterMode; } set { texFilterMode = value; } }
     }
 
     public class Texture2D : Texture
@@ -117,9 +107,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get { return textureFormat; } }
-
-        // The bytes last given to LoadImage (the stand-in keeps them instead of decoding pixels).
-        public byte[] imageData { get { return imageBytes; } }
 
         // Keeps the bytes; the size comes from a PNG or JPEG header. Other data is refused (false),
         // as the engine only reads PNG and JPEG.

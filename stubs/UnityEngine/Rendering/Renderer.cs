@@ -128,16 +128,8 @@ namespace UnityEngine
     {
         Vector3[] points = new Vector3[2];
         bool worldSpace = true;
-        float widthAtStart = 1f, widthAtEnd = 1f;
-        Color colorAtStart = Color.white, colorAtEnd = Color.white;
 
         Vector3[] Points { get { return points ?? (points = new Vector3[0]); } }
-
-        public bool useWorldSpace { get { return worldSpace; } set { worldSpace = value; } }
-        public float startWidth { get { return widthAtStart; } set { widthAtStart = value; } }
-        public float endWidth { get { return widthAtEnd; } set { widthAtEnd = value; } }
-        public Color startColor { get { return colorAtStart; } set { colorAtStart = value; } }
-        public Color endColor { get { return colorAtEnd; } set { colorAtEnd = value; } }
 
         public int positionCount
         {
@@ -150,8 +142,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetVertexCount(int count) { positionCount = count; }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= Points.Length)
@@ -161,14 +151,6 @@ namespace UnityEngine
             }
             points[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < Points.Length ? points[index] : Vector3.zero;
-        }
-
-        public void SetWidth(float start, float end) { widthAtStart = start; widthAtEnd = end; }
-        public void SetColors(Color start, Color end) { colorAtStart = start; colorAtEnd = end; }
 
         public override Bounds bounds
         {
@@ -193,12 +175,10 @@ namespace UnityEngine
         string meshText = "";
         Color meshColor = Color.white;
         int meshFontSize;
-        float meshCharacterSize = 1f;
 
         public string text { get { return meshText; } set { meshText = value; } }
         public Color color { get { return meshColor; } set { meshColor = value; } }
         public int fontSize { get { return meshFontSize; } set { meshFontSize = value; } }
-        public float characterSize { get { return meshCharacterSize; } set { meshCharacterSize = value; } }
     }
 
     public class Projector : Behaviour

@@ -9,12 +9,8 @@ namespace UnityEngine
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public int sortingLayerID;
-        public string sortingLayerName = "Default";
         public bool overrideSorting;
-        public bool pixelPerfect;
         public Camera worldCamera;
-        public float planeDistance = 100f;
         public float referencePixelsPerUnit = 100f;
         [SerializeField] float m_ScaleFactor = 1f;
 
@@ -61,8 +57,6 @@ namespace UnityEngine
         {
             get { return isRootCanvas || overrideSorting ? sortingOrder : rootCanvas.sortingOrder; }
         }
-
-        public static void ForceUpdateCanvases() { }
     }
 }
 
@@ -72,7 +66,6 @@ namespace UnityEngine.UI
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
         public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-        public enum Unit { Centimeters, Millimeters, Inches, Points, Picas }
 
         public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
         public float scaleFactor = 1f;
@@ -80,10 +73,6 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution = new Vector2(800f, 600f);
         public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         public float matchWidthOrHeight;
-        public Unit physicalUnit = Unit.Points;
-        public float fallbackScreenDPI = 96f;
-        public float defaultSpriteDPI = 96f;
-        public float dynamicPixelsPerUnit = 1f;
 
         internal float ComputeScaleFactor()
         {

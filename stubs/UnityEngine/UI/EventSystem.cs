@@ -11,7 +11,6 @@ namespace UnityEngine.EventSystems
     public abstract class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
-        public bool IsDestroyed() { return this == null; }
     }
 
     public class BaseEventData
@@ -21,38 +20,19 @@ namespace UnityEngine.EventSystems
         public bool used { get; private set; }
         public void Use() { used = true; }
         public void Reset() { used = false; }
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem == null ? null : m_EventSystem.currentSelectedGameObject; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value); }
-        }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
-        public float clickTime { get; set; }
-        public int clickCount { get; set; }
-        public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public bool IsPointerMoving() { return delta.sqrMagnitude > 0; }
     }
 
     public struct RaycastResult
@@ -63,12 +43,9 @@ namespace UnityEngine.EventSystems
         public float distance;
         public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public bool isValid { get { return module != null && gameObject != null; } }
         public void Clear() { this = new RaycastResult(); }
         public override string ToString() { return "Name: " + (gameObject == null ? "null" : gameObject.name) + " module: " + module + " distance: " + distance + " index: " + index + " depth: " + depth; }
     }
@@ -78,18 +55,14 @@ namespace UnityEngine.EventSystems
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public virtual Camera eventCamera { get { return null; } }
         public virtual int sortOrderPriority { get { return int.MinValue; } }
-        public virtual int renderOrderPriority { get { return int.MinValue; } }
     }
 
     public class EventSystem : UIBehaviour
     {
         static EventSystem s_Current;
 
-        public GameObject firstSelectedGameObject;
-        public bool sendNavigationEvents = true;
         public int pixelDragThreshold = 10;
 
-        [NonSerialized] GameObject selected;
         [NonSerialized] bool pointerDown, dragging;
         [NonSerialized] Vector2 pressPos, lastPos;
         [NonSerialized] Selectable pressed;
@@ -109,16 +82,7 @@ namespace UnityEngine.EventSystems
             set { s_Current = value; }
         }
 
-        public GameObject currentSelectedGameObject { get { return selected; } }
-        public bool alreadySelecting { get { return false; } }
-        public bool isFocused { get { return true; } }
-
-        public void SetSelectedGameObject(GameObject go) { selected = go; }
-        public void SetSelectedGameObject(GameObject go, BaseEventData data) { selected = go; }
-
         // The core calls these by name, as for scripts.
-        void Awake() { if (selected == null) selected = firstSelectedGameObject; }
-
         void OnEnable() { if (s_Current == null || !s_Current.isActiveAndEnabled) s_Current = this; }
 
         // All active raycasters' hits, topmost first (higher canvas sorting order first, then each raycaster's own order).
@@ -190,7 +154,6 @@ namespace UnityEngine.EventSystems
             GameObject hit = HitAt(pos);
             pressed = FindUp<Selectable>(hit);
             dragScroll = FindUp<ScrollRect>(hit);
-            if (pressed != null) selected = pressed.gameObject;
         }
 
         void Move(Vector2 pos)

@@ -30,10 +30,6 @@ namespace UnityEngine.Events
         List<PersistentCall> Persistent { get { return persistentCalls ?? (persistentCalls = new List<PersistentCall>()); } }
         internal List<Delegate> Runtime { get { return runtimeCalls ?? (runtimeCalls = new List<Delegate>()); } }
 
-        public int GetPersistentEventCount() { return Persistent.Count; }
-        public Object GetPersistentTarget(int index) { return Persistent[index].target; }
-        public string GetPersistentMethodName(int index) { return Persistent[index].methodName; }
-
         public void AddPersistentListener(Object target, string methodName)
         {
             Persistent.Add(new PersistentCall { target = target, methodName = methodName });
@@ -43,8 +39,6 @@ namespace UnityEngine.Events
         {
             Persistent.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
         }
-
-        public void RemoveAllListeners() { Runtime.Clear(); }
 
         protected void AddDelegate(Delegate d) { if (d != null) Runtime.Add(d); }
         protected void RemoveDelegate(Delegate d) { Runtime.Remove(d); }

@@ -52,9 +52,6 @@ namespace UnityEngine
         public TextAnchor anchor = TextAnchor.UpperLeft;
         public TextAlignment alignment = TextAlignment.Left;
         public float lineSpacing = 1f;
-        public float tabSize = 4f;
-        public bool richText = true;
-        public bool pixelCorrect = true;
 
         public override Rect GetScreenRect(Camera camera)
         {

@@ -15,7 +15,6 @@ namespace UnityEngine.UI
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-        public virtual Material materialForRendering { get { return material; } }
         public virtual Texture mainTexture { get { return null; } }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -36,12 +35,6 @@ namespace UnityEngine.UI
 
         public int depth { get { return -1; } }
 
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetLayoutDirty() { }
-        public virtual void SetNativeSize() { }
-
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
             RectTransform rt = rectTransform;
@@ -51,38 +44,24 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] Sprite m_Sprite;
-        [NonSerialized] Sprite m_OverrideSprite;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Type type = Type.Simple;
-        public bool preserveAspect;
-        public bool fillCenter = true;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public bool fillClockwise = true;
-        public int fillOrigin;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public bool hasBorder { get { return false; } }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
         public override Texture mainTexture { get { return m_Texture; } }
     }
 
@@ -94,21 +73,12 @@ namespace UnityEngine.UI
         public FontStyle fontStyle = FontStyle.Normal;
         public TextAnchor alignment = TextAnchor.UpperLeft;
         public float lineSpacing = 1f;
-        public bool supportRichText = true;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
-        public int resizeTextMaxSize = 40;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-
-        public bool ignoreReversedGraphics = true;
-        public BlockingObjects blockingObjects = BlockingObjects.None;
-
         Canvas OwnCanvas { get { return gameObject == null ? null : gameObject.GetComponent<Canvas>(); } }
 
         public override Camera eventCamera

@@ -107,8 +107,6 @@ namespace UnityEngine.UI
         // Called by the core by name, as for scripts (layout settles at the end of the frame).
         void LateUpdate() { Rebuild(rectTransform); }
 
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public virtual void SetLayoutHorizontal() { Arrange(); }
         public virtual void SetLayoutVertical() { Arrange(); }
 

@@ -45,12 +45,6 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
-
         public Vector2 offsetMin
         {
             get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
@@ -94,21 +88,6 @@ namespace UnityEngine
                 float y0 = o.y - m_Pivot.y * s.y * u.y, y1 = o.y + (1 - m_Pivot.y) * s.y * u.y;
                 return Rect.MinMaxRect(Math.Min(x0, x1), Math.Min(y0, y1), Math.Max(x0, x1), Math.Max(y0, y1));
             }
-        }
-
-        // Screen point (pixels) of a local point, and back.
-        internal Vector2 LocalToScreen(Vector2 local)
-        {
-            Vector2 o, u, s;
-            Frame(out o, out u, out s);
-            return new Vector2(o.x + local.x * u.x, o.y + local.y * u.y);
-        }
-
-        internal Vector2 ScreenToLocal(Vector2 screen)
-        {
-            Vector2 o, u, s;
-            Frame(out o, out u, out s);
-            return new Vector2(u.x == 0 ? 0 : (screen.x - o.x) / u.x, u.y == 0 ? 0 : (screen.y - o.y) / u.y);
         }
 
         // Pixels per local unit of the parent space this rect is placed in.
@@ -196,25 +175,6 @@ namespace UnityEngine
             m_AnchorMin = amin; m_AnchorMax = amax; m_SizeDelta = sd;
             anchoredPosition = ap;
         }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0);
-            corners[1] = new Vector3(r.xMin, r.yMax, 0);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0);
-            corners[3] = new Vector3(r.xMax, r.yMin, 0);
-        }
-
-        // World corners are given in screen pixels here (the UI lives in screen space).
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = ScreenRect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0);
-            corners[1] = new Vector3(r.xMin, r.yMax, 0);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0);
-            corners[3] = new Vector3(r.xMax, r.yMin, 0);
-        }
     }
 
     public static class RectTransformUtility
@@ -227,12 +187,6 @@ namespace UnityEngine
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             return Contains(rect.ScreenRect, screenPoint);
-        }
-
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.ScreenToLocal(screenPoint);
-            return true;
         }
 
         internal static bool Contains(Rect r, Vector2 p)

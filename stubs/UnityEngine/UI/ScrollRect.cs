@@ -10,24 +10,15 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
         public bool horizontal = true;
         public bool vertical = true;
         public MovementType movementType = MovementType.Elastic;
-        public float elasticity = 0.1f;
         public bool inertia = true;
-        public float decelerationRate = 0.135f;
-        public float scrollSensitivity = 1f;
         public RectTransform viewport;
-        public Scrollbar horizontalScrollbar;
         public Scrollbar verticalScrollbar;
-        public ScrollbarVisibility horizontalScrollbarVisibility;
-        public ScrollbarVisibility verticalScrollbarVisibility;
-        public float horizontalScrollbarSpacing;
-        public float verticalScrollbarSpacing;
         public Vector2 velocity;
 
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
@@ -59,9 +50,6 @@ namespace UnityEngine.UI
         }
 
         public float horizontalNormalizedPosition { get { return Get(0); } set { SetAxis(value, 0); } }
-        public float verticalNormalizedPosition { get { return Get(1); } set { SetAxis(value, 1); } }
-
-        public void StopMovement() { velocity = Vector2.zero; }
 
         bool Scrollable(int axis, out Rect c, out Rect v)
         {

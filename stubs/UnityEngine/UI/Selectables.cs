@@ -19,15 +19,8 @@ namespace UnityEngine.UI
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
-
-        public virtual void Select()
-        {
-            EventSystem es = EventSystem.current;
-            if (es != null) es.SetSelectedGameObject(gameObject);
-        }
 
         // Not engine API: what a click on this control does (nothing for a plain Selectable).
         public virtual void SimulateClick() { }
@@ -48,17 +41,14 @@ namespace UnityEngine.UI
         public override void SimulateClick()
         {
             if (!IsActive() || !IsInteractable()) return;
-            Select();
             onClick.Invoke();
         }
     }
 
     public class Toggle : Selectable
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
@@ -104,7 +94,6 @@ namespace UnityEngine.UI
         public override void SimulateClick()
         {
             if (!IsActive() || !IsInteractable()) return;
-            Select();
             isOn = !isOn;
         }
     }
@@ -127,19 +116,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() { return Members().Any(t => t.isOn); }
-
-        public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn).ToList(); }
-
-        public void SetAllTogglesOff()
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in Members().ToList()) t.isOn = false;
-            m_AllowSwitchOff = old;
-        }
-
-        public void RegisterToggle(Toggle toggle) { }
-        public void UnregisterToggle(Toggle toggle) { }
     }
 
     public class Scrollbar : Selectable
@@ -147,11 +123,9 @@ namespace UnityEngine.UI
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
-        public RectTransform handleRect;
         public Direction direction = Direction.LeftToRight;
         [SerializeField] float m_Value;
         [SerializeField] float m_Size = 0.2f;
-        public int numberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         public ScrollEvent onValueChanged
