@@ -112,7 +112,7 @@ namespace Player
             Input.SetKey(key, true);
             Frames(1);
             Input.SetKey(key, false);
-            Frames(1);
+            Frames(2); // the release frame, then one more so that what the key opened has started
         }
 
         // ---- finding objects -----------------------------------------------------------------
@@ -147,6 +147,8 @@ namespace Player
                 Vector3 p = go.transform.position;
                 return new Vector2(p.x * Screen.width + r.x + r.width / 2, p.y * Screen.height + r.y + r.height / 2);
             }
+            GUIText text = go.GetComponent<GUIText>();
+            if (text != null) return new Vector2(go.transform.position.x * Screen.width + text.pixelOffset.x, go.transform.position.y * Screen.height + text.pixelOffset.y);
             Collider c = go.GetComponent<Collider>();
             Vector3 world = c != null && c.enabled ? c.bounds.center : go.transform.position;
             Camera cam = CameraFor(go);
@@ -239,6 +241,7 @@ namespace Player
         public void Send(string target, string message, string value)
         {
             GameObject go = Find(target) ?? throw new ArgumentException("no active object " + target);
+            if (message == "purchaseCallback") throw new ArgumentException("only the store answers a purchase");
             if (value == null) go.SendMessage(message);
             else go.SendMessage(message, ValueFor(go, message, ParseValue(value)));
             Frames(1);
@@ -289,13 +292,18 @@ namespace Player
                 Vector2 screen = ScreenPoint(go);
                 sb.Append("  ").Append(id);
                 if (go.tag != "Untagged") sb.Append(" [").Append(go.tag).Append(']');
-                sb.Append(" at ").Append(go.transform.position).Append(" screen ").Append(screen);
+                sb.Append(" at ").Append(go.transform.position);
+                if (!float.IsNaN(screen.x)) sb.Append(" screen ").Append(screen);
                 if (go.transform.localEulerAngles != Vector3.zero) sb.Append(" angles ").Append(go.transform.localEulerAngles);
                 if (go.transform.localScale != Vector3.one) sb.Append(" scale ").Append(go.transform.localScale);
+                if (go.GetComponent<Toggle>()?.isOn == true) sb.Append(" on");
                 string text = TextOf(go);
                 if (!string.IsNullOrEmpty(text)) sb.Append(" text \"").Append(text.Replace("\n", "\\n")).Append('"');
                 Material mat = go.GetComponent<Renderer>()?.sharedMaterial;
                 if (mat != null && mat.mainTexture != null) sb.Append(" material \"").Append(mat.name).Append("\" texture ").Append(mat.mainTexture.name);
+                if (mat != null && mat.color.a < 1) sb.Append(" alpha ").Append(mat.color.a.ToString("0.00", CultureInfo.InvariantCulture));
+                Mesh mesh = go.GetComponent<MeshFilter>()?.sharedMesh;
+                if (mesh != null && mesh.name != "Cube") sb.Append(" mesh ").Append(mesh.name); // a box's mesh goes unnamed
                 sb.AppendLine();
             }
             return sb.ToString();

@@ -15,13 +15,20 @@ namespace Player
             var options = new GameOptions();
             string commandFile = null;
             bool serveProducts = false;
+            const string usage = "usage: [--version Google_Global|Google_SE|iOS_SE] [--scene legacy] [--data DIR] [--products-server] [--products-url URL] [FILE]";
             for (int i = 0; i < args.Length; i++)
             {
+                bool known = args[i] == "--products-server" || i + 1 < args.Length && (args[i] == "--scene" && args[i + 1] == "legacy" || args[i] == "--data" || args[i] == "--products-url"
+                    || args[i] == "--version" && Enum.TryParse(args[i + 1], out ProductVersion v) && v != ProductVersion.iOS_Global);
+                if (args[i].StartsWith("--") ? !known : commandFile != null || !File.Exists(args[i]))
+                {
+                    Console.Error.WriteLine(usage);
+                    return 2;
+                }
                 switch (args[i])
                 {
                     case "--version":
                         options.Version = (ProductVersion)Enum.Parse(typeof(ProductVersion), args[++i]);
-                        if (options.Version == ProductVersion.iOS_Global) throw new ArgumentException("--version takes Google_Global, Google_SE or iOS_SE");
                         break;
                     case "--scene": options.Scene = args[++i]; break;
                     case "--data": options.DataPath = args[++i]; break;

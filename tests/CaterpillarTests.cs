@@ -82,7 +82,8 @@ namespace Games.Tests
             Assert.False(eyes.enabled);
             Assert.True(yaws.Max() - yaws.Min() > 10); // glances around
         }
-            [Fact]
+
+        [Fact]
         public void AFruitDroppedInLineLandsOnAFreePlaceAndIsEatenAndWithTheLineFullItStaysTouchable()
         {
             Game game = Run.InLevel(9);

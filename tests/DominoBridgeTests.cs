@@ -33,8 +33,10 @@ namespace Games.Tests
             Assert.All(domino.allShapes, d => Assert.True(Vector3.Angle(d.transform.up, Vector3.up) > 80));
             Assert.All(domino.allShapes, d => Assert.False(d.GetComponentInChildren<DominoShadow>().GetComponent<Renderer>().enabled));
             Assert.Equal("Sitting", CaterpillarAI.currentActivity);
+            game.Wait(1);
+            Assert.Same(Camera.main.transform, domino.caterpillarScript.objectOfInterest);
             Assert.Equal(8, Application.loadedLevel);
-            game.Wait(3.5f);
+            game.Wait(2.5f);
             Assert.Equal(9, Application.loadedLevel);
         }
 

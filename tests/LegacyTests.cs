@@ -38,18 +38,15 @@ namespace Games.Tests
             Assert.Null(Run.Find("BookShelf(Clone)"));
             game.Tap("PriveTecButton"); // the main camera's input is back
             Assert.NotNull(Run.Find("BookShelf(Clone)"));
-
-            game = Legacy();
-            game.Tap("BlueBG");
-            Assert.Null(Run.Find("NoInternetDialogue"));
-            Assert.False(Run.Logged("Fade tapped"));
         }
 
         [Fact]
         public void MoreFromButtonFadesInBouncesAndATapOpensTheShelf()
         {
             Game game = Legacy();
-            game.Tap("BlueBG");
+            game.Tap("BlueBG"); // the dialogue's blue background removes it too
+            Assert.Null(Run.Find("NoInternetDialogue"));
+            Assert.False(Run.Logged("Fade tapped"));
             PriveTecButton button = Button();
             GUITexture texture = button.GetComponent<GUITexture>();
             Assert.Equal(new Rect(1024 - 768 * 0.17f - 10, 10, 768 * 0.17f, 768 * 0.17f), texture.pixelInset);

@@ -42,6 +42,8 @@ namespace Games.Tests
 
             Assert.True(Vector3.right * 2 == Geometry.AngleToVector3(90, Vector3.up, Vector3.forward * 2));
             Assert.Equal(-90f, Geometry.EulerAngleToHumanAngle(270));
+            int[] strip = Geometry.CreateLineMesh(lShape, 0.1f).triangles; // a quad and two joints a point, none empty
+            Assert.All(Enumerable.Range(0, strip.Length / 3), t => Assert.Equal(3, strip.Skip(t * 3).Take(3).Distinct().Count()));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
-using System.IO;
+using Player;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Games.Tests
@@ -9,13 +10,14 @@ namespace Games.Tests
         [Fact]
         public void StringsLoadInTheSystemLanguageUnlessAChoiceIsStoredAndFallBackToEnglish()
         {
-            Run.Start(language: SystemLanguage.French);
-            Assert.Equal("Plus d'applis", TextLocalization.GetString("MoreFrom"));
-
             string data = Run.NewDataPath();
-            Directory.CreateDirectory(data);
-            Run.Start(language: SystemLanguage.French, dataPath: data);
-            Object.FindObjectOfType<LocalizationScript>().switchLanguage(Languages.en);
+            Game game = Run.Start(language: SystemLanguage.French, dataPath: data);
+            game.Wait(5.5f);
+            game.Click("MenuButton");
+            Assert.Equal("Plus d'applis", Run.Find("MoreFromText").GetComponent<Text>().text);
+            game.Send("LocalizationInit", "switchLanguage", "en");
+            Assert.Equal("More apps", TextLocalization.GetString("MoreFrom"));
+
             Run.Start(language: SystemLanguage.French, dataPath: data);
             Assert.Equal("More apps", TextLocalization.GetString("MoreFrom"));
 

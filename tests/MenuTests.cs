@@ -1,4 +1,3 @@
-using System.IO;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,13 +7,6 @@ namespace Games.Tests
 {
     public class MenuTests
     {
-        static string NewData()
-        {
-            string data = Run.NewDataPath();
-            Directory.CreateDirectory(data);
-            return data;
-        }
-
         [Fact]
         public void MenuButtonOpensTheMenuWhichStopsTimeAndChapter1LoadsLevelOne()
         {
@@ -52,7 +44,6 @@ namespace Games.Tests
             Assert.Null(Run.Find("NoInternet(Clone)"));
 
             game.Key("escape");
-            game.Frames(1);
             Assert.NotNull(Run.Find("ExitDialogue(Clone)"));
             Assert.Equal(0, Time.timeScale);
             Assert.True(Run.Find("ExitPanel").transform.localScale.x < 1);
@@ -69,7 +60,7 @@ namespace Games.Tests
         [Fact]
         public void AudioTogglePausesTheMusicAndTheNextLaunchStartsMuted()
         {
-            string data = NewData();
+            string data = Run.NewDataPath();
             Game game = Run.Start(dataPath: data);
             game.Wait(5.5f);
             AudioSource music = AudioManager.Instance.bgMusicSource;
@@ -110,23 +101,6 @@ namespace Games.Tests
             game.Wait(1);
             Assert.False(fade.gameObject.activeSelf);
             Assert.NotNull(Run.Find("Settings"));
-        }
-
-        [Fact]
-        public void StoredLanguageChoiceRelabelsTheMenuOnTheNextLaunch()
-        {
-            string data = NewData();
-            Game game = Run.Start(language: SystemLanguage.French, dataPath: data);
-            game.Wait(5.5f);
-            game.Click("MenuButton");
-            Assert.Equal("Plus d'applis", Run.Find("MoreFromText").GetComponent<Text>().text);
-            game.Send("LocalizationInit", "switchLanguage", "en");
-            Assert.Equal("en", PlayerPrefs.GetString("TextLocalization"));
-
-            game = Run.Start(language: SystemLanguage.French, dataPath: data);
-            game.Wait(5.5f);
-            game.Click("MenuButton");
-            Assert.Equal("More apps", Run.Find("MoreFromText").GetComponent<Text>().text);
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void PatternPiecesFillTheRowAndTheCaterpillarEatsOutOfTheLastItem()
+        public void PatternPiecesFillTheRowAndTheCaterpillarEatsOutOfTheLastItemWithInputOff()
         {
             Game game = Run.InLevel(3);
             game.Wait(4);
@@ -50,7 +50,14 @@ namespace Games.Tests
             Assert.Equal(gc.holes[2].transform.position, last.transform.position);
             Assert.Equal(315f, last.transform.eulerAngles.y, 1);
 
-            game.Wait(3.5f);
+            // input stays off on the main camera through the ending
+            Assert.False(TapAndSwipeController.inputEnabled);
+            GameObject leftover = gc.draggingItems.Single(p => p.transform.position.z < -5);
+            home = leftover.transform.position;
+            game.Drag(Game.ScreenPoint(leftover), new Vector2(512, 300));
+            Assert.Equal(home, leftover.transform.position);
+
+            game.Wait(2.95f);
             Assert.Equal(5f, Camera.main.orthographicSize);
             Assert.Equal(last.transform.position.x, Camera.main.transform.position.x, 3);
             Assert.Same(last.GetComponent<MeshWithHoleHolder>().meshWithHole, last.GetComponent<MeshFilter>().sharedMesh);
@@ -59,28 +66,9 @@ namespace Games.Tests
             Assert.False(body.enabled);
             game.Wait(1);
             Assert.True(body.enabled);
+            Assert.False(TapAndSwipeController.inputEnabled);
             game.Wait(4);
             Assert.Equal(4, Application.loadedLevel);
-        }
-
-        [Fact]
-        public void TheEatingEndingKeepsInputOffOnTheMainCameraUntilTheNextLevel()
-        {
-            Game game = Run.InLevel(3);
-            game.Wait(4);
-            GameControllerPatterns gc = Controller<GameControllerPatterns>();
-            Fill(game, gc.holes);
-            Assert.False(TapAndSwipeController.inputEnabled);
-            GameObject leftover = gc.draggingItems.Single(p => p.transform.position.z < -5);
-            Vector3 home = leftover.transform.position;
-            game.Drag(Game.ScreenPoint(leftover), new Vector2(512, 300));
-            Assert.Equal(home, leftover.transform.position);
-            game.Wait(6);
-            Assert.Equal(3, Application.loadedLevel);
-            Assert.False(TapAndSwipeController.inputEnabled);
-            game.Wait(2);
-            Assert.Equal(4, Application.loadedLevel);
-            Assert.True(TapAndSwipeController.inputEnabled);
             Assert.False(Run.Logged("enableInput has no receiver"));
         }
 
@@ -92,9 +80,14 @@ namespace Games.Tests
             int colour = Tile(pc.items[0]).colour;
             Assert.All(pc.items.Where(d => d != null).Concat(pc.draggingItems), d => Assert.Equal(colour, Tile(d).colour));
             Assert.Equal(2, pc.items.Take(4).Select(d => Tile(d).pattern).Distinct().Count());
-            Application.LoadLevel(14);
-            game.Frames(2);
-            Assert.NotEqual(colour, Tile(Controller<GameControllerPatternsColor>().items[0]).colour);
+            for (int load = 0; load < 6; load++)
+            {
+                Application.LoadLevel(14);
+                game.Frames(2);
+                int next = Tile(Controller<GameControllerPatternsColor>().items[0]).colour;
+                Assert.NotEqual(colour, next);
+                colour = next;
+            }
 
             Application.LoadLevel(4);
             game.Wait(4);

@@ -167,10 +167,10 @@ namespace Games.Tests
                 Assert.Equal(expected, Application.loadedLevel);
             }
             Next(1);
-            Store.SetOwned("BuyAll", true);
+            Store.NextPurchaseResult = InAppPurchaseResult.ALREADY_OWNED; // unlocks as SUCCEEDED does
             game.Click("MenuButton");
             game.Click("Chapter2");
-            game.Click("RestoreButton");
+            PassGate(game);
             game.Click("Chapter2");
             game.Frames(1);
             Assert.Equal(13, Application.loadedLevel);

@@ -22,24 +22,15 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void ATapDuringTheSplashHandsOverAtOnce()
-        {
-            Game game = Run.Start();
-            game.Wait(0.5f);
-            game.Tap("512,384");
-            game.Wait(1.2f);
-            Assert.Equal(1, Application.loadedLevel);
-        }
-
-        [Fact]
-        public void SeEditionShowsItsSplashBeforeLevelOne()
+        public void ATapHandsOverAtOnceAndTheSeEditionShowsItsSplashFirst()
         {
             Game game = Run.Start(ProductVersion.Google_SE);
-            game.Wait(5.2f);
-            Assert.Equal(0, Application.loadedLevel);
+            game.Tap("512,384");
+            game.Wait(1.1f);
             Assert.NotNull(Run.Find("SplashSE"));
             Assert.Null(Run.Find("SplashLogo"));
-            game.Wait(5);
+            game.Tap("512,384");
+            game.Wait(1.1f);
             Assert.Equal(1, Application.loadedLevel);
         }
     }

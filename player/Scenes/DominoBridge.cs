@@ -105,19 +105,21 @@ namespace Player
             foreach (GameObject fruit in game.fruitPrefabs) fruit.GetComponent<Food>().restrictions = line;
         }
 
-        /// <summary>A fruit on its cloth (from -2.305 to 2.15 along its forward), facing along the bridge.</summary>
+        /// <summary>A fruit on its cloth (from -2.305 to 2.15 along its forward), facing along the bridge; its pivot on the floor, as the drops place it.</summary>
         static GameObject Fruit(string name)
         {
             GameObject fruit = Prefab(name);
             fruit.transform.eulerAngles = new Vector3(0, 270, 0);
-            Shape(fruit, new Vector3(1.2f, 1.2f, 1.2f));
+            Vector3 size = new Vector3(1.2f, 1.2f, 1.2f), up = new Vector3(0, 0.6f, 0);
+            Mesh Body(string mesh) { Mesh m = Cube(size); m.vertices = m.vertices.Select(v => v + up).ToArray(); m.RecalculateBounds(); m.name = mesh; return m; }
+            Shape(fruit, size).GetComponent<MeshFilter>().sharedMesh = Body(name);
+            fruit.GetComponent<BoxCollider>().center = up;
             Food food = fruit.Add<Food>();
             food.meshRenderer = fruit.GetComponent<Renderer>();
             food.meshRenderer.sharedMaterial.mainTexture = Tex(name);
-            food.meshWithHole = Cube(new Vector3(1.2f, 1.2f, 1.2f));
-            food.meshWithHole.name = name + "WithHole";
+            food.meshWithHole = Body(name + "WithHole");
             food.foodTransform = fruit.transform;
-            Box("Cloth", fruit.transform, new Vector3(0, -0.59f, -0.0775f), new Vector3(2.5f, 0.01f, 4.455f), false);
+            Box("Cloth", fruit.transform, new Vector3(0, 0.005f, -0.0775f), new Vector3(2.5f, 0.01f, 4.455f), false);
             fruit.Add<NavMeshObstacle>(); // on the fruit itself: the drops to the floor look for it there, eat looks there first
             return fruit;
         }

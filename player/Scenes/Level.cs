@@ -109,22 +109,22 @@ namespace Player
         void TempNav()
         {
             GameObject canvas = Canvas("TempNavCanvas");
-            GameObject nav = UI("TempNav", canvas.transform, new Vector2(0, -334), new Vector2(1024, 100));
+            GameObject nav = UI("TempNav", canvas.transform, new Vector2(0, -334), new Vector2(1024, 50));
             RectTransform rt = (RectTransform)nav.transform;
-            rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 1f);
+            rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 1f); // hangs from the top edge: shown at 0, hidden at 50
             rt.anchoredPosition = new Vector2(0, 50);
             TempNav tempNav = nav.Add<TempNav>();
             tempNav.fade = Fill("TempNavFade", canvas.transform).Inactive();
             Image(tempNav.fade, new Color(0, 0, 0, 0.3f));
             On(tempNav.fade.Add<Button>().onClick, tempNav, "handleTapped");
             tempNav.fade.transform.SetAsFirstSibling();
-            GameObject content = UI("TempNavContent", nav.transform, Vector2.zero, new Vector2(800, 60));
+            GameObject content = UI("TempNavContent", nav.transform, Vector2.zero, new Vector2(800, 50));
             content.Add<HorizontalLayoutGroup>();
             tempNav.scrollContentPanel = (RectTransform)content.transform;
             tempNav.toggleGroup = content.Add<ToggleGroup>();
             tempNav.prevButton = Button("TempNavPrev", nav.transform, new Vector2(-460, 0), new Vector2(60, 60), tempNav, "loadNextLevel", -1);
             tempNav.nextButton = Button("TempNavNext", nav.transform, new Vector2(460, 0), new Vector2(60, 60), tempNav, "loadNextLevel", 1);
-            Button("TempNavHandle", nav.transform, new Vector2(0, -70), new Vector2(120, 40), tempNav, "handleTapped");
+            Button("TempNavHandle", nav.transform, new Vector2(0, -45), new Vector2(120, 40), tempNav, "handleTapped");
 
             GameObject toggle = Prefab("LevelToggle");
             toggle.AddComponent<RectTransform>();
