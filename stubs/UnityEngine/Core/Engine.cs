@@ -422,6 +422,8 @@ namespace UnityEngine
             Lines.Clear();
             OpenedUrls.Clear();
             Time.ResetClock();
+            Resources.Forget();
+            Object.ResetIds();
             Input.Clear();
         }
     }

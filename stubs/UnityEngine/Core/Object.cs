@@ -25,6 +25,8 @@ namespace UnityEngine
 
         internal void NewId() { instanceId = nextId++; destroyed = false; }
 
+        internal static void ResetIds() { nextId = 1; }
+
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public override bool Equals(object other) { return this == (other as Object); }

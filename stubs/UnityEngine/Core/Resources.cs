@@ -14,6 +14,8 @@ namespace UnityEngine
 
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
+        internal static void Forget() { loaded.Clear(); }
+
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
