@@ -16,15 +16,9 @@ namespace UnityEngine
         public static float Sin(float f) { return MathF.Sin(f); }
         public static float Cos(float f) { return MathF.Cos(f); }
         public static float Tan(float f) { return MathF.Tan(f); }
-        public static float Asin(float f) { return MathF.Asin(f); }
-        public static float Acos(float f) { return MathF.Acos(f); }
-        public static float Atan(float f) { return MathF.Atan(f); }
         public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }
         public static float Sqrt(float f) { return MathF.Sqrt(f); }
         public static float Pow(float f, float p) { return MathF.Pow(f, p); }
-        public static float Exp(float p) { return MathF.Exp(p); }
-        public static float Log(float f) { return MathF.Log(f); }
-        public static float Log(float f, float p) { return MathF.Log(f, p); }
         public static float Log10(float f) { return MathF.Log10(f); }
 
         public static float Abs(float f) { return Math.Abs(f); }
@@ -86,7 +80,6 @@ namespace UnityEngine
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 
         public static float MoveTowards(float current, float target, float maxDelta)
         {
@@ -98,11 +91,6 @@ namespace UnityEngine
         public static float Repeat(float t, float length)
         {
             return Clamp(t - MathF.Floor(t / length) * length, 0f, length);
-        }
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
         }
 
         // Shortest signed difference from current to target, in (-180, 180].
@@ -144,14 +132,5 @@ namespace UnityEngine
             return result;
         }
 
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-        {
-            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
     }
 }

@@ -67,7 +67,6 @@ namespace UnityEngine
             float mag = value.magnitude;
             return mag > kEpsilon ? value / mag : zero;
         }
-        public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
         public static Vector3 Cross(Vector3 a, Vector3 b)
@@ -79,7 +78,6 @@ namespace UnityEngine
         public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
         public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
@@ -100,11 +98,6 @@ namespace UnityEngine
             return vector;
         }
 
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-        }
-
         // Unsigned angle between the two vectors, in degrees [0, 180].
         public static float Angle(Vector3 from, Vector3 to)
         {
@@ -112,11 +105,6 @@ namespace UnityEngine
             if (denom < kEpsilonNormalSqrt) return 0f;
             float cos = Mathf.Clamp(Dot(from, to) / denom, -1f, 1f);
             return MathF.Acos(cos) * Mathf.Rad2Deg;
-        }
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            float angle = Angle(from, to);
-            return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
         }
 
         // Any unit vector perpendicular to v (v assumed non-zero).
@@ -141,20 +129,6 @@ namespace UnityEngine
             if (axis.sqrMagnitude < 1e-12f) axis = AnyPerpendicular(da);
             Vector3 dir = Quaternion.AngleAxis(angle * t, axis) * da;
             return dir * (la + (lb - la) * t);
-        }
-
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float lc = current.magnitude, lt = target.magnitude;
-            if (lc < kEpsilon || lt < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-            Vector3 dc = current / lc, dt = target / lt;
-            float angle = Angle(dc, dt) * Mathf.Deg2Rad;
-            float newLength = Mathf.MoveTowards(lc, lt, maxMagnitudeDelta);
-            if (angle < 1e-6f) return dt * newLength;
-            Vector3 axis = Cross(dc, dt);
-            if (axis.sqrMagnitude < 1e-12f) axis = AnyPerpendicular(dc);
-            float step = Math.Min(angle, maxRadiansDelta);
-            return (Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis) * dc) * newLength;
         }
 
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
