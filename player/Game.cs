@@ -237,11 +237,14 @@ namespace Player
             Frames(1);
         }
 
+        /// <summary>The messages that a scene's own wiring (an animation event, the OS, another program) sends and no built object sends itself.</summary>
+        static readonly string[] WiredMessages = { "OnApplicationPause", "dropFruitInLine", "dropFruitBetweenRestrictions", "throwFoodOnFloor", "activateButton", "bounce", "switchLanguage" };
+
         /// <summary>What a scene's own wiring would send: VALUE a number, x,y,z, a word or an object's name.</summary>
         public void Send(string target, string message, string value)
         {
             GameObject go = Find(target) ?? throw new ArgumentException("no active object " + target);
-            if (message == "purchaseCallback") throw new ArgumentException("only the store answers a purchase");
+            if (!WiredMessages.Contains(message)) throw new ArgumentException("send takes only " + string.Join(", ", WiredMessages));
             if (value == null) go.SendMessage(message);
             else go.SendMessage(message, ValueFor(go, message, ParseValue(value)));
             Frames(1);

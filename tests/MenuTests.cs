@@ -102,31 +102,5 @@ namespace Games.Tests
             Assert.False(fade.gameObject.activeSelf);
             Assert.NotNull(Run.Find("Settings"));
         }
-
-        [Fact]
-        public void LevelPanelSlidesInMarksTheCurrentLevelAndItsButtonsLoadLevels()
-        {
-            Game game = Run.InLevel();
-            TempNav nav = Object.FindObjectOfType<TempNav>();
-            DynamicToggleButton[] toggles = nav.GetComponentsInChildren<DynamicToggleButton>();
-            Assert.Equal(14, toggles.Length);
-            Assert.True(toggles[0].transform.Find("Image").gameObject.activeSelf);
-            Assert.False(toggles[1].transform.Find("Image").gameObject.activeSelf);
-            game.Click("TempNavHandle");
-            game.Wait(0.6f);
-            Assert.Equal(0, ((RectTransform)nav.transform).anchoredPosition.y);
-            Assert.NotNull(Run.Find("TempNavFade"));
-
-            game.Click("LevelToggle(Clone)#3");
-            Assert.Equal(3, Application.loadedLevel);
-            Assert.True(UIMenu.Instance.fadeImage.gameObject.activeSelf);
-            game.Frames(1);
-            Assert.True(Object.FindObjectOfType<TempNav>().GetComponentsInChildren<DynamicToggleButton>()[2].transform.Find("Image").gameObject.activeSelf);
-            game.Click("TempNavNext");
-            Assert.Equal(4, Application.loadedLevel);
-            game.Frames(1);
-            game.Click("TempNavPrev");
-            Assert.Equal(3, Application.loadedLevel);
-        }
     }
 }

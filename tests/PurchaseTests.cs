@@ -25,17 +25,6 @@ namespace Games.Tests
 
         static string Text(string name) { return Run.Find(name).GetComponent<Text>().text; }
 
-        // The gate's rolls: 0 left, 1 down, 2 right, 3 up.
-        static string GateDirection(bool wrong = false) { return new[] { "left", "down", "right", "up" }[(ParentGateGeneric.lastRoll + (wrong ? 2 : 0)) % 4]; }
-
-        static void PassGate(Game game)
-        {
-            game.Click("BuyButton");
-            game.Frames(2);
-            game.Swipe(GateDirection());
-            game.Frames(2);
-        }
-
         static float MenuOffset() { return ((RectTransform)Run.Find("MainMenu").transform).offsetMin.y; }
 
         static bool Chapter2Open() { return IAPManager.Instance.levelUnlockStatuses[13] && IAPManager.Instance.levelUnlockStatuses[14]; }
@@ -77,9 +66,9 @@ namespace Games.Tests
             game.Frames(2);
             Assert.Equal("For parents only", Text("ParentsOnlyText"));
             Assert.Equal("Chapter2Icon", Run.Find("GateIcon").GetComponent<Image>().sprite.texture.name);
-            Assert.Equal("Swipe " + GateDirection() + " with two fingers", Text("InstructionText"));
+            Assert.Equal("Swipe " + Run.GateDirection() + " with two fingers", Text("InstructionText"));
             RectTransform panel = (RectTransform)Run.Find("ParentGatePanel").transform;
-            game.Swipe(GateDirection(wrong: true));
+            game.Swipe(Run.GateDirection(wrong: true));
             game.Frames(3);
             Assert.NotEqual(0, panel.anchoredPosition.x);
             game.Wait(1);
@@ -94,7 +83,7 @@ namespace Games.Tests
             int lastRoll = ParentGateGeneric.lastRoll;
             game.Click("BuyButton");
             Assert.NotEqual(lastRoll, ParentGateGeneric.lastRoll);
-            game.Swipe(GateDirection());
+            game.Swipe(Run.GateDirection());
             game.Frames(2);
             Assert.Null(Run.Find("ParentGateIAP(Clone)"));
             Assert.True(Run.Logged("StartBuyProcess: BuyAll"));
@@ -105,25 +94,25 @@ namespace Games.Tests
         {
             Game game = Chapter2Tapped();
             game.Network(false);
-            PassGate(game);
+            Run.PassGate(game);
             Assert.NotNull(Run.Find("NoInternet(Clone)"));
             Assert.Empty(Store.PurchaseRequests);
             game.Click("NoInternetFade");
             game.Network(true);
 
-            PassGate(game);
+            Run.PassGate(game);
             Assert.NotNull(Run.Find("PurchaseFailed(Clone)"));
             game.Click("PurchaseFailedFade");
             game.Click("Chapter2");
             Store.NextPurchaseResult = InAppPurchaseResult.CANCELLED;
-            PassGate(game);
+            Run.PassGate(game);
             Assert.Null(Run.Find("PurchaseFailed(Clone)"));
             Assert.False(Chapter2Open());
             Assert.NotNull(Run.Find("Chapter2Lock"));
 
             game.Click("Chapter2");
             Store.AnswerLater = true;
-            PassGate(game);
+            Run.PassGate(game);
             game.Click("Chapter2");
             game.Click("BuyButton");
             Assert.NotNull(Run.Find("PurchaseInProgress(Clone)"));
@@ -170,7 +159,7 @@ namespace Games.Tests
             Store.NextPurchaseResult = InAppPurchaseResult.ALREADY_OWNED; // unlocks as SUCCEEDED does
             game.Click("MenuButton");
             game.Click("Chapter2");
-            PassGate(game);
+            Run.PassGate(game);
             game.Click("Chapter2");
             game.Frames(1);
             Assert.Equal(13, Application.loadedLevel);

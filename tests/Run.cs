@@ -31,17 +31,43 @@ namespace Games.Tests
             return Path.Combine(Path.GetTempPath(), "games-tests", Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>Starts and waits past the splash into level <paramref name="level"/> (1 unless a later one is loaded through the level panel).</summary>
+        /// <summary>
+        /// Starts and waits past the splash into level <paramref name="level"/>: a free one is loaded as it is, 13 and 14 only
+        /// once Chapter2 is bought as a user buys it (menu, panel, parent gate) and its button has loaded level 13.
+        /// </summary>
         public static Game InLevel(int level = 1, ProductVersion version = ProductVersion.Google_Global)
         {
             Game game = Start(version);
             game.Wait(5.5f);
-            if (level != 1)
+            if (level >= 13)
+            {
+                game.Wait(0.5f);
+                game.Click("MenuButton");
+                game.Click("Chapter2");
+                Utopia.InAppPurchaseFactory.Instance.NextPurchaseResult = Utopia.InAppPurchaseResult.SUCCEEDED;
+                PassGate(game);
+                game.Click("Chapter2");
+                game.Frames(1);
+                Assert.Equal(13, Application.loadedLevel);
+                Assert.True(IAPManager.Instance.levelUnlockStatuses[14]);
+            }
+            if (level != 1 && level != 13)
             {
                 Application.LoadLevel(level);
                 game.Frames(2);
             }
             return game;
+        }
+
+        // The gate's rolls: 0 left, 1 down, 2 right, 3 up.
+        public static string GateDirection(bool wrong = false) { return new[] { "left", "down", "right", "up" }[(ParentGateGeneric.lastRoll + (wrong ? 2 : 0)) % 4]; }
+
+        public static void PassGate(Game game)
+        {
+            game.Click("BuyButton");
+            game.Frames(2);
+            game.Swipe(GateDirection());
+            game.Frames(2);
         }
 
         public static bool Logged(string text) { return Engine.Lines.Any(l => l.Contains(text)); }

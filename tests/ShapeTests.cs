@@ -87,7 +87,7 @@ namespace Games.Tests
             game.Wait(5);
             Assert.True(caterpillar.position.y > 3);
             game.Wait(4);
-            Assert.Equal(1, Application.loadedLevel);
+            Assert.Equal(14, Application.loadedLevel);
         }
 
         [Fact]

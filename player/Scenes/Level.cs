@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using static Player.Kit;
 
 namespace Player
 {
     /// <summary>
     /// What every level holds: the main camera with TapAndSwipeController, the floor, the caterpillar
-    /// with its Cursor, the GameController object and TempNav on a canvas of its own.
+    /// with its Cursor, and the GameController object.
     /// </summary>
     public class Level
     {
@@ -34,7 +33,6 @@ namespace Player
             caterpillar = Caterpillar();
             caterpillarAI = caterpillar.GetComponent<CaterpillarAI>();
             controller = Obj("GameController", null, Vector3.zero, "GameController");
-            TempNav();
         }
 
         GameObject Caterpillar()
@@ -104,40 +102,6 @@ namespace Player
             balloon.lineRenderer = b.Add<LineRenderer>();
             balloon.balloonTextures = Texes("balloon", 4);
             return b;
-        }
-
-        void TempNav()
-        {
-            GameObject canvas = Canvas("TempNavCanvas");
-            GameObject nav = UI("TempNav", canvas.transform, new Vector2(0, -334), new Vector2(1024, 50));
-            RectTransform rt = (RectTransform)nav.transform;
-            rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 1f); // hangs from the top edge: shown at 0, hidden at 50
-            rt.anchoredPosition = new Vector2(0, 50);
-            TempNav tempNav = nav.Add<TempNav>();
-            tempNav.fade = Fill("TempNavFade", canvas.transform).Inactive();
-            Image(tempNav.fade, new Color(0, 0, 0, 0.3f));
-            On(tempNav.fade.Add<Button>().onClick, tempNav, "handleTapped");
-            tempNav.fade.transform.SetAsFirstSibling();
-            GameObject content = UI("TempNavContent", nav.transform, Vector2.zero, new Vector2(800, 50));
-            content.Add<HorizontalLayoutGroup>();
-            tempNav.scrollContentPanel = (RectTransform)content.transform;
-            tempNav.toggleGroup = content.Add<ToggleGroup>();
-            tempNav.prevButton = Button("TempNavPrev", nav.transform, new Vector2(-460, 0), new Vector2(60, 60), tempNav, "loadNextLevel", -1);
-            tempNav.nextButton = Button("TempNavNext", nav.transform, new Vector2(460, 0), new Vector2(60, 60), tempNav, "loadNextLevel", 1);
-            Button("TempNavHandle", nav.transform, new Vector2(0, -45), new Vector2(120, 40), tempNav, "handleTapped");
-
-            GameObject toggle = Prefab("LevelToggle");
-            toggle.AddComponent<RectTransform>();
-            ((RectTransform)toggle.transform).sizeDelta = new Vector2(50, 50);
-            Toggle t = toggle.Add<Toggle>();
-            t.targetGraphic = Image(toggle);
-            t.isOn = false;
-            UI("Image", toggle.transform, Vector2.zero, new Vector2(50, 50)).Inactive();
-            DynamicToggleButton button = toggle.Add<DynamicToggleButton>();
-            button.textComponent = Label("Number", toggle.transform, Vector2.zero, new Vector2(50, 50), "");
-            On(t.onValueChanged, button, "OnClick");
-            toggle.Add<LayoutElement>().preferredWidth = 50;
-            tempNav.levelTogglePreab = toggle;
         }
     }
 }
