@@ -870,8 +870,8 @@ public class CaterpillarAI : MonoBehaviour
             }
             
             gameObject.SendMessage("resetEars");
-            // The food is untagged and faded only when the same eating run is still current. It
-            // then cannot be found again by its Food tag.
+            // The food is untagged and faded, and the character sits, only when the same eating run
+            // is still current. The food then cannot be found again by its Food tag.
             if (this.eatID == eatID)
             {
                 nearestFood.tag = "Untagged";
@@ -881,7 +881,8 @@ public class CaterpillarAI : MonoBehaviour
             }
             nearestFood.SendMessage("stopWiggle");
             gameObject.SendMessage("stopSwallowingPeriodically");
-            sit();
+            if (this.eatID == eatID)
+                sit();
             this.navMeshAgent.enabled = true;
             
         }

@@ -101,6 +101,17 @@ namespace Games.Tests
             Assert.True(Run.Logged("anim Caterpillar: Eat"));
             Assert.True(fruit == null);
 
+            fruit = Reload(game);                                 // landing again while eaten: eaten all the same, then it sits
+            game.Send(fruit.name, "dropFruitInLine", "-3,0,-2");
+            Animation anim = Caterpillar.GetComponent<Animation>();
+            for (int frame = 0; frame < 600 && !anim.IsPlaying("Eat"); frame++) game.Frames(1);
+            game.Wait(1);
+            Assert.True(anim.IsPlaying("Eat"));
+            game.Send(fruit.name, "dropFruitInLine", "-3,0,-2");
+            game.Wait(10);
+            Assert.True(fruit == null);
+            Assert.Equal("Sitting", CaterpillarAI.currentActivity);
+
             fruit = Reload(game);                                 // between the markers, given in either order
             Food food = fruit.GetComponent<Food>();
             food.restrictions = food.restrictions.Reverse().ToArray();

@@ -96,26 +96,10 @@ namespace UnityEngine
             var method = Messaging.FindMethod(GetType(), methodName, value, value != null);
             if (method == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             object result = method.Invoke(this, method.GetParameters().Length == 1 ? new[] { value } : null);
-            Coroutine c = result is IEnumerator e ? Engine.StartCoroutine(this, e) : null;
-            if (c != null) c.methodName = methodName;
-            return c;
+            return result is IEnumerator e ? Engine.StartCoroutine(this, e) : null;
         }
 
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
         public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
-
-        public void CancelInvoke() { Engine.CancelInvokes(this, null); }
-
-        public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
     }
 
     public class YieldInstruction { }
@@ -133,8 +117,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal float resumeTime;

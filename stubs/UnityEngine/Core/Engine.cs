@@ -233,7 +233,7 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
-            Coroutine co = new Coroutine { owner = owner, routine = routine };
+            Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             if (owner == null || !owner.gameObject.activeInHierarchy)
             {
@@ -306,11 +306,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour mb, string method)
         {
             invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Any(i => i.mb == (object)mb && i.method == method);
         }
 
         // ---- the frame -------------------------------------------------------------------------

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
@@ -24,13 +23,12 @@ namespace UnityEngine
             unscaledDeltaTime = FrameLength;
             deltaTime = FrameLength * timeScale;
             time += deltaTime;
-            unscaledTime += FrameLength;
             realtimeSinceStartup += FrameLength;
         }
 
         internal static void ResetClock()
         {
-            frameCount = 0; time = 0; unscaledTime = 0; realtimeSinceStartup = 0; deltaTime = 0; timeScale = 1f;
+            frameCount = 0; time = 0; realtimeSinceStartup = 0; deltaTime = 0; timeScale = 1f;
         }
     }
 
@@ -70,15 +68,12 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-    public enum RuntimePlatform { Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
 
     public static class Application
     {
         public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "games-data");
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
         public static int loadedLevel { get { return Engine.LoadedLevel; } }
         public static string loadedLevelName { get { return Engine.SceneName(Engine.LoadedLevel); } }

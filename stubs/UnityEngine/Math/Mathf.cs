@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }
         public static float Sqrt(float f) { return MathF.Sqrt(f); }
         public static float Pow(float f, float p) { return MathF.Pow(f, p); }
-        public static float Log10(float f) { return MathF.Log10(f); }
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int v) { return Math.Abs(v); }

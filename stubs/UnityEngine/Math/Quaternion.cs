@@ -160,8 +160,6 @@ namespace UnityEngine
             Vector3 uy = Vector3.Cross(fz, rx);
             return FromBasis(rx, uy, fz);
         }
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         // Quaternion from an orthonormal basis (columns of the rotation matrix).
         static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)

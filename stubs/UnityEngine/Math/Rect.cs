@@ -17,7 +17,6 @@ namespace UnityEngine
         public Rect(Vector2 position, Vector2 size) { x = position.x; y = position.y; width = size.x; height = size.y; }
         public Rect(Rect source) { x = source.x; y = source.y; width = source.width; height = source.height; }
 
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
         {

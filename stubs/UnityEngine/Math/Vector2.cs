@@ -44,8 +44,6 @@ namespace UnityEngine
         public static Vector2 down { get { return new Vector2(0f, -1f); } }
         public static Vector2 left { get { return new Vector2(-1f, 0f); } }
         public static Vector2 right { get { return new Vector2(1f, 0f); } }
-        public static Vector2 positiveInfinity { get { return new Vector2(float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector2 negativeInfinity { get { return new Vector2(float.NegativeInfinity, float.NegativeInfinity); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
         public float magnitude { get { return MathF.Sqrt(x * x + y * y); } }
@@ -59,7 +57,6 @@ namespace UnityEngine
         }
 
         public void Set(float newX, float newY) { x = newX; y = newY; }
-        public void Normalize() { this = normalized; }
         public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
 
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }

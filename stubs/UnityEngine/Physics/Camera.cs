@@ -30,7 +30,6 @@ namespace UnityEngine
             set { aspectOverride = value; }
         }
 
-        public Rect rect { get { return new Rect(0f, 0f, 1f, 1f); } }
 
         // Half the visible width and height at distance z along the view.
         void HalfSize(float z, out float halfWidth, out float halfHeight)

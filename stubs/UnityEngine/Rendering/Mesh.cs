@@ -59,7 +59,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3[] normals { get { return Copy(meshNormals); } set { if (SameLength(value, "normals")) meshNormals = Copy(value); } }
         public Vector2[] uv { get { return Copy(meshUv); } set { if (SameLength(value, "uv")) meshUv = Copy(value); } }
 
         bool SameLength(Array a, string what)

@@ -11,7 +11,6 @@ namespace UnityEngine
         public int sortingOrder;
         public bool overrideSorting;
         public Camera worldCamera;
-        public float referencePixelsPerUnit = 100f;
         [SerializeField] float m_ScaleFactor = 1f;
 
         // Units-to-pixels factor: from the CanvasScaler on this object when there is one, else the own value.
@@ -69,7 +68,6 @@ namespace UnityEngine.UI
 
         public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
         public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
         public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         public float matchWidthOrHeight;

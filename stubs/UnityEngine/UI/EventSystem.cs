@@ -96,16 +96,6 @@ namespace UnityEngine.EventSystems
             raycastResults.AddRange(all.OrderByDescending(h => h.sortingOrder));
         }
 
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            Vector2 pos;
-            if (pointerId >= 0 && Input.touchCount > 0) pos = Input.GetTouch(0).position;
-            else { Vector3 m = Input.mousePosition; pos = new Vector2(m.x, m.y); }
-            return HitAt(pos) != null;
-        }
-
         GameObject HitAt(Vector2 pos)
         {
             PointerEventData data = new PointerEventData(this) { position = pos };

@@ -1,5 +1,5 @@
-// Stand-in for the engine's UnityEvent family (UnityEngine.Events): runtime delegate listeners plus
-// persistent (scene-wired) listeners that are called by reflection and survive Instantiate.
+// Stand-in for the engine's UnityEvent family (UnityEngine.Events): persistent (scene-wired) listeners
+// that are called by reflection and survive Instantiate.
 // Not engine API: AddPersistentListener(target, methodName[, argument]) lets the player wire events as a scene would.
 using System;
 using System.Collections.Generic;
@@ -8,10 +8,6 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     [Serializable]
     public class PersistentCall
     {
@@ -25,10 +21,8 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        [NonSerialized] List<Delegate> runtimeCalls;
 
         List<PersistentCall> Persistent { get { return persistentCalls ?? (persistentCalls = new List<PersistentCall>()); } }
-        internal List<Delegate> Runtime { get { return runtimeCalls ?? (runtimeCalls = new List<Delegate>()); } }
 
         public void AddPersistentListener(Object target, string methodName)
         {
@@ -40,18 +34,14 @@ namespace UnityEngine.Events
             Persistent.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
         }
 
-        protected void AddDelegate(Delegate d) { if (d != null) Runtime.Add(d); }
-        protected void RemoveDelegate(Delegate d) { Runtime.Remove(d); }
-
-        // Calls the persistent listeners (by reflection), then a snapshot of the runtime ones.
-        protected void InvokeAll(bool hasEventArg, object eventArg, Action<Delegate> callRuntime)
+        // Calls the persistent listeners (by reflection).
+        protected void InvokeAll(bool hasEventArg, object eventArg)
         {
             foreach (PersistentCall call in Persistent.ToArray())
             {
                 if (call == null || call.target == null || string.IsNullOrEmpty(call.methodName)) continue;
                 CallPersistent(call, hasEventArg, eventArg);
             }
-            foreach (Delegate d in Runtime.ToArray()) callRuntime(d);
         }
 
         static void CallPersistent(PersistentCall call, bool hasEventArg, object eventArg)
@@ -114,24 +104,18 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
-        public void Invoke() { InvokeAll(false, null, d => ((UnityAction)d)()); }
+        public void Invoke() { InvokeAll(false, null); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
-        public void Invoke(T0 arg0) { InvokeAll(true, arg0, d => ((UnityAction<T0>)d)(arg0)); }
+        public void Invoke(T0 arg0) { InvokeAll(true, arg0); }
     }
 
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
-        public void Invoke(T0 arg0, T1 arg1) { InvokeAll(false, null, d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokeAll(false, null); }
     }
 }

@@ -48,10 +48,7 @@ namespace UnityEngine
         public Material material;
         public Vector2 pixelOffset;
         public int fontSize;
-        public FontStyle fontStyle = FontStyle.Normal;
         public TextAnchor anchor = TextAnchor.UpperLeft;
-        public TextAlignment alignment = TextAlignment.Left;
-        public float lineSpacing = 1f;
 
         public override Rect GetScreenRect(Camera camera)
         {

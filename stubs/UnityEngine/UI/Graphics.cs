@@ -33,7 +33,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public int depth { get { return -1; } }
 
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
@@ -70,9 +69,6 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
 
         public int fontSize = 14;
-        public FontStyle fontStyle = FontStyle.Normal;
-        public TextAnchor alignment = TextAnchor.UpperLeft;
-        public float lineSpacing = 1f;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }

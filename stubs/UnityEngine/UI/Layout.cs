@@ -107,8 +107,6 @@ namespace UnityEngine.UI
         // Called by the core by name, as for scripts (layout settles at the end of the frame).
         void LateUpdate() { Rebuild(rectTransform); }
 
-        public virtual void SetLayoutHorizontal() { Arrange(); }
-        public virtual void SetLayoutVertical() { Arrange(); }
 
         protected float AlignFraction(int axis)
         {
@@ -237,7 +235,5 @@ namespace UnityEngine.UI
 
         void LateUpdate() { Fit(); }
 
-        public virtual void SetLayoutHorizontal() { Fit(); }
-        public virtual void SetLayoutVertical() { Fit(); }
     }
 }

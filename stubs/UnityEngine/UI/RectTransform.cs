@@ -9,8 +9,6 @@ using UnityEngine.UI;
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     [Serializable]
