@@ -156,13 +156,7 @@ namespace Games.Tests
                 Assert.Equal(expected, Application.loadedLevel);
             }
             Next(1);
-            Store.NextPurchaseResult = InAppPurchaseResult.ALREADY_OWNED; // unlocks as SUCCEEDED does
-            game.Click("MenuButton");
-            game.Click("Chapter2");
-            Run.PassGate(game);
-            game.Click("Chapter2");
-            game.Frames(1);
-            Assert.Equal(13, Application.loadedLevel);
+            Run.BuyChapter2(game, InAppPurchaseResult.ALREADY_OWNED); // unlocks as SUCCEEDED does
             Next(14);
             Next(1);
         }

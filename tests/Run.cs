@@ -39,18 +39,7 @@ namespace Games.Tests
         {
             Game game = Start(version);
             game.Wait(5.5f);
-            if (level >= 13)
-            {
-                game.Wait(0.5f);
-                game.Click("MenuButton");
-                game.Click("Chapter2");
-                Utopia.InAppPurchaseFactory.Instance.NextPurchaseResult = Utopia.InAppPurchaseResult.SUCCEEDED;
-                PassGate(game);
-                game.Click("Chapter2");
-                game.Frames(1);
-                Assert.Equal(13, Application.loadedLevel);
-                Assert.True(IAPManager.Instance.levelUnlockStatuses[14]);
-            }
+            if (level >= 13) BuyChapter2(game, Utopia.InAppPurchaseResult.SUCCEEDED);
             if (level != 1 && level != 13)
             {
                 Application.LoadLevel(level);
@@ -61,6 +50,19 @@ namespace Games.Tests
 
         // The gate's rolls: 0 left, 1 down, 2 right, 3 up.
         public static string GateDirection(bool wrong = false) { return new[] { "left", "down", "right", "up" }[(ParentGateGeneric.lastRoll + (wrong ? 2 : 0)) % 4]; }
+
+        /// <summary>Buys Chapter2 as a user does, the store answering <paramref name="answer"/>, and loads level 13 with its button.</summary>
+        public static void BuyChapter2(Game game, Utopia.InAppPurchaseResult answer)
+        {
+            game.Click("MenuButton");
+            game.Click("Chapter2");
+            Utopia.InAppPurchaseFactory.Instance.NextPurchaseResult = answer;
+            PassGate(game);
+            game.Click("Chapter2");
+            game.Frames(1);
+            Assert.Equal(13, Application.loadedLevel);
+            Assert.True(IAPManager.Instance.levelUnlockStatuses[14]);
+        }
 
         public static void PassGate(Game game)
         {

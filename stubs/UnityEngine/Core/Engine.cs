@@ -150,12 +150,12 @@ namespace UnityEngine
             {
                 bool was = activeBefore.Contains(c);
                 bool now = c.ActiveNow;
-                if (!c.gameObject.activeInHierarchy && c is MonoBehaviour mbOff && was) StopCoroutines(mbOff, x => true);
+                if (!c.gameObject.activeInHierarchy && c is MonoBehaviour mbOff && was) StopCoroutines(mbOff);
                 if (was == now) { if (now && !c.awoken) Wake(c); continue; }
                 if (now) { if (!c.awoken) Wake(c); else if (c is MonoBehaviour) Call(c, "OnEnable"); }
                 else
                 {
-                    if (c is MonoBehaviour mb) { StopCoroutines(mb, x => true); Call(c, "OnDisable"); }
+                    if (c is MonoBehaviour mb) { StopCoroutines(mb); Call(c, "OnDisable"); }
                 }
             }
             foreach (Component c in HierarchyComponents(root).ToList())
@@ -199,8 +199,8 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb)
                     {
                         if (c.ActiveNow && c.awoken) Call(c, "OnDisable");
-                        StopCoroutines(mb, x => true);
-                        CancelInvokes(mb, null);
+                        StopCoroutines(mb);
+                        CancelInvokes(mb);
                         if (c.awoken) Call(c, "OnDestroy");
                     }
                 }
@@ -218,8 +218,8 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     if (c.ActiveNow && c.awoken) Call(c, "OnDisable");
-                    StopCoroutines(mb, x => true);
-                    CancelInvokes(mb, null);
+                    StopCoroutines(mb);
+                    CancelInvokes(mb);
                     if (c.awoken) Call(c, "OnDestroy");
                 }
                 c.destroyed = true;
@@ -246,9 +246,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner && which(c)).ToList()) Finish(co);
+            foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner).ToList()) Finish(co);
         }
 
         static void Finish(Coroutine co)
@@ -303,9 +303,9 @@ namespace UnityEngine
             invokes.Add((mb, method, Time.time + delay));
         }
 
-        internal static void CancelInvokes(MonoBehaviour mb, string method)
+        internal static void CancelInvokes(MonoBehaviour mb)
         {
-            invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
+            invokes.RemoveAll(i => i.mb == (object)mb);
         }
 
         // ---- the frame -------------------------------------------------------------------------
