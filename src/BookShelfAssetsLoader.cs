@@ -167,6 +167,7 @@ public class BookShelfAssetsLoader : MonoBehaviour
 		time = Time.time;
 		while(!cacheOperation.isDone && Time.time - time < 5)
 			yield return null;
+		noResponse = cacheOperation.request.response == null || cacheOperation.request.response.status >= 400;
 
 		if ( noResponse )
 			print ("!!!!!Invalid url: " + allProductsUrl + "/" + fileName + "!!!!!!!!!!!!");
@@ -220,6 +221,7 @@ public class BookShelfAssetsLoader : MonoBehaviour
 			time = Time.time;
 			while(!cacheOperation.isDone && Time.time - time < 10)
 				yield return null;
+			noResponse = cacheOperation.request.response == null || cacheOperation.request.response.status >= 400;
 
 			/* If not from cache gameObject updated */
 			if (!cacheOperation.fromCache )

@@ -31,7 +31,8 @@ public partial class BookShelfContent : MonoBehaviour
 		print(Application.persistentDataPath);
 		// Kept across scene loads so the product list and the update poll survive scene changes.
 		Object.DontDestroyOnLoad(gameObject);
-		assetLoaderScript = (BookShelfAssetsLoader)GameObject.Find("BookShelfAssetLoader").GetComponent(typeof(BookShelfAssetsLoader));
+		GameObject assetLoader = GameObject.Find("BookShelfAssetLoader");
+		assetLoaderScript = assetLoader == null ? null : (BookShelfAssetsLoader)assetLoader.GetComponent(typeof(BookShelfAssetsLoader));
 		if (assetLoaderScript == null)
 		{
 			Debug.LogError("BookShelfAssetLoader not instantiated, destroying Bookshelf!!!");

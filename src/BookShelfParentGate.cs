@@ -11,6 +11,7 @@ public class BookShelfParentGate:MonoBehaviour{
 	public RawImage icon;
 	public Material iconMaterial;	
 	public GameObject noInternetPrefab;
+	private Material iconMaterialInstantiated;
 
 
 
@@ -26,7 +27,7 @@ public class BookShelfParentGate:MonoBehaviour{
 		if(alphaMask!=null && product.iconImage!=null){
 			// A material copy per gate so setting the icon texture does not change the shared
 			// material asset.
-			Material iconMaterialInstantiated = Instantiate(iconMaterial) as Material;
+			iconMaterialInstantiated = Instantiate(iconMaterial) as Material;
 			iconMaterialInstantiated.mainTexture=product.iconImage;
 			iconMaterialInstantiated.SetTexture("_Mask",alphaMask);
 
@@ -37,6 +38,10 @@ public class BookShelfParentGate:MonoBehaviour{
 
 		parentsOnly.text=TextLocalization.GetString("ParentsOnly");
 		
+	}
+
+	public virtual void OnDestroy(){
+		Destroy(iconMaterialInstantiated);
 	}
 
 	public virtual void instructionRolled(GateInstructionType instructionType){

@@ -63,6 +63,8 @@ public class BookShelfUnityUI:MonoBehaviour{
 	/// </summary>
 	public virtual void OnDestroy(){
 		lastScrollPosition=scrollRect.horizontalNormalizedPosition;
+		// The per-item material copies made in layOut go with the shelf.
+		foreach(BookShelfItem item in contentPanel.GetComponentsInChildren(typeof(BookShelfItem))) Destroy(((RawImage)item.mainPicture.GetComponent(typeof(RawImage))).material);
 	}
 
 

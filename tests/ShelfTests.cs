@@ -24,9 +24,9 @@ namespace Games.Tests
         }
 
         /// <summary>Starts with the loader pointed at url, by default an address where nothing answers.</summary>
-        static Game Start(string url = null, string dataPath = null)
+        static Game Start(string url = null, string dataPath = null, SystemLanguage language = SystemLanguage.English)
         {
-            Game game = Run.Start(dataPath: dataPath);
+            Game game = Run.Start(language: language, dataPath: dataPath);
             Object.FindObjectOfType<BookShelfAssetsLoader>().allProductsUrl = url ?? FreeUrl();
             return game;
         }
@@ -83,6 +83,12 @@ namespace Games.Tests
                 Assert.True(File.Exists(cache + "XMLs/products.xml"));
                 Assert.True(File.Exists(cache + "Animals/book_en@2x.jpg"));
                 Assert.Equal(new[] { "Counting", "Shapes", "Animals", "Music", "Stories" }, Names());
+
+                // The server has no German covers: each falls back to the English one.
+                game = Start(url, language: SystemLanguage.German);
+                game.Wait(5.5f);
+                cache = Application.persistentDataPath + "/bscache/";
+                Assert.True(File.Exists(cache + "Animals/book_en@2x.jpg"));
 
                 server.Stop();
                 Engine.Pause(false);
