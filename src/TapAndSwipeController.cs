@@ -227,9 +227,7 @@ public class TapAndSwipeController : MonoBehaviour
 				tappedUIElement = null;
 			}
 
-			// Scene-object path. Arrays are indexed by fingerId n, but argumentTouches is indexed
-			// by loop position i in the Ended branch. The two indexes differ whenever finger ids
-			// are not contiguous from 0.
+			// Scene-object path. Arrays are indexed by fingerId n, argumentTouches too.
 			if(Input.touchCount > 0 && tappedUIElement == null && !mouseControl)
 			{
 				for(i = 0; i < Input.touchCount; i ++)
@@ -242,24 +240,24 @@ public class TapAndSwipeController : MonoBehaviour
 						activeTouches[n] = true;
 
 						// One delta coroutine is started per Began, and it ends after
-						// activeTouches[n] is cleared on Ended.
+						// activeTouches[n] is cleared on Ended or Canceled.
 						if(Input.GetTouch(i).phase == TouchPhase.Began)
 						{
 							StartCoroutine(calculateSmoothDelta(n));
 						}
 
-						if(Input.GetTouch(i).phase == TouchPhase.Ended)
+						if(Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled)
 						{
 							activeTouches[n] = false;
 
-							argumentTouches[i].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
-							argumentTouches[i].touch.fingerId = Input.GetTouch(i).fingerId;
-							argumentTouches[i].touch.phase = Input.GetTouch(i).phase;
-							argumentTouches[i].touch.position = Input.GetTouch(i).position;
+							argumentTouches[n].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
+							argumentTouches[n].touch.fingerId = Input.GetTouch(i).fingerId;
+							argumentTouches[n].touch.phase = Input.GetTouch(i).phase;
+							argumentTouches[n].touch.position = Input.GetTouch(i).position;
 
 							if(draggedGOs[n] != null)
 							{
-								draggedGOs[n].SendMessage("OnFingerUp", argumentTouches[i]);
+								draggedGOs[n].SendMessage("OnFingerUp", argumentTouches[n]);
 								
 								Ray ray = camera.ScreenPointToRay(Input.GetTouch(i).position);
 								
@@ -267,7 +265,7 @@ public class TapAndSwipeController : MonoBehaviour
 								{
 									if(hit.transform.gameObject == draggedGOs[n])
 									{
-										draggedGOs[n].SendMessage("OnFingerUpAsButton", argumentTouches[i], SendMessageOptions.DontRequireReceiver);
+										draggedGOs[n].SendMessage("OnFingerUpAsButton", argumentTouches[n], SendMessageOptions.DontRequireReceiver);
 									}
 								}
 							}
@@ -276,13 +274,14 @@ public class TapAndSwipeController : MonoBehaviour
 							// dragged.
 							if(isEveryDraggedGONullOrException())
 							{
-								gameObject.SendMessage("TouchGestureEnd", argumentTouches[i], SendMessageOptions.DontRequireReceiver);
+								gameObject.SendMessage("TouchGestureEnd", argumentTouches[n], SendMessageOptions.DontRequireReceiver);
 							}
 
 							if(fingerOverGOs[n] != null)
 							{
 								argumentTouches[n].delta = fingerDeltaPositions[n];
-								fingerOverGOs[n].SendMessage("OnFingerOverPassed", argumentTouches[i], SendMessageOptions.DontRequireReceiver);
+								fingerOverGOs[n].SendMessage("OnFingerOverPassed", argumentTouches[n], SendMessageOptions.DontRequireReceiver);
+								fingerOverGOs[n] = null;
 							}
 							
 							draggedGOs[n] = null;
@@ -372,8 +371,7 @@ public class TapAndSwipeController : MonoBehaviour
 						if(draggedGOs[i] != null)
 							draggedGOs[i].SendMessage("OnFingerDrag", argumentTouches[i], SendMessageOptions.DontRequireReceiver);
 
-						// Returns true only if the first non-null dragged object is an exception.
-						// Later fingers are not examined.
+						// Returns true only if every non-null dragged object is an exception.
 						if(isEveryDraggedGONullOrException())
 						{
 							gameObject.SendMessage("TouchGestureDragging", argumentTouches[i], SendMessageOptions.DontRequireReceiver);
@@ -632,7 +630,7 @@ public class TapAndSwipeController : MonoBehaviour
 			{
 				if(isObjectException(go))
 				{
-					return true;
+					continue;
 				}
 				else
 				{

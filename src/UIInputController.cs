@@ -199,28 +199,28 @@ else
 					if (Input.GetTouch(i).phase == TouchPhase.Began)
 					{
 						// One delta coroutine per finger, started on Began and stopped when its
-						// active flag clears on Ended.
+						// active flag clears on Ended or Canceled.
 						this.StartCoroutine(this.calculateSmoothDelta(fingerId));
 					}
-					if (Input.GetTouch(i).phase == TouchPhase.Ended)
+					if (Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled)
 					{
 						this.activeTouches[fingerId] = false;
 						if (draggedGOs[fingerId] != null)
 						{
-							argumentTouches[i].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
-							argumentTouches[i].touch.fingerId = Input.GetTouch(i).fingerId;
-							argumentTouches[i].touch.phase = Input.GetTouch(i).phase;
-							argumentTouches[i].touch.position = Input.GetTouch(i).position;
+							argumentTouches[fingerId].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
+							argumentTouches[fingerId].touch.fingerId = Input.GetTouch(i).fingerId;
+							argumentTouches[fingerId].touch.phase = Input.GetTouch(i).phase;
+							argumentTouches[fingerId].touch.position = Input.GetTouch(i).position;
 							if (draggedGOs[fingerId] != null)
 							{
-								draggedGOs[fingerId].SendMessage("OnFingerUp", argumentTouches[i]);
+								draggedGOs[fingerId].SendMessage("OnFingerUp", argumentTouches[fingerId]);
 								Ray ray = camera.ScreenPointToRay(Input.GetTouch(i).position);
-								// This raycast has neither a layer mask nor a distance limit.
-								if (Physics.Raycast(ray, out hit))
+								// Hits are limited to 30 units and to the UI layer.
+								if (Physics.Raycast(ray, out hit, (float)30, layerMask))
 								{
 									if (hit.transform.gameObject == draggedGOs[fingerId])
 									{
-										draggedGOs[fingerId].SendMessage("OnFingerUpAsButton", argumentTouches[i]);
+										draggedGOs[fingerId].SendMessage("OnFingerUpAsButton", argumentTouches[fingerId]);
 									}
 								}
 							}
@@ -232,7 +232,8 @@ else
 							argumentTouches[fingerId].touch.phase = Input.GetTouch(i).phase;
 							argumentTouches[fingerId].touch.position = Input.GetTouch(i).position;
 							argumentTouches[fingerId].delta = fingerDeltaPositions[fingerId];
-							fingerOverGOs[fingerId].SendMessage("OnFingerOverPassed", argumentTouches[i]);
+							fingerOverGOs[fingerId].SendMessage("OnFingerOverPassed", argumentTouches[fingerId]);
+							fingerOverGOs[fingerId] = null;
 						}
 					}
 				}
@@ -394,7 +395,7 @@ else
 				{
 					mouseDragGO.SendMessage("OnFingerUp", mouseArgumentTouch);
 					var mouseRay = camera.ScreenPointToRay(Input.mousePosition);
-					if ((Physics.Raycast(mouseRay, out hit) && hit.transform.gameObject == mouseDragGO))
+					if ((Physics.Raycast(mouseRay, out hit, (float)30, layerMask) && hit.transform.gameObject == mouseDragGO))
 					{
 						mouseDragGO.SendMessage("OnFingerUpAsButton", mouseArgumentTouch);
 					}
@@ -412,6 +413,7 @@ else
 			// All mouse state is reset, so the next press starts fresh.
 			mouseDragGO = null;
 			mouseOverGO = null;
+			this.tappedButton = null;
 			this.mouseControl = false;
 		}
 	}
