@@ -12,10 +12,6 @@ namespace Games.Tests
             return Engine.Lines.Skip(from).Where(l => l.Contains("sound: note")).Select(l => l.Substring(l.IndexOf("note"), 6)).ToArray();
         }
 
-        static Touch Finger(int id, Vector2 at, TouchPhase phase) { return new Touch { fingerId = id, position = at, phase = phase }; }
-
-        static void Touches(Game game, params Touch[] touches) { Input.SetTouches(touches); game.Frames(1); }
-
         [Fact]
         public void PlacedDominoesAreKnockedOverAndFallInARowPlayingTheNotesInOrder()
         {
@@ -56,12 +52,12 @@ namespace Games.Tests
             Assert.Equal(new Vector3(-4, 0.15f, -5), Run.Find("SquarePlank").transform.position);
             Vector2 plank = Game.ScreenPoint(Run.Find("SquarePlank")), circle = Game.ScreenPoint(Run.Find("CircleBridgeHole"));
             // The system cancels the touch; then the finger lifts as two untracked touches, listed first, land: the plank goes back each time.
-            foreach (Touch[] end in new[] { new[] { Finger(0, circle, TouchPhase.Canceled) }, new[] { Finger(2, plank, TouchPhase.Began), Finger(3, plank, TouchPhase.Began), Finger(0, circle, TouchPhase.Ended) } })
+            foreach (Touch[] end in new[] { new[] { Run.Finger(0, circle, TouchPhase.Canceled) }, new[] { Run.Finger(2, plank, TouchPhase.Began), Run.Finger(3, plank, TouchPhase.Began), Run.Finger(0, circle, TouchPhase.Ended) } })
             {
-                Touches(game, Finger(0, plank, TouchPhase.Began));
-                Touches(game, Finger(0, circle, TouchPhase.Moved));
-                Touches(game, end);
-                Touches(game);
+                Run.Touches(game, Run.Finger(0, plank, TouchPhase.Began));
+                Run.Touches(game, Run.Finger(0, circle, TouchPhase.Moved));
+                Run.Touches(game, end);
+                Run.Touches(game);
                 game.Wait(1);
                 Assert.Equal(new Vector3(-4, 0.15f, -5), Run.Find("SquarePlank").transform.position);
             }

@@ -16,10 +16,6 @@ namespace Games.Tests
 
         static PriveTecButton Button() { return Run.Find("PriveTecButton").GetComponent<PriveTecButton>(); }
 
-        static Touch Finger(int id, Vector2 at, TouchPhase phase) { return new Touch { fingerId = id, position = at, phase = phase }; }
-
-        static void Touches(Game game, params Touch[] touches) { Input.SetTouches(touches); game.Frames(1); }
-
         [Fact]
         public void DialogueLayerHoldsTheMainCamerasInputUntilItsFadeOrBlueBackgroundRemovesIt()
         {
@@ -45,12 +41,12 @@ namespace Games.Tests
 
             // A touch on the fade (over the button) that the system cancels, or that lifts behind three untracked touches, ends as a lift does.
             Vector2 at = Game.ScreenPoint("PriveTecButton");
-            foreach (Touch[] end in new[] { new[] { Finger(0, at, TouchPhase.Canceled) }, new[] { Finger(3, at, TouchPhase.Began), Finger(4, at, TouchPhase.Began), Finger(5, at, TouchPhase.Began), Finger(0, at, TouchPhase.Ended) } })
+            foreach (Touch[] end in new[] { new[] { Run.Finger(0, at, TouchPhase.Canceled) }, new[] { Run.Finger(3, at, TouchPhase.Began), Run.Finger(4, at, TouchPhase.Began), Run.Finger(5, at, TouchPhase.Began), Run.Finger(0, at, TouchPhase.Ended) } })
             {
                 game = Legacy();
-                Touches(game, Finger(0, at, TouchPhase.Began));
-                Touches(game, end);
-                Touches(game);
+                Run.Touches(game, Run.Finger(0, at, TouchPhase.Began));
+                Run.Touches(game, end);
+                Run.Touches(game);
                 Assert.True(Run.Logged("Fade tapped") && Run.Find("DialogueCamera") == null);
             }
         }

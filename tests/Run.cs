@@ -72,6 +72,11 @@ namespace Games.Tests
             game.Frames(2);
         }
 
+        public static Touch Finger(int id, Vector2 at, TouchPhase phase) { return new Touch { fingerId = id, position = at, phase = phase }; }
+
+        /// <summary>One frame with these touches, as a device reports them.</summary>
+        public static void Touches(Game game, params Touch[] touches) { Input.SetTouches(touches); game.Frames(1); }
+
         public static bool Logged(string text) { return Engine.Lines.Any(l => l.Contains(text)); }
 
         public static GameObject Find(string name) { return Game.Find(name); }
