@@ -127,9 +127,10 @@ public class CaterpillarAI : MonoBehaviour
         var targetValue = this.transform.localEulerAngles.y;
         transform.localEulerAngles = new Vector3(0 , startValue, 0);
         float  changeInValue = Mathf.DeltaAngle(startValue, targetValue);
-        // The turn stops 30 degrees short of facing the target. For example, from 0 with the
-        // target at 90 the change becomes 60, and from 0 to -90 it becomes -60.
-        changeInValue -= Mathf.Sign(changeInValue) * 30f;
+        // The turn stops 30 degrees short of facing the target, or does not turn when it is nearer.
+        // For example, from 0 with the target at 90 the change becomes 60, and from 0 to -90 it
+        // becomes -60.
+        changeInValue -= Mathf.Sign(changeInValue) * Mathf.Min(30f, Mathf.Abs(changeInValue));
         var time = Time.deltaTime; 
         var duration = 0.2f;
         // A later sit call bumps sitID and stops this turn part way. lookAround still starts after
@@ -174,7 +175,7 @@ public class CaterpillarAI : MonoBehaviour
         navMeshAgent.SetDestination(target);
         print("Path Status: " + navMeshAgent.path.status + ", Corners: " + (navMeshAgent.path.corners.Length));
         animation["Walk"].speed = 2;
-        animation.CrossFade("Walk");
+        animation.CrossFade(walkOrRun);
         walkToDestinationReached = false;
         yield return null;
         // The loop also ends when a newer walk bumps walkID or the activity changes, for example
@@ -746,7 +747,7 @@ public class CaterpillarAI : MonoBehaviour
     public virtual IEnumerator  eat ( GameObject nearestFood  )
     {
         var time = 0f;
-        var eatID = this.eatID;
+        var eatID = ++this.eatID;
         if (nearestFood !=null)
         {
             // The cloth runs along the food's forward axis from −2.305 to −2.305 + 4.455 = 2.15

@@ -226,9 +226,9 @@ public class CaterpillarBody : MonoBehaviour
 				// t runs 0 at the hole to 1 at the edge, so the closest segments are pulled
 				// furthest toward scale 0.
 				float t = (sqrLenBetween) / holeSqrLength;
-				// A change of one minus scale at t reduces to scale times t, shrinking the segment
-				// in proportion to its distance.
-				segment.localScale = Tween.Linear(t, segment.localScale, (Vector3.one - segment.localScale), 1);
+				// A change of one from zero gives a scale of t, shrinking the segment in proportion
+				// to its distance.
+				segment.localScale = Tween.Linear(t, Vector3.zero, Vector3.one, 1);
 			}
 		}
     }

@@ -215,7 +215,8 @@ public class DragObject : MonoBehaviour
 			// extraSnapAbove snap distances above it.
 			if(newDist < currentClosestDist || (Mathf.Abs(campoScreenPoint.x - touchPos.x) < screenSnapDistance && touchPos.y - campoScreenPoint.y < extraSnapAbove * screenSnapDistance && touchPos.y - campoScreenPoint.y > 0))
 			{
-				currentClosestDist = newDist;
+				// Capped at the snap radius, so a point taken by the above rule lets no farther one in.
+				currentClosestDist = Mathf.Min(newDist, screenSnapDistance * screenSnapDistance);
 				closestPoint = campo;
 			}
 		}
@@ -229,7 +230,7 @@ public class DragObject : MonoBehaviour
 		snapID++;
 		int internalID = snapID;
 
-		Vector3 targetPos = initPos;
+		Vector3 targetPos = initParent != null ? initParent.TransformPoint(initPos) : initPos;
 
 		Vector3 dragPos = transform.position;
 		Vector3 dir3D = dragPos - targetPos;
@@ -288,7 +289,7 @@ public class DragObject : MonoBehaviour
 			// Slerping the vectors from the centre makes the shape swing along an arc, not a
 			// straight line.
 			transform.position = (targetPos + xPoint3D + Vector3.Slerp(startVector, targetVector, t));
-			transform.rotation = Quaternion.Lerp(startRotation, initRotation, t);
+			transform.rotation = Quaternion.Lerp(startRotation, (initParent != null ? initParent.rotation : Quaternion.identity) * initRotation, t);
 
 			time = time + Time.deltaTime;
 			yield return null;
@@ -314,7 +315,7 @@ public class DragObject : MonoBehaviour
 			if(staticShadow != null)
 				staticShadow.SetActive(true);
 			
-			transform.rotation = initRotation;
+			transform.localRotation = initRotation;
 		}
 		
 		GameObject caterpillar = GameObject.FindGameObjectWithTag("Caterpillar");

@@ -572,6 +572,7 @@ public class Food : MonoBehaviour
 			if (currentPosColliding(newPos, foodOnScreen))
 			{
 				positionFound = false;
+				bothSidesFree = true;
 				if (k < foodOnScreen.Length - 1)
 				{
 					newPos = foodOnScreen[k + 1].transform.position;

@@ -167,5 +167,6 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 			Camera.main.fieldOfView = this.endSeqCamFOV;
 		}
 		
+		Destroy(cameraLookAtTargetGO);
 	}
 }

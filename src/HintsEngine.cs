@@ -205,7 +205,7 @@ public class HintsEngine : MonoBehaviour
 		handPosition.z = -9999;
 		handIconTransform.position = handPosition;
 		
-		Debug.LogError("End Of HINT");
+		Debug.Log("End Of HINT");
 	}
 	
 	public virtual void  setAlpha( Renderer objectRenderer ,   float time  )

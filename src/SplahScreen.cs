@@ -52,8 +52,11 @@ public class SplahScreen : MonoBehaviour {
 	}
 
 	public virtual IEnumerator nextSceneAfterDelay() {
+		// A delay started before the SE splash showed gives way to the one that splash starts.
+		bool seSplashShowedBefore = seSplashShowed;
 		yield return new WaitForSeconds(waitTime);
-		StartCoroutine(nextScene());
+		if (seSplashShowed == seSplashShowedBefore)
+			StartCoroutine(nextScene());
 	}
 
 	public virtual void Update() {

@@ -97,7 +97,10 @@ namespace Games.Tests
             Assert.Equal(0f, fruit.transform.position.y);
             Assert.Equal("Food", fruit.tag);
             Assert.Equal("NavigatingOnFloor", CaterpillarAI.currentActivity);   // it goes to eat it
-            game.Wait(7);
+            Transform[] segments = Caterpillar.GetComponent<CaterpillarBody>().segments;
+            float thinnest = 9;                                   // squeezing through the hole it eats, a segment thins out
+            for (int frame = 0; frame < 420; frame++) { game.Frames(1); thinnest = Mathf.Min(thinnest, segments.Min(s => s.localScale.x)); }
+            Assert.InRange(thinnest, 0f, 0.7f);
             Assert.True(Run.Logged("anim Caterpillar: Eat"));
             Assert.True(fruit == null);
 

@@ -183,6 +183,16 @@ namespace Games.Tests
             Place(game, shape, hole);
             Assert.True(Near(shape.transform.position, hole.transform.position + Vector3.down * 0.2f) < 0.01f);
             Assert.DoesNotContain(hole, gc.holes);
+
+            // under a turned parent (re-started as the train's shapes are): swings back to its own turn
+            GameObject other = gc.shapes[1];
+            Quaternion rest = other.transform.rotation;
+            other.transform.SetParent(new GameObject("Turned") { transform = { eulerAngles = new Vector3(0, 90, 0) } }.transform);
+            other.SendMessage("Start");
+            Hold(game, other, away);
+            Release(game, away);
+            game.Wait(1.5f);
+            Assert.True(Quaternion.Angle(other.transform.rotation, rest) < 1);
         }
     }
 }
