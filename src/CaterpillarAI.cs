@@ -905,7 +905,6 @@ public class CaterpillarAI : MonoBehaviour
                 nearestDistance = (food.transform.position - transform.position).sqrMagnitude;
                 nearestFood = food;
             }
-        eatID++;
         StartCoroutine (eat(nearestFood));
     }
     
