@@ -137,18 +137,9 @@ public class CaterpillarAI : MonoBehaviour
         // that.
         while (time < duration && internalID == sitID)
         {
-            var a = startValue;
-            var b = changeInValue;
-            var c = time;
-            var d = duration;
-            var alpha = a;
-            var beta = b;
-            var t = c;
-            var tempVar = beta * t / d + alpha;
-            var tempVar2 = this.transform.localEulerAngles;
-            var tempVar3 = tempVar;
-            tempVar2.y = tempVar3;
-            this.transform.localEulerAngles = tempVar2;
+            var angles = transform.localEulerAngles;
+            angles.y = changeInValue * time / duration + startValue;
+            transform.localEulerAngles = angles;
             time += Time.deltaTime;
             yield return null;
         }
@@ -252,18 +243,9 @@ public class CaterpillarAI : MonoBehaviour
             // degrees over the same second, so the character ends up nose-down.
             transform.position = Vector3.Slerp(startVector, targetVector, time) + pivotPos;
             animation.CrossFade("Walk", 0.2f);
-            var a = 0f;
-            var b = 90f;
-            var c = time;
-            var d = 1f;
-            var alpha = a;
-            var beta = b;
-            var t = c;
-            var tempVar = beta * t / d + alpha;
-            var tempVar2 = transform.eulerAngles;
-            var tempVar3 = tempVar;
-            tempVar2.x = tempVar3;
-            transform.eulerAngles = tempVar2; 
+            var angles = transform.eulerAngles;
+            angles.x = 90f * time;
+            transform.eulerAngles = angles; 
             
     
             time += Time.deltaTime;
@@ -278,15 +260,8 @@ public class CaterpillarAI : MonoBehaviour
         while (time < 1.0f)
         {
             
-            var a = startPos;
-            var b = Vector3.down * 3;
-            var c = time;
-            var d = 1;
-            var alpha = a;
-            var beta = b;
-            var t = c;
             // The body sinks 3 units in 1 second, then the next level loads.
-            transform.position = beta * t / d + alpha;
+            transform.position = Vector3.down * 3 * time + startPos;
             
     
             time += Time.deltaTime;
@@ -321,10 +296,9 @@ public class CaterpillarAI : MonoBehaviour
         
         print("Hole dest reached");
         transform.LookAt(targetPos);
-        float  tempVar = 0;
-        Vector3  _tempVector = transform.eulerAngles;
-        _tempVector.x = tempVar;
-        transform.eulerAngles = _tempVector;
+        Vector3  angles = transform.eulerAngles;
+        angles.x = 0;
+        transform.eulerAngles = angles;
         // The hit clip is held at frame 0 with speed 0 while the crossfade blends in. Speed is
         // then set back to 1, so the swing starts on cue.
         animation["HitTheBall"].speed = 0;
@@ -543,8 +517,7 @@ public class CaterpillarAI : MonoBehaviour
     {
         for (var a = 0; a < n; a++)
         {
-            GameObject  tempVar = (GameObject)UnityEngine.Object.Instantiate(balloonPrefab);
-            GameObject  newBalloonGO = tempVar;
+            GameObject  newBalloonGO = Object.Instantiate(balloonPrefab);
             newBalloonGO.transform.parent = balloonAnchor;
             newBalloonGO.transform.localPosition = Vector3.zero;
             Balloon  newBallonScript = ((Balloon)newBalloonGO.GetComponent(typeof(Balloon)));
@@ -613,8 +586,7 @@ public class CaterpillarAI : MonoBehaviour
     {
         // This solves origin.y + k·direction.y = 0 for the y = 0 floor plane. The ray must not be
         // parallel to the floor, because direction.y must be nonzero.
-        float  tempVar = -ray.origin.y / ray.direction.y;
-        float  coefficient = tempVar;
+        float  coefficient = -ray.origin.y / ray.direction.y;
         return new Vector3(
                         ray.origin.x + coefficient*ray.direction.x,
                         ray.origin.y + coefficient*ray.direction.y,
@@ -806,22 +778,18 @@ public class CaterpillarAI : MonoBehaviour
         
             while (time < duration && this.eatID == eatID)
             {
-                var tempVar = Tween.Linear(time, initialRotY, deltaRotY, duration);
-                var tempVar2 = this.transform.eulerAngles;
-                var tempVar3 = tempVar;
-                tempVar2.y = tempVar3;
-                this.transform.eulerAngles = tempVar2;
+                var angles = transform.eulerAngles;
+                angles.y = Tween.Linear(time, initialRotY, deltaRotY, duration);
+                transform.eulerAngles = angles;
                 time += Time.deltaTime;
                 yield return null;
             }
             if (this.eatID != eatID)
                 yield break; 
             
-            float tempVar4 = characterEulerYAngleForEating;
-            Vector3 _tempVector = this.transform.eulerAngles;
-            var tempVar5 = tempVar4;
-            _tempVector.y = tempVar5;
-            this.transform.eulerAngles = _tempVector; 
+            Vector3 eatingAngles = transform.eulerAngles;
+            eatingAngles.y = characterEulerYAngleForEating;
+            transform.eulerAngles = eatingAngles; 
             animation.CrossFade("Eat");
             gameObject.SendMessage("swallowPeriodically");
             gameObject.SendMessage("squeeze", nearestFood.transform.position);
@@ -917,8 +885,7 @@ public class CaterpillarAI : MonoBehaviour
     {
         GameObject.FindGameObjectWithTag("UICamera").SendMessage("fadeOutWhite", 1.5f);
         AudioManager.Instance.PlayOneShotRandomCarriedBetweenScenes(AudioManager.Instance.whiteFadeAudioClips, 1f);
-        float tempVar = 1.5f;
-        yield return new WaitForSeconds(tempVar);
+        yield return new WaitForSeconds(1.5f);
         var i = 0;
         // The search looks for the first unlocked level after the current one. If there is none,
         // it wraps from index 1, so index 0 is never picked. If none are unlocked, nothing loads.
