@@ -379,17 +379,17 @@ public class CaterpillarAI : MonoBehaviour
     {
         if (headTransform == null)
             return;
-        var intialLocalEulerAnlges = headTransform.localEulerAngles;
+        var initialLocalEulerAngles = headTransform.localEulerAngles;
         var newLocalEulerAngles = new Vector3();
         headTransform.LookAt(targetPos);
         newLocalEulerAngles = headTransform.localEulerAngles;
         
         
-        headTransform.localEulerAngles = intialLocalEulerAnlges;
+        headTransform.localEulerAngles = initialLocalEulerAngles;
         
         // Angles are converted before clamping so the limits work on signed values rather than raw
         // 0 to 360 Euler values.
-        intialLocalEulerAnlges = Geometry.EulerAnglesToHumanAngles(intialLocalEulerAnlges);
+        initialLocalEulerAngles = Geometry.EulerAnglesToHumanAngles(initialLocalEulerAngles);
         newLocalEulerAngles = Geometry.EulerAnglesToHumanAngles(newLocalEulerAngles);
         newLocalEulerAngles.x = Mathf.Clamp(newLocalEulerAngles.x, -35, 30);
         newLocalEulerAngles.y = Mathf.Clamp(newLocalEulerAngles.y, -50, 50);
@@ -403,15 +403,15 @@ public class CaterpillarAI : MonoBehaviour
     {
         if (headTransform == null)
             return;
-        var intialLocalEulerAnlges = headTransform.localEulerAngles;
+        var initialLocalEulerAngles = headTransform.localEulerAngles;
         var newLocalEulerAngles = new Vector3();
         headTransform.LookAt(targetPos);
         newLocalEulerAngles = headTransform.localEulerAngles;
         
         
-        headTransform.localEulerAngles = intialLocalEulerAnlges;
+        headTransform.localEulerAngles = initialLocalEulerAngles;
         
-        intialLocalEulerAnlges = Geometry.EulerAnglesToHumanAngles(intialLocalEulerAnlges);
+        initialLocalEulerAngles = Geometry.EulerAnglesToHumanAngles(initialLocalEulerAngles);
         newLocalEulerAngles = Geometry.EulerAnglesToHumanAngles(newLocalEulerAngles);
         newLocalEulerAngles.x = Mathf.Clamp(newLocalEulerAngles.x, -35, 30);
         newLocalEulerAngles.y = Mathf.Clamp(newLocalEulerAngles.y, -50, 50);
@@ -421,7 +421,7 @@ public class CaterpillarAI : MonoBehaviour
             newLocalEulerAngles.x = 0;
         // SmoothDamp needs to be called once per frame with the same smoothLookVelocity to ease
         // over about 0.15 s.
-        headTransform.localEulerAngles = Vector3.SmoothDamp(intialLocalEulerAnlges, newLocalEulerAngles, ref smoothLookVelocity, 0.15f);
+        headTransform.localEulerAngles = Vector3.SmoothDamp(initialLocalEulerAngles, newLocalEulerAngles, ref smoothLookVelocity, 0.15f);
     }
     
     public virtual IEnumerator  lookAtObjectOfInterest ( Transform targetTransform  )
@@ -520,8 +520,8 @@ public class CaterpillarAI : MonoBehaviour
             GameObject  newBalloonGO = Object.Instantiate(balloonPrefab);
             newBalloonGO.transform.parent = balloonAnchor;
             newBalloonGO.transform.localPosition = Vector3.zero;
-            Balloon  newBallonScript = ((Balloon)newBalloonGO.GetComponent(typeof(Balloon)));
-            newBallonScript.targetSize = scale;
+            Balloon  newBalloonScript = ((Balloon)newBalloonGO.GetComponent(typeof(Balloon)));
+            newBalloonScript.targetSize = scale;
             // The list is created on first use. releaseBalloons and flyUp enumerate it.
             if (listOfBalloons == null)
                 listOfBalloons = new List<GameObject>();
@@ -570,7 +570,7 @@ public class CaterpillarAI : MonoBehaviour
     {
         GameObject  balloon;
             
-            System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(listOfBalloons);
+            IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(listOfBalloons);
             while (enumerator.MoveNext())
             {
                 object elem = enumerator.Current;
@@ -578,7 +578,7 @@ public class CaterpillarAI : MonoBehaviour
                     elem = RuntimeServices.Coerce(elem, typeof(GameObject));
                 balloon = (GameObject)elem;
                 balloon.SendMessage("releaseBalloon");
-                UnityScript.Lang.UnityRuntimeServices.Update(enumerator, balloon);
+                UnityRuntimeServices.Update(enumerator, balloon);
             }
     }
     
@@ -613,15 +613,9 @@ public class CaterpillarAI : MonoBehaviour
         balloonAnchorDuplicate.transform.localPosition = Vector3.zero;
         balloonAnchor.SetParent(null);
         balloonAnchor.eulerAngles = Vector3.zero;
-        System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(listOfBalloons);
-        while (enumerator.MoveNext())
+        foreach (GameObject balloon in listOfBalloons)
         {
-            object elem = enumerator.Current;
-            if (!(elem is GameObject))
-            elem = RuntimeServices.Coerce(elem, typeof (GameObject));
-            GameObject balloon = (GameObject) elem;
             balloon.SendMessage("getAllChildrenBack");
-            UnityRuntimeServices.Update(enumerator, balloon);
         }
         animation["HangOnBalloon"].normalizedTime = 0.5f;
         animation.CrossFade("HangOnBalloon", 0.5f);
@@ -846,7 +840,7 @@ public class CaterpillarAI : MonoBehaviour
                 nearestFood.tag = "Untagged";
                 
                 nearestFood.SendMessage("fadeOut");
-                CaterpillarAI.currentActivity = "Nothing";
+                currentActivity = "Nothing";
             }
             nearestFood.SendMessage("stopWiggle");
             gameObject.SendMessage("stopSwallowingPeriodically");
