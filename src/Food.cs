@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 [Serializable]
@@ -20,7 +21,7 @@ public class Food : MonoBehaviour
 
 	public virtual void Start()
 	{
-		base.gameObject.tag = "Food";
+		gameObject.tag = "Food";
 	}
 
 	public virtual void createHole()
@@ -31,11 +32,11 @@ public class Food : MonoBehaviour
 		}
 		else
 		{
-			Debug.LogError(base.gameObject.name + " doesn't have a mesh with hole assigned");
+			Debug.LogError(gameObject.name + " doesn't have a mesh with hole assigned");
 		}
 	}
 
-	public virtual global::System.Collections.IEnumerator startWiggle()
+	public virtual IEnumerator startWiggle()
 	{
 		// Bumping wiggleID ends any earlier wiggle loop; each coroutine runs only while its own ID
 		// is current.
@@ -81,7 +82,7 @@ public class Food : MonoBehaviour
 		wiggleID++;
 	}
 
-	public virtual global::System.Collections.IEnumerator fadeOut()
+	public virtual IEnumerator fadeOut()
 	{
 		// Starting at one frame's time skips a fully opaque first frame. The fade is quadratic
 		// from alpha 1 to 0 over 1 second.
@@ -95,13 +96,13 @@ public class Food : MonoBehaviour
 			time += Time.deltaTime;
 			yield return null;
 		}
-		Destroy(base.gameObject);
+		Destroy(gameObject);
 	}
 
-	public virtual global::System.Collections.IEnumerator dropFruit(Vector3 targetPos)
+	public virtual IEnumerator dropFruit(Vector3 targetPos)
 	{
 		collider.enabled = false;
-		base.gameObject.tag = "Untagged";
+		gameObject.tag = "Untagged";
 		float time = Time.deltaTime;
 		float duration = default(float);
 		Vector3 startValue = transform.position;
@@ -150,7 +151,7 @@ public class Food : MonoBehaviour
 		if (emergencyHB <= 0)
 		{
 			print("Cannot place fruit!!!!!!!!!!!!");
-			Destroy(base.gameObject);
+			Destroy(gameObject);
 			yield break;
 		}
 		Vector3 changeInValue = targetValue - startValue;
@@ -173,13 +174,13 @@ public class Food : MonoBehaviour
 		foodNavMeshObstacle.enabled = true;
 		// The short wait after enabling the obstacle comes before re-tagging as Food.
 		yield return new WaitForSeconds(0.1f);
-		base.gameObject.tag = "Food";
+		gameObject.tag = "Food";
 	}
 
-	public virtual global::System.Collections.IEnumerator dropFruitInLine(Vector3 targetPos)
+	public virtual IEnumerator dropFruitInLine(Vector3 targetPos)
 	{
 		collider.enabled = false;
-		base.gameObject.tag = "Untagged";
+		gameObject.tag = "Untagged";
 		Vector3 angles = transform.eulerAngles;
 		// Random yaw within 35 degrees, flipped half the time by 180, so resting fruit faces vary.
 		angles.y = UnityEngine.Random.Range(-35f, 35f) + (float)(UnityEngine.Random.Range(0, 2) * 180);
@@ -210,7 +211,7 @@ public class Food : MonoBehaviour
 			NavMeshObstacle foodNavMeshObstacle = GetComponent(typeof(NavMeshObstacle)) as NavMeshObstacle;
 			foodNavMeshObstacle.enabled = true;
 			yield return new WaitForSeconds(0.1f);
-			base.gameObject.tag = "Food";
+			gameObject.tag = "Food";
 			collider.enabled = true;
 			Destroy(tempPlaceHolder);
 			// Once the fruit has landed, the caterpillar is told to pick its next activity.
@@ -218,14 +219,14 @@ public class Food : MonoBehaviour
 		}
 		else
 		{
-			base.gameObject.SendMessage("snapFruitBack");
+			gameObject.SendMessage("snapFruitBack");
 		}
 	}
 
-	public virtual global::System.Collections.IEnumerator dropFruitBetweenRestrictions(Vector3 targetPos)
+	public virtual IEnumerator dropFruitBetweenRestrictions(Vector3 targetPos)
 	{
 		collider.enabled = false;
-		base.gameObject.tag = "Untagged";
+		gameObject.tag = "Untagged";
 		Vector3 angles = transform.eulerAngles;
 		angles.y = UnityEngine.Random.Range(-35f, 35f) + (float)(UnityEngine.Random.Range(0, 2) * 180);
 		transform.eulerAngles = angles;
@@ -266,21 +267,21 @@ public class Food : MonoBehaviour
 			NavMeshObstacle foodNavMeshObstacle = GetComponent(typeof(NavMeshObstacle)) as NavMeshObstacle;
 			foodNavMeshObstacle.enabled = true;
 			yield return new WaitForSeconds(0.1f);
-			base.gameObject.tag = "Food";
+			gameObject.tag = "Food";
 			collider.enabled = true;
 			Destroy(tempPlaceHolder);
 			GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("checkForNextActivity");
 		}
 		else
 		{
-			base.gameObject.SendMessage("snapFruitBack");
+			gameObject.SendMessage("snapFruitBack");
 		}
 	}
 
-	public virtual global::System.Collections.IEnumerator throwFoodOnFloor(Vector3 startPos)
+	public virtual IEnumerator throwFoodOnFloor(Vector3 startPos)
 	{
 		collider.enabled = false;
-		base.gameObject.tag = "Untagged";
+		gameObject.tag = "Untagged";
 		Vector3 angles = transform.eulerAngles;
 		angles.y = UnityEngine.Random.Range(-35f, 35f) + (float)(UnityEngine.Random.Range(0, 2) * 180);
 		transform.eulerAngles = angles;
@@ -334,7 +335,7 @@ public class Food : MonoBehaviour
 			}
 			foodNavMeshObstacle.enabled = true;
 			yield return new WaitForSeconds(0.1f);
-			base.gameObject.tag = "Food";
+			gameObject.tag = "Food";
 			collider.enabled = true;
 			Destroy(tempPlaceHolder);
 			GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("checkForNextActivity");
@@ -342,14 +343,14 @@ public class Food : MonoBehaviour
 		else
 		{
 			print("Snapping fruit back");
-			base.gameObject.SendMessage("snapFruitBack");
+			gameObject.SendMessage("snapFruitBack");
 		}
 	}
 
 	public virtual void snapFruitBack()
 	{
 		// No free place: the drop is undone, the fruit stays where it is and can be touched again.
-		base.gameObject.tag = "Food";
+		gameObject.tag = "Food";
 		collider.enabled = true;
 	}
 
