@@ -110,8 +110,7 @@ public class Food : MonoBehaviour
 		// The caterpillar is added to the obstacles so the fruit doesn't land on it.
 		GameObject[] objectsOnFloor = GameObject.FindGameObjectsWithTag("Food");
 		GameObject caterpillar = GameObject.FindWithTag("Caterpillar");
-		UnityScript.Lang.Array dummyArray = new UnityScript.Lang.Array();
-		dummyArray = objectsOnFloor;
+		UnityScript.Lang.Array dummyArray = objectsOnFloor;
 		dummyArray.Push(caterpillar);
 		objectsOnFloor = (dummyArray.ToBuiltin(typeof(GameObject)) as GameObject[]);
 		bool colliding = true;
@@ -128,13 +127,11 @@ public class Food : MonoBehaviour
 			pushPointCount = 0;
 			pushPoint = Vector3.zero;
 			int i = 0;
-			GameObject[] objects = objectsOnFloor;
-			int count = objects.Length;
-			while (i < count)
+			while (i < objectsOnFloor.Length)
 			{
-				if (!((targetValue - objects[i].transform.position).sqrMagnitude >= minDistance * minDistance))
+				if (!((targetValue - objectsOnFloor[i].transform.position).sqrMagnitude >= minDistance * minDistance))
 				{
-					pushPoint += objects[i].transform.position;
+					pushPoint += objectsOnFloor[i].transform.position;
 					pushPointCount++;
 					colliding = true;
 				}
@@ -142,7 +139,7 @@ public class Food : MonoBehaviour
 			}
 			if (colliding)
 			{
-				pushPoint /= (float)pushPointCount * 1f;
+				pushPoint /= pushPointCount;
 				Vector3 normPushDirVector = (targetValue - pushPoint).normalized;
 				targetValue += normPushDirVector * 0.3f;
 				targetValue.y = 0;
@@ -183,7 +180,7 @@ public class Food : MonoBehaviour
 		gameObject.tag = "Untagged";
 		Vector3 angles = transform.eulerAngles;
 		// Random yaw within 35 degrees, flipped half the time by 180, so resting fruit faces vary.
-		angles.y = UnityEngine.Random.Range(-35f, 35f) + (float)(UnityEngine.Random.Range(0, 2) * 180);
+		angles.y = UnityEngine.Random.Range(-35f, 35f) + UnityEngine.Random.Range(0, 2) * 180;
 		transform.eulerAngles = angles;
 		targetPos = getNewPosForFood(targetPos);
 		print(targetPos);
@@ -228,7 +225,7 @@ public class Food : MonoBehaviour
 		collider.enabled = false;
 		gameObject.tag = "Untagged";
 		Vector3 angles = transform.eulerAngles;
-		angles.y = UnityEngine.Random.Range(-35f, 35f) + (float)(UnityEngine.Random.Range(0, 2) * 180);
+		angles.y = UnityEngine.Random.Range(-35f, 35f) + UnityEngine.Random.Range(0, 2) * 180;
 		transform.eulerAngles = angles;
 		targetPos = getNewPosForFoodBetweenRestrictions(targetPos, restrictions[0].position, restrictions[1].position);
 		if (targetPos != Vector3.zero)
@@ -283,7 +280,7 @@ public class Food : MonoBehaviour
 		collider.enabled = false;
 		gameObject.tag = "Untagged";
 		Vector3 angles = transform.eulerAngles;
-		angles.y = UnityEngine.Random.Range(-35f, 35f) + (float)(UnityEngine.Random.Range(0, 2) * 180);
+		angles.y = UnityEngine.Random.Range(-35f, 35f) + UnityEngine.Random.Range(0, 2) * 180;
 		transform.eulerAngles = angles;
 		Vector3 targetPos = getNewPosForFood(startPos);
 		print("TargetPos is: " + targetPos);
@@ -357,8 +354,7 @@ public class Food : MonoBehaviour
 	public virtual bool currentPosColliding(Vector3 pos, GameObject[] foods)
 	{
 		int i = 0;
-		int count = foods.Length;
-		while (i < count)
+		while (i < foods.Length)
 		{
 			// Only x is compared; fruit closer than foodSpread minus 0.05 counts as overlapping,
 			// so fruit spaced exactly foodSpread apart still fits despite float error.
@@ -422,7 +418,7 @@ public class Food : MonoBehaviour
 		while (onScreen && i > -50)
 		{
 			i--;
-			Vector3 pos = new Vector3(Camera.main.transform.position.x + (float)i * foodSpread * 0.5f, 0, targetZPos);
+			Vector3 pos = new Vector3(Camera.main.transform.position.x + i * foodSpread * 0.5f, 0, targetZPos);
 			Vector2 screenPos = Camera.main.WorldToScreenPoint(pos);
 			onScreen = screenPos.x > 0;
 			if (onScreen)
@@ -442,9 +438,9 @@ public class Food : MonoBehaviour
 		while (onScreen && i < 50)
 		{
 			i++;
-			Vector3 pos = new Vector3(Camera.main.transform.position.x + (float)i * foodSpread * 0.5f, 0, targetZPos);
+			Vector3 pos = new Vector3(Camera.main.transform.position.x + i * foodSpread * 0.5f, 0, targetZPos);
 			Vector2 screenPos = Camera.main.WorldToScreenPoint(pos);
-			onScreen = screenPos.x < (float)Screen.width;
+			onScreen = screenPos.x < Screen.width;
 			if (onScreen)
 			{
 				result = pos.x;
@@ -513,10 +509,8 @@ public class Food : MonoBehaviour
 		print("Min x pos: " + minX);
 		print("Max x pos: " + maxX);
 		UnityScript.Lang.Array foodOnScreenList = new UnityScript.Lang.Array();
-		GameObject[] foodOnFloor = null;
-		foodOnFloor = GameObject.FindGameObjectsWithTag("Food");
-		GameObject[] placeHolders = null;
-		placeHolders = GameObject.FindGameObjectsWithTag("FruitFloorPlaceHolder");
+		GameObject[] foodOnFloor = GameObject.FindGameObjectsWithTag("Food");
+		GameObject[] placeHolders = GameObject.FindGameObjectsWithTag("FruitFloorPlaceHolder");
 		GameObject[] foodOnScreen = null;
 		int leftIndex;
 		int rightIndex;
@@ -526,8 +520,7 @@ public class Food : MonoBehaviour
 		bool bothSidesFree;
 		bool positionFound;
 		int i = 0;
-		int foodCount = foodOnFloor.Length;
-		while (i < foodCount)
+		while (i < foodOnFloor.Length)
 		{
 			if (!(foodOnFloor[i].transform.position.x < minX))
 			{
@@ -539,10 +532,9 @@ public class Food : MonoBehaviour
 			i++;
 		}
 		int j = 0;
-		int placeHolderCount = placeHolders.Length;
 		// Placeholders mark spots claimed by fruit still in flight, so two drops at once don't
 		// pick the same spot.
-		while (j < placeHolderCount)
+		while (j < placeHolders.Length)
 		{
 			if (!(placeHolders[j].transform.position.x < minX))
 			{
