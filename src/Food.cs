@@ -51,9 +51,9 @@ public class Food : MonoBehaviour
 		Vector3 changeInValue = default(Vector3);
 		float time = default(float);
 		float duration = default(float);
-		for (int ehb = 0; wiggleID == internalID; )
+		for (int stepCount = 0; wiggleID == internalID; )
 		{
-			ehb++;
+			stepCount++;
 			time = 0.0167f;
 			// Each step tweens from the current angle to a random point within 3 degrees of the
 			// starting pose, so the wiggle never drifts away.
@@ -70,7 +70,7 @@ public class Food : MonoBehaviour
 			}
 			// After about 100 steps (roughly 5 to 10 seconds) the wiggle stops itself by bumping
 			// the ID.
-			if (ehb > 100)
+			if (stepCount > 100)
 			{
 				wiggleID++;
 			}
@@ -110,20 +110,20 @@ public class Food : MonoBehaviour
 		// The caterpillar is added to the obstacles so the fruit doesn't land on it.
 		GameObject[] objectsOnFloor = GameObject.FindGameObjectsWithTag("Food");
 		GameObject caterpillar = GameObject.FindWithTag("Caterpillar");
-		UnityScript.Lang.Array dummyArray = objectsOnFloor;
-		dummyArray.Push(caterpillar);
-		objectsOnFloor = (dummyArray.ToBuiltin(typeof(GameObject)) as GameObject[]);
+		UnityScript.Lang.Array obstacleList = objectsOnFloor;
+		obstacleList.Push(caterpillar);
+		objectsOnFloor = (obstacleList.ToBuiltin(typeof(GameObject)) as GameObject[]);
 		bool colliding = true;
 		float minDistance = 2f;
 		Vector3 pushPoint = Vector3.zero;
 		int pushPointCount = 0;
-		int emergencyHB = 100;
+		int passesLeft = 100;
 		// Each pass moves the target 0.3 away from the average of everything within 2 units, for
 		// at most 100 passes. If it still overlaps after that, the fruit is destroyed.
-		while (colliding && emergencyHB > 0)
+		while (colliding && passesLeft > 0)
 		{
 			colliding = false;
-			emergencyHB--;
+			passesLeft--;
 			pushPointCount = 0;
 			pushPoint = Vector3.zero;
 			int i = 0;
@@ -145,7 +145,7 @@ public class Food : MonoBehaviour
 				targetValue.y = 0;
 			}
 		}
-		if (emergencyHB <= 0)
+		if (passesLeft <= 0)
 		{
 			print("Cannot place fruit!!!!!!!!!!!!");
 			Destroy(gameObject);
