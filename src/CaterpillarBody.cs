@@ -36,20 +36,19 @@ public class CaterpillarBody : MonoBehaviour
 		// Only bones with a sibling named "Floatng-" plus the bone name are paired, so both arrays
 		// stay the same length and index-aligned.
 		Component[] bones = rootObject.GetComponentsInChildren( typeof( Transform ) );
-		Array hierarhcyTargetsArray = new Array();
+		Array hierarchyTargetsArray = new Array();
 		Array floatingTargetsArray = new Array();
 		foreach( Transform skeletonBone in bones )
 		{
-			Transform floatingTarget = null;
-			floatingTarget = transform.Find( "Floatng-" + skeletonBone.gameObject.name );
+			Transform floatingTarget = transform.Find( "Floatng-" + skeletonBone.gameObject.name );
 			if( floatingTarget != null )
 			{
-				hierarhcyTargetsArray.Push( skeletonBone.gameObject.transform );
+				hierarchyTargetsArray.Push( skeletonBone );
 				floatingTargetsArray.Push(floatingTarget);
 			}
 		}
 		
-		hierarchyBones = hierarhcyTargetsArray.ToBuiltin( typeof( Transform ) ) as Transform[];
+		hierarchyBones = hierarchyTargetsArray.ToBuiltin( typeof( Transform ) ) as Transform[];
 		floatingBones = floatingTargetsArray.ToBuiltin( typeof( Transform ) ) as Transform[];
 		
 		
@@ -61,7 +60,7 @@ public class CaterpillarBody : MonoBehaviour
 		{
 			// Parabola peaking at 1 in the middle segment and falling toward the ends; with 5
 			// segments middle is 2, so i=0 gives 1-(−2/3)² ≈ 0.56.
-			float oneCurvePoint = (i - middle) * 1.0f / ((middle + 1) * 1.0f);
+			float oneCurvePoint = (float)(i - middle) / (middle + 1);
 			oneCurvePoint = 1 - oneCurvePoint * oneCurvePoint;
 			weightCurveArray.Push(oneCurvePoint);
 		}
@@ -110,7 +109,7 @@ public class CaterpillarBody : MonoBehaviour
 		}
 	}
 	
-	public virtual IEnumerator sallow()
+	public virtual IEnumerator swallow()
 	{
 		// Starts at 1, so the first segment never bulges; each later one starts swallowSpeed
 		// seconds after the previous.
@@ -162,23 +161,17 @@ public class CaterpillarBody : MonoBehaviour
 		}
 		
 		// Snap to the exact rest scale, since the tween loops can stop short of duration.
-		float z;
-		z = 1;
 		Vector3 scale;
 		scale = segments[i].localScale;
-		scale.z = z;
+		scale.z = 1;
 		segments[i].localScale = scale;
 		
-		float x;
-		x = weight * weightCurve[i] + 1;
 		scale = segments[i].localScale;
-		scale.x = x;
+		scale.x = weight * weightCurve[i] + 1;
 		segments[i].localScale = scale;
 		
-		float y;
-		y = weight * weightCurve[i] + 1;
 		scale = segments[i].localScale;
-		scale.y = y;
+		scale.y = weight * weightCurve[i] + 1;
 		segments[i].localScale = scale;
 	}
 	
@@ -190,7 +183,7 @@ public class CaterpillarBody : MonoBehaviour
 		
 		while(swallowPeriodicallyID == internalID)
 		{
-			StartCoroutine(sallow());
+			StartCoroutine(swallow());
 			yield return new WaitForSeconds(swallowIntervalSpeed);
 		}
 	}
