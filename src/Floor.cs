@@ -7,15 +7,15 @@ public class Floor : MonoBehaviour
 	public virtual void OnFingerDown( ArgumentTouch argumentTouch )
 	{
 		Vector3 destination;
-		Ray fingerPosInWorld;
-		fingerPosInWorld = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
-		RaycastHit reachableObject; 
+		Ray fingerRay;
+		fingerRay = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
+		RaycastHit floorHit; 
 		
 		// Only hits on this floor collider within 100 units count, so other objects in front do
 		// not block the tap.
-		if(this.gameObject.collider.Raycast(fingerPosInWorld, out reachableObject, 100))
+		if(gameObject.collider.Raycast(fingerRay, out floorHit, 100))
 		{
-			destination = reachableObject.point;
+			destination = floorHit.point;
 			
 			StartCoroutine(((CaterpillarAI)GameObject.FindGameObjectWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI))).tappedOnFloor(destination, true));
 		}
