@@ -625,9 +625,9 @@ public class CaterpillarAI : MonoBehaviour
             // The upward speed ramps linearly from 0 to 3 units per second over 3 s and then stays
             // at 3.
             velocity = Tween.Linear(time, 0, targetVelocity, duration);
-            Vector3 _tempVector = this.transform.position;
-            _tempVector.y = this.transform.position.y + velocity * Time.deltaTime;
-            transform.position = _tempVector;
+            Vector3 position = transform.position;
+            position.y = transform.position.y + velocity * Time.deltaTime;
+            transform.position = position;
             balloonAnchor.position = balloonAnchorDuplicate.transform.position;
         
             time += Time.deltaTime;
@@ -637,9 +637,9 @@ public class CaterpillarAI : MonoBehaviour
         bool levelLoadInited = false;
         while (true)
         {
-            Vector3 _tempVector = this.transform.position;
-            _tempVector.y = this.transform.position.y + velocity * Time.deltaTime;
-            transform.position = _tempVector;
+            Vector3 position = transform.position;
+            position.y = transform.position.y + velocity * Time.deltaTime;
+            transform.position = position;
             balloonAnchor.position = balloonAnchorDuplicate.transform.position;
             if (!levelLoadInited)
                 if (Camera.main.WorldToScreenPoint(this.transform.position).y > Screen.height * 0.67f) {
