@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Boo.Lang;
 using System.Collections.Generic;
-using UnityScript.Lang;
 
 /// <summary>
 /// Routes touch and mouse input to objects on the 'UIDialogues' layer under this object's camera,
@@ -56,23 +54,21 @@ public class UIInputController : MonoBehaviour
 			argumentTouches[i].touch = new UIArtificialTouch();
 		}
 		// Button reading needs a tag to search for, so it is switched off when none is set.
-		if ((this.buttonTagName == string.Empty) && this.readGuiButtons)
+		if (buttonTagName == string.Empty && readGuiButtons)
 		{
-			this.readGuiButtons = false;
-			Debug.LogError((object)"You have to specify tag of buttons you want this script to interact with (In the editor, on this GameObject, on this 'UIInputController' script Component)");
+			readGuiButtons = false;
+			Debug.LogError("You have to specify tag of buttons you want this script to interact with (In the editor, on this GameObject, on this 'UIInputController' script Component)");
 		}
 		int indexOfUILayer = LayerMask.NameToLayer("UIDialogues");
-		if (indexOfUILayer == -1)Debug.LogError((object)"Layer 'UIDialogues' doesn't exist. You need to add 'UIDialogues' layer in editor");
+		if (indexOfUILayer == -1)Debug.LogError("Layer 'UIDialogues' doesn't exist. You need to add 'UIDialogues' layer in editor");
 else
 		{
-			int index = 0;
 			// Every child Transform is moved onto the UI layer so the masked raycasts below can
 			// hit it.
 			Component[] allChildren = gameObject.GetComponentsInChildren(typeof(Transform));
-			for (int childCount = allChildren.Length; index < childCount; index++)
+			foreach (Component child in allChildren)
 			{
-				Component allChild = allChildren[index];
-				allChild.gameObject.layer = indexOfUILayer;
+				child.gameObject.layer = indexOfUILayer;
 			}
 			// For example, layer index 8 gives mask 256; the camera then renders only that layer.
 			layerMask = 1 << indexOfUILayer;
@@ -97,7 +93,7 @@ else
 	{
 		Vector2 prevTouchPosition = touches[n].position;
 		float deltaTime = 0.0167f;
-		float prevTime = (float)0;
+		float prevTime = 0;
 		float initTime = Time.realtimeSinceStartup;
 		while (activeTouches[n])
 		{
@@ -129,9 +125,9 @@ else
 	{
 		Vector2 prevMousePosition = mouseArgumentTouch.touch.position;
 		float deltaTime = 0.0167f;
-		float prevTime = (float)0;
+		float prevTime = 0;
 		float initTime = Time.realtimeSinceStartup;
-		while ((this.mouseControl && (Input.touchCount == 0)))
+		while (mouseControl && Input.touchCount == 0)
 		{
 			mouseArgumentTouch.delta = mouseArgumentTouch.touch.position - prevMousePosition;
 			mouseArgumentTouch.delta *= deltaTime * 20;
@@ -155,17 +151,17 @@ else
 	{
 		// Only a single touch can press a GUI button; while a mouse press is active, touches are
 		// ignored.
-		if (((this.readGuiButtons && (Input.touchCount == 1)) && !this.mouseControl))
+		if (readGuiButtons && Input.touchCount == 1 && !mouseControl)
 		{
 			if (Input.GetTouch(0).phase == TouchPhase.Began)
 			{
-				this.tappedButton = this.tappedOnButton();
-				if (this.tappedButton != null)
+				tappedButton = tappedOnButton();
+				if (tappedButton != null)
 				{
 					tappedButton.SendMessage("OnFingerDown");
 				}
 			}
-			if (this.tappedButton != null)
+			if (tappedButton != null)
 			{
 				if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(0).phase == TouchPhase.Stationary)
 				{
@@ -180,12 +176,12 @@ else
 					{
 						tappedButton.SendMessage("OnFingerUpAsButton");
 					}
-					this.tappedButton = null;
+					tappedButton = null;
 				}
 			}
 		}
 		// While a GUI button holds the finger, world objects receive no touch events.
-		if ((((Input.touchCount > 0) && (this.tappedButton == null)) && !this.mouseControl))
+		if (Input.touchCount > 0 && tappedButton == null && !mouseControl)
 		{
 			i = 0;
 			while (i < Input.touchCount)
@@ -194,17 +190,17 @@ else
 				// Touches with a finger id outside the arrays are dropped.
 				if (fingerId < supportedTouches)
 				{
-					this.touches[fingerId] = Input.GetTouch(i);
-					this.activeTouches[fingerId] = true;
+					touches[fingerId] = Input.GetTouch(i);
+					activeTouches[fingerId] = true;
 					if (Input.GetTouch(i).phase == TouchPhase.Began)
 					{
 						// One delta coroutine per finger, started on Began and stopped when its
 						// active flag clears on Ended or Canceled.
-						this.StartCoroutine(this.calculateSmoothDelta(fingerId));
+						StartCoroutine(calculateSmoothDelta(fingerId));
 					}
 					if (Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled)
 					{
-						this.activeTouches[fingerId] = false;
+						activeTouches[fingerId] = false;
 						if (draggedGOs[fingerId] != null)
 						{
 							argumentTouches[fingerId].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
@@ -216,7 +212,7 @@ else
 								draggedGOs[fingerId].SendMessage("OnFingerUp", argumentTouches[fingerId]);
 								Ray ray = camera.ScreenPointToRay(Input.GetTouch(i).position);
 								// Hits are limited to 30 units and to the UI layer.
-								if (Physics.Raycast(ray, out hit, (float)30, layerMask))
+								if (Physics.Raycast(ray, out hit, 30, layerMask))
 								{
 									if (hit.transform.gameObject == draggedGOs[fingerId])
 									{
@@ -225,7 +221,7 @@ else
 								}
 							}
 						}
-						if ((fingerOverGOs[fingerId] != null))
+						if (fingerOverGOs[fingerId] != null)
 						{
 							argumentTouches[fingerId].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
 							argumentTouches[fingerId].touch.fingerId = Input.GetTouch(i).fingerId;
@@ -244,7 +240,7 @@ else
 			// was just cleared.
 			while (i < supportedTouches)
 			{
-				if (this.activeTouches[i])
+				if (activeTouches[i])
 				{
 					argumentTouches[i].touch.deltaPosition = touches[i].deltaPosition;
 					argumentTouches[i].touch.fingerId = touches[i].fingerId;
@@ -253,25 +249,25 @@ else
 					argumentTouches[i].delta = fingerDeltaPositions[i];
 					Ray ray = camera.ScreenPointToRay(touches[i].position);
 					// Hits are limited to 30 units and to the UI layer.
-					if (Physics.Raycast(ray, out hit, (float)30, layerMask))
+					if (Physics.Raycast(ray, out hit, 30, layerMask))
 					{
 						var hitObj = hit.transform.gameObject;
 						if (touches[i].phase == TouchPhase.Began)
 						{
 							argumentTouches[i].touch.worldPosition = hit.point;
 							hitObj.SendMessage("OnFingerDown", argumentTouches[i]);
-							draggedGOs[i] = hitObj as GameObject;
+							draggedGOs[i] = hitObj;
 						}
 						else if (hitObj != draggedGOs[i])
 						{
 							hitObj.SendMessage("OnFingerOver", argumentTouches[i]);
-							if ((fingerOverGOs[i] != hitObj))
+							if (fingerOverGOs[i] != hitObj)
 							{
-								if ((fingerOverGOs[i] != null))
+								if (fingerOverGOs[i] != null)
 								{
 									fingerOverGOs[i].SendMessage("OnFingerOverPassed", argumentTouches[i]);
 								}
-								fingerOverGOs[i] = hitObj as GameObject;
+								fingerOverGOs[i] = hitObj;
 							}
 						}
 					}
@@ -283,13 +279,13 @@ else
 						{
 							draggedGOs[i] = null;
 						}
-						if ((fingerOverGOs[i] != null))
+						if (fingerOverGOs[i] != null)
 						{
 							fingerOverGOs[i].SendMessage("OnFingerOverPassed", argumentTouches[i]);
 							fingerOverGOs[i] = null;
 						}
 					}
-					if ((draggedGOs[i] != null))
+					if (draggedGOs[i] != null)
 					{
 						draggedGOs[i].SendMessage("OnFingerDrag", argumentTouches[i]);
 					}
@@ -298,19 +294,19 @@ else
 			}
 		}
 		// A mouse press only counts when no fingers are down, so touch devices never see both.
-		if ((Input.GetButtonDown("Fire1") && (Input.touchCount == 0)))
+		if (Input.GetButtonDown("Fire1") && Input.touchCount == 0)
 		{
-			this.mouseControl = true;
+			mouseControl = true;
 			mouseArgumentTouch.touch.deltaPosition.x = Input.GetAxis("Mouse X");
 			mouseArgumentTouch.touch.deltaPosition.y = Input.GetAxis("Mouse Y");
 			// 10000 marks the mouse as a pseudo-finger, well above any real touch id.
 			mouseArgumentTouch.touch.fingerId = 10000;
 			mouseArgumentTouch.touch.phase = TouchPhase.Began;
 			mouseArgumentTouch.touch.position = Input.mousePosition;
-			this.StartCoroutine(this.calculateMouseDelta());
+			StartCoroutine(calculateMouseDelta());
 			if (readGuiButtons)
 			{
-				this.tappedButton = this.clickedOnButton();
+				tappedButton = clickedOnButton();
 			}
 			if (tappedButton != null)
 			{
@@ -319,7 +315,7 @@ else
 else
 			{
 				mouseRay = camera.ScreenPointToRay(Input.mousePosition);
-				if (Physics.Raycast(mouseRay, out hit, (float)30, layerMask))
+				if (Physics.Raycast(mouseRay, out hit, 30, layerMask))
 				{
 					mouseArgumentTouch.touch.worldPosition = hit.point;
 					mouseDragGO = hit.transform.gameObject;
@@ -327,7 +323,7 @@ else
 				}
 			}
 		}
-		if ((Input.GetButton("Fire1") && this.mouseControl))
+		if (Input.GetButton("Fire1") && mouseControl)
 		{
 			mouseArgumentTouch.touch.deltaPosition.x = Input.GetAxis("Mouse X");
 			mouseArgumentTouch.touch.deltaPosition.y = Input.GetAxis("Mouse Y");
@@ -350,7 +346,7 @@ else if (mouseDragGO != null)
 				mouseDragGO.SendMessage("OnFingerDrag", mouseArgumentTouch);
 			}
 			mouseRay = camera.ScreenPointToRay(Input.mousePosition);
-			if (Physics.Raycast(mouseRay, out hit, (float)30, layerMask))
+			if (Physics.Raycast(mouseRay, out hit, 30, layerMask))
 			{
 				GameObject mouseHitGO = hit.transform.gameObject;
 				if (mouseHitGO != mouseDragGO)
@@ -374,7 +370,7 @@ else if (mouseOverGO != null)
 		}
 		// Release order: up, then up-as-button if still over the same object, then the over object
 		// is released.
-		if ((Input.GetButtonUp("Fire1") && this.mouseControl))
+		if (Input.GetButtonUp("Fire1") && mouseControl)
 		{
 			mouseArgumentTouch.touch.deltaPosition.x = Input.GetAxis("Mouse X");
 			mouseArgumentTouch.touch.deltaPosition.y = Input.GetAxis("Mouse Y");
@@ -395,7 +391,7 @@ else
 				{
 					mouseDragGO.SendMessage("OnFingerUp", mouseArgumentTouch);
 					var mouseRay = camera.ScreenPointToRay(Input.mousePosition);
-					if ((Physics.Raycast(mouseRay, out hit, (float)30, layerMask) && hit.transform.gameObject == mouseDragGO))
+					if (Physics.Raycast(mouseRay, out hit, 30, layerMask) && hit.transform.gameObject == mouseDragGO)
 					{
 						mouseDragGO.SendMessage("OnFingerUpAsButton", mouseArgumentTouch);
 					}
@@ -413,8 +409,8 @@ else
 			// All mouse state is reset, so the next press starts fresh.
 			mouseDragGO = null;
 			mouseOverGO = null;
-			this.tappedButton = null;
-			this.mouseControl = false;
+			tappedButton = null;
+			mouseControl = false;
 		}
 	}
 
@@ -424,14 +420,12 @@ else
 	public virtual GameObject tappedOnButton()
 	{
 		GameObject topButton = null;
-		GameObject[] buttonsTap = null;
-		buttonsTap = GameObject.FindGameObjectsWithTag(this.buttonTagName) as GameObject[];
-		for (int index = 0, buttonCount = buttonsTap.Length; index < buttonCount; index++)
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
+		foreach (GameObject button in buttons)
 		{
-			GameObject button = buttonsTap[index];
-			if ((button.guiTexture.HitTest(Input.GetTouch(0).position)))
+			if (button.guiTexture.HitTest(Input.GetTouch(0).position))
 			{
-				if ((topButton != null))
+				if (topButton != null)
 				{
 					// On equal z, the first button found stays on top.
 					if (!(button.transform.position.z <= topButton.transform.position.z))
@@ -454,14 +448,12 @@ else
 	public virtual GameObject clickedOnButton()
 	{
 		GameObject topButton = null;
-		GameObject[] buttonsTap = null;
-		buttonsTap = GameObject.FindGameObjectsWithTag(this.buttonTagName) as GameObject[];
-		for (int index = 0, buttonCount = buttonsTap.Length; index < buttonCount; index++)
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
+		foreach (GameObject button in buttons)
 		{
-			GameObject button = buttonsTap[index];
-			if ((button.guiTexture.HitTest(Input.mousePosition)))
+			if (button.guiTexture.HitTest(Input.mousePosition))
 			{
-				if ((topButton != null))
+				if (topButton != null)
 				{
 					if (!(button.transform.position.z <= topButton.transform.position.z))
 					{
