@@ -174,7 +174,7 @@ public class TapAndSwipeController : MonoBehaviour
 
 	public void Update () 
 	{
-		if(TapAndSwipeController.inputEnabled)
+		if(inputEnabled)
 		{
 			if(Input.GetKeyUp(KeyCode.Escape) && registeredUIElements.Count > 0)
 			{
@@ -570,56 +570,54 @@ public class TapAndSwipeController : MonoBehaviour
 	/// </summary>
 	public GameObject tappedOnButton()
 	{
-		GameObject lockButton = null;
-		GameObject[] buttons = null;
-		buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
+		GameObject topButton = null;
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
 
 		foreach(GameObject go in buttons)
 		{
 			if(go.guiTexture.HitTest(Input.GetTouch(0).position))
 			{
-				if(lockButton != null)
+				if(topButton != null)
 				{
-					if(go.transform.position.z > lockButton.transform.position.z)
+					if(go.transform.position.z > topButton.transform.position.z)
 					{
-						lockButton = go;
+						topButton = go;
 					}
 				}
 				else
 				{
-					lockButton = go;
+					topButton = go;
 				}
 			}
 		}
 		
-		return lockButton;
+		return topButton;
 	}
 	
 	public GameObject clickedOnButton()
 	{
-		GameObject lockButton = null;
-		GameObject[] buttons = null;
-		buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
+		GameObject topButton = null;
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
 		
 		foreach(GameObject go in buttons)
 		{
 			if(go.guiTexture.HitTest(Input.mousePosition))
 			{
-				if(lockButton != null)
+				if(topButton != null)
 				{
-					if(go.transform.position.z > lockButton.transform.position.z)
+					if(go.transform.position.z > topButton.transform.position.z)
 					{
-						lockButton = go;
+						topButton = go;
 					}
 				}
 				else
 				{
-					lockButton = go;
+					topButton = go;
 				}
 			}
 		}
 		
-		return lockButton;
+		return topButton;
 	}
 
 	public bool isEveryDraggedGONullOrException()
@@ -667,15 +665,14 @@ public class TapAndSwipeController : MonoBehaviour
 		}
 		
 		// The array is rebuilt on every add; duplicates are rejected by the loop above.
-		List<GameObject> goArray = new List<GameObject>(touchGestureExceptions);
-		goArray.Add(go);
-		touchGestureExceptions = goArray.ToArray();
+		List<GameObject> exceptions = new List<GameObject>(touchGestureExceptions);
+		exceptions.Add(go);
+		touchGestureExceptions = exceptions.ToArray();
 	}
 
 	public bool isPointerOverUIObject(Vector2 screenPosition)
 	{
-		List<RaycastResult> results = null;
-		results = new List<RaycastResult>();
+		List<RaycastResult> results = new List<RaycastResult>();
 		
 		PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
 		pointerEventData.position = screenPosition;
@@ -692,8 +689,7 @@ public class TapAndSwipeController : MonoBehaviour
 			return null;
 		}
 
-		List<RaycastResult> results = null;
-		results = new List<RaycastResult>();
+		List<RaycastResult> results = new List<RaycastResult>();
 		
 		PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
 		pointerEventData.position = screenPosition;
