@@ -63,7 +63,7 @@ public class DragObject : MonoBehaviour
 		initParent = transform.parent;
 
 		// The obstacle sits on a child because the collider for the tap script is there too.
-		navMeshObstacle = (NavMeshObstacle)this.gameObject.GetComponentInChildren(typeof(NavMeshObstacle)); //colider should also be in child cos of the tap script
+		navMeshObstacle = (NavMeshObstacle)gameObject.GetComponentInChildren(typeof(NavMeshObstacle)); //colider should also be in child cos of the tap script
 	}
 
 	public virtual void  OnFingerDown(ArgumentTouch argumentTouch)
@@ -84,7 +84,7 @@ public class DragObject : MonoBehaviour
 		if(navMeshObstacle != null)
 			navMeshObstacle.enabled = false;
 		// The tag marks the shape as held so a pause can send it back.
-		this.gameObject.tag = "DraggedObject";
+		gameObject.tag = "DraggedObject";
 
 		GameObject caterpillar = GameObject.FindGameObjectWithTag("Caterpillar");
 		caterpillar.SendMessage("lookAtObjectOfInterest", transform);
@@ -135,8 +135,7 @@ public class DragObject : MonoBehaviour
 
 		if(alignRotation)
 		{
-			Quaternion rotation;
-			rotation = transform.rotation;
+			Quaternion rotation = transform.rotation;
 			// Each quaternion component is smoothed on its own, so the result is only near unit
 			// length.
 			rotation.x = Mathf.SmoothDamp(transform.rotation.x, targetRotation.x, ref xVelocity, 0.1f); 
@@ -158,7 +157,7 @@ public class DragObject : MonoBehaviour
 		if(!interactable)
 			return;
 		
-		this.gameObject.tag = "Untagged";
+		gameObject.tag = "Untagged";
 
 		if(snappingGO != null)
 		{
@@ -167,7 +166,7 @@ public class DragObject : MonoBehaviour
 			if(fittingSnapPoints.Contains(snappingGO))
 			{			
 				GameObject gameController = GameObject.FindGameObjectWithTag("GameController");
-				gameController.SendMessage("shapePutToHole", new ShapeAndHole(this.gameObject, snappingGO));
+				gameController.SendMessage("shapePutToHole", new ShapeAndHole(gameObject, snappingGO));
 				if(alignRotation)
 					transform.rotation = snappingGO.transform.rotation;
 			}
@@ -189,7 +188,7 @@ public class DragObject : MonoBehaviour
 	
 	public virtual void OnApplicationPause ( bool pauseStatus  )
 	{
-		if(pauseStatus && this.gameObject.tag == "DraggedObject")
+		if(pauseStatus && gameObject.tag == "DraggedObject")
 			StartCoroutine(snapBack());
 		//false: unpause
 	}
@@ -200,24 +199,24 @@ public class DragObject : MonoBehaviour
 		float currentClosestDist = screenSnapDistance * screenSnapDistance;
 		GameObject closestPoint = null;
 
-		Vector2 campoScreenPoint;
+		Vector2 snapPointScreenPos;
 		float newDist;
 
-		foreach(GameObject campo in availableSnapPoints)
+		foreach(GameObject snapPoint in availableSnapPoints)
 		{
-			if( campo.transform.position.y < floorOffset)
+			if( snapPoint.transform.position.y < floorOffset)
 				continue;
 			
-			campoScreenPoint = Camera.main.WorldToScreenPoint(campo.transform.position + dragOffset);
+			snapPointScreenPos = Camera.main.WorldToScreenPoint(snapPoint.transform.position + dragOffset);
 			
-			newDist = (touchPos - campoScreenPoint).sqrMagnitude;
+			newDist = (touchPos - snapPointScreenPos).sqrMagnitude;
 			// A point also counts when the touch is within snap distance sideways and up to
 			// extraSnapAbove snap distances above it.
-			if(newDist < currentClosestDist || (Mathf.Abs(campoScreenPoint.x - touchPos.x) < screenSnapDistance && touchPos.y - campoScreenPoint.y < extraSnapAbove * screenSnapDistance && touchPos.y - campoScreenPoint.y > 0))
+			if(newDist < currentClosestDist || (Mathf.Abs(snapPointScreenPos.x - touchPos.x) < screenSnapDistance && touchPos.y - snapPointScreenPos.y < extraSnapAbove * screenSnapDistance && touchPos.y - snapPointScreenPos.y > 0))
 			{
 				// Capped at the snap radius, so a point taken by the above rule lets no farther one in.
 				currentClosestDist = Mathf.Min(newDist, screenSnapDistance * screenSnapDistance);
-				closestPoint = campo;
+				closestPoint = snapPoint;
 			}
 		}
 		
@@ -242,7 +241,7 @@ public class DragObject : MonoBehaviour
 
 		// Meets the perpendicular bisector of the path with the x-axis to find an arc centre
 		// equally far from both ends.
-		Vector2 xPoint2D = (Vector2)IntersectTest.GetCrossingPoint(Vector2.zero, Vector2.right, dir2D*0.5f, normal2D);
+		Vector2 xPoint2D = IntersectTest.GetCrossingPoint(Vector2.zero, Vector2.right, dir2D*0.5f, normal2D);
 		float xPoint2DNormalizedX = xPoint2D.x / dir2D.x;
 
 		//newPos -> normal2d * 0.5 = intersect with x-axis => where the furthest from the line
@@ -261,7 +260,7 @@ public class DragObject : MonoBehaviour
 		float angle = Vector3.Angle(startVector, targetVector);
 		
 		transform.SetParent(initParent);
-		this.gameObject.tag = "Untagged";
+		gameObject.tag = "Untagged";
 
 		while( time < duration && snapID == internalID)
 		{
@@ -276,7 +275,7 @@ public class DragObject : MonoBehaviour
 
 				normal2D = new Vector2(-dir2D.y, dir2D.x);
 				
-				xPoint2D = (Vector2)IntersectTest.GetCrossingPoint(Vector2.zero, Vector2.right, dir2D*0.5f, normal2D);
+				xPoint2D = IntersectTest.GetCrossingPoint(Vector2.zero, Vector2.right, dir2D*0.5f, normal2D);
 				xPoint2DNormalizedX = xPoint2D.x / dir2D.x;
 
 				xPoint3D = new Vector3(dir3D.x * xPoint2DNormalizedX, -1, dir3D.z * xPoint2DNormalizedX);
