@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Boo.Lang;
-using UnityScript.Lang;
 
 /// <summary>
 /// Overlay that fades to fadeOpacity and tells its parent when tapped or when Escape (the Android
@@ -22,11 +20,9 @@ public class UIFade : MonoBehaviour
 
     public virtual IEnumerator fadeIn()
     {
-        float elapsedTime;
-        float initTime;
-        elapsedTime = 0;
+        float elapsedTime = 0;
         // Uses real time rather than Time.deltaTime so the fade still runs when timeScale is 0.
-        initTime = Time.realtimeSinceStartup;
+        float initTime = Time.realtimeSinceStartup;
         while (elapsedTime < fadeTime) {
             float alpha = QuadOut(elapsedTime, startingFade, fadeOpacity - startingFade, fadeTime);
             Color previousColor = renderer.material.color;
@@ -36,15 +32,14 @@ public class UIFade : MonoBehaviour
             yield return null;
         }
         // Final alpha set exactly, since the loop can stop short of fadeTime.
-        float alpha2 = fadeOpacity;
         Color previousColor2 = renderer.material.color;
-        previousColor2.a = alpha2;
+        previousColor2.a = fadeOpacity;
         renderer.material.color = previousColor2;
     }
 
     public virtual void OnFingerUp()
     {
-        UIFade.print("Fade tapped");
+        print("Fade tapped");
         // The parent must have a fadeTapped receiver; SendMessage by default logs an error if none
         // does.
         transform.parent.gameObject.SendMessage("fadeTapped");
@@ -60,7 +55,7 @@ public class UIFade : MonoBehaviour
     {
         if (Input.GetKeyUp(KeyCode.Escape)) {
             OnFingerUp();
-            UIFade.print("Escape Released");
+            print("Escape Released");
         }
     }
 
