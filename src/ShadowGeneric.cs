@@ -33,7 +33,7 @@ public class ShadowGeneric : MonoBehaviour
 		{
 			
 			transform.localScale = scale;
-			Debug.Log("Shadow scale Fix: " + this.gameObject, this.gameObject);
+			Debug.Log("Shadow scale Fix: " + gameObject, gameObject);
 		}
 		
 		renderer.material.color = tintColor;
@@ -47,21 +47,18 @@ public class ShadowGeneric : MonoBehaviour
 			shadowStrength = (maxStrength * (fadeOffHeight - parentTransform.position.y - heightOffset)) / fadeOffHeight;
 			if(readParentAlpha) shadowStrength = Mathf.Clamp(shadowStrength, 0, parentRenderer.material.color.a);
 			
-			float alpha = Mathf.Clamp(shadowStrength, 0, maxStrength);
 			Color myColor = renderer.material.color;
-			myColor.a = alpha;
+			myColor.a = Mathf.Clamp(shadowStrength, 0, maxStrength);
 			renderer.material.color = myColor;
 			transform.position = parentTransform.position;
-			float y = 0;
 			Vector3 myPosition = transform.position;
-			myPosition.y = y;
+			myPosition.y = 0;
 			transform.position = myPosition;
 		}
 		else
 		{
-			float alpha = 0;
 			Color myColor = renderer.material.color;
-			myColor.a = alpha;
+			myColor.a = 0;
 			renderer.material.color = myColor;
 		}
 	}
