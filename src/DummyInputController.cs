@@ -21,12 +21,10 @@ public class DummyInputController : MonoBehaviour {
 		
 		GameObject keyPressed=null;
 		
-		GameObject[]	keyButtons=null;
-		keyButtons=GameObject.FindGameObjectsWithTag(tag);
+		GameObject[]	keyButtons=GameObject.FindGameObjectsWithTag(tag);
 
 		
-		Vector2 pos= default(Vector2);
-		pos=Input.mousePosition;
+		Vector2 pos=Input.mousePosition;
 		
 		foreach(GameObject testKey in keyButtons){
 			
