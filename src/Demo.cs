@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang;
-using UnityScript.Lang;
 
 [Serializable]
 public class Demo : MonoBehaviour
@@ -11,14 +9,14 @@ public class Demo : MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		MonoBehaviour.print(TextLocalization.GetString("NoInternet"));
-		MonoBehaviour.print(TextLocalization.GetString("BookshelfSwipeUp"));
+		print(TextLocalization.GetString("NoInternet"));
+		print(TextLocalization.GetString("BookshelfSwipeUp"));
 		GameObject.Find("LocalizationInit").SendMessage("switchLanguage", Languages.fr);
-		MonoBehaviour.print(TextLocalization.GetString("NoInternet"));
-		MonoBehaviour.print(TextLocalization.GetString("BookshelfSwipeUp"));
+		print(TextLocalization.GetString("NoInternet"));
+		print(TextLocalization.GetString("BookshelfSwipeUp"));
 		GameObject.Find("LocalizationInit").SendMessage("switchLanguage", Languages.ga);
-		MonoBehaviour.print(TextLocalization.GetString("NoInternet"));
-		MonoBehaviour.print(TextLocalization.GetString("BookshelfSwipeUp"));
+		print(TextLocalization.GetString("NoInternet"));
+		print(TextLocalization.GetString("BookshelfSwipeUp"));
 		GameObject.Find("LocalizationInit").SendMessage("switchLanguage", Languages.en);
 	}
 
