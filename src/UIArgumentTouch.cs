@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityScript.Lang;
 
 /// <summary>
 /// Touch passed as one argument together with its movement delta.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityScript.Lang;
 
 /// <summary>
 /// Plain data copy of a touch that can be made in code, plus a world-space position that Unity's
