@@ -109,8 +109,6 @@ public partial class BookShelfContent : MonoBehaviour
 		{
 			platformForHTTP = "Android.GooglePlay";
 		}
-		textReader = null;
-		fileReader = null;
 		ProductVersion currentVersion = VersionController.Instance.version;
 		fileReader = new FileInfo(Application.persistentDataPath + "/bscache/XMLs/items.xml");
 		if (fileReader != null && fileReader.Exists)
@@ -133,8 +131,6 @@ public partial class BookShelfContent : MonoBehaviour
 			TextAsset itemTextAsset = (TextAsset)Resources.Load(itemsBSXMLPath, typeof(TextAsset));
 			itemsList = parser.Parse(itemTextAsset.text);
 		}
-		textReader = null;
-		fileReader = null;
 		fileReader = new FileInfo(Application.persistentDataPath + "/bscache/XMLs/products.xml");
 		if (fileReader != null && fileReader.Exists)
 		{
@@ -156,7 +152,7 @@ public partial class BookShelfContent : MonoBehaviour
 		}
 		Array tempProducts = new Array();
 		Product tempProduct = null;
-		bool showProduct = default(bool);
+		bool showProduct = false;
 		if (itemsList["Shelf"] == null)
 		{
 			print("Invalid itemsList XML");
@@ -176,8 +172,7 @@ public partial class BookShelfContent : MonoBehaviour
 			{
 				print("--------Listing nodes!!!!!!!!!!!!!-------------");
 			}
-			int productNodeIter = 0;
-			for (productNodeIter = 0; productNodeIter < productsListLength; productNodeIter++)
+			for (int productNodeIter = 0; productNodeIter < productsListLength; productNodeIter++)
 			{
 				productNodes[productNodeIter] = (((productList["Products"] as Array)[0] as Hashtable)["Product"] as Array)[productNodeIter] as XMLNode;
 				if (debugXMLs)
@@ -189,8 +184,7 @@ public partial class BookShelfContent : MonoBehaviour
 			{
 				print("--------Listing nodes end!!!!!!!!!-------------");
 			}
-			int itemsIter = 0;
-			for (itemsIter = 0; itemsIter < itemsListLength; ++itemsIter)
+			for (int itemsIter = 0; itemsIter < itemsListLength; ++itemsIter)
 			{
 				showProduct = true;
 				tempProduct = null;
@@ -435,8 +429,7 @@ public partial class BookShelfContent : MonoBehaviour
 	/// </summary>
 	public virtual XMLNode findProductDetailsNode(string productName, XMLNode[] productNodes)
 	{
-		int productNodesIter = 0;
-		for (productNodesIter = 0; productNodesIter < productNodes.Length; productNodesIter++)
+		for (int productNodesIter = 0; productNodesIter < productNodes.Length; productNodesIter++)
 		{
 			if (object.Equals(productNodes[productNodesIter]["@Name"], productName))
 			{
@@ -449,12 +442,11 @@ public partial class BookShelfContent : MonoBehaviour
 
 	public virtual string getScreenSizedName(string str)
 	{
-		int caseSwitch = screenScale;
-		if (caseSwitch == 2)
+		if (screenScale == 2)
 		{
 			str = str + "@2x";
 		}
-		else if (caseSwitch == 3)
+		else if (screenScale == 3)
 		{
 			str = str + "@4x";
 		}
@@ -472,14 +464,13 @@ public partial class BookShelfContent : MonoBehaviour
 	/// </summary>
 	public virtual int convertIOSLinkToAppleID(string iOSLink)
 	{
-		int appleIDStart = default(int);
-		int i = 0;
+		int appleIDStart = 0;
 		// The bound stops the 6-character window from reading past the end; a match ending exactly
 		// at the last character is not checked.
-		for (i = 0; i < iOSLink.Length - 6; i++)
+		for (int i = 0; i < iOSLink.Length - 6; i++)
 		{
-			string currChar = string.Empty + iOSLink[i] + iOSLink[i + 1] + iOSLink[i + 2] + iOSLink[i + 3] + iOSLink[i + 4] + iOSLink[i + 5];
-			if (currChar == "app/id")
+			string window = string.Empty + iOSLink[i] + iOSLink[i + 1] + iOSLink[i + 2] + iOSLink[i + 3] + iOSLink[i + 4] + iOSLink[i + 5];
+			if (window == "app/id")
 			{
 				appleIDStart = i + 6;
 				// Moving the index to the end stops the loop at the first match.
@@ -487,8 +478,7 @@ public partial class BookShelfContent : MonoBehaviour
 			}
 		}
 		string appleIDStr = string.Empty;
-		int j = 0;
-		for (j = appleIDStart; j < iOSLink.Length; j++)
+		for (int j = appleIDStart; j < iOSLink.Length; j++)
 		{
 			if (isNumber(iOSLink[j]))
 			{
