@@ -129,11 +129,11 @@ public class BookShelfAssetsLoader : MonoBehaviour
 
 		StreamReader streamReader = null;
 
-		System.IO.FileInfo theSourceFile = null;
+		FileInfo theSourceFile = null;
 
 		// Reads whatever copy is on disk, which may be older than the request just made if the
 		// download timed out.
-		theSourceFile = new System.IO.FileInfo( Application.persistentDataPath + "/bscache/XMLs/" + fileName);
+		theSourceFile = new FileInfo( Application.persistentDataPath + "/bscache/XMLs/" + fileName);
 		if( theSourceFile != null && theSourceFile.Exists)
 		{		
 			streamReader = theSourceFile.OpenText();
@@ -252,8 +252,8 @@ public class BookShelfAssetsLoader : MonoBehaviour
 			
 		}//for
         
-        System.IO.FileInfo theSourceFile2 = null;
-        theSourceFile2 = new System.IO.FileInfo( Application.persistentDataPath + "/bscache/XMLs/items.xml");
+        FileInfo theSourceFile2 = null;
+        theSourceFile2 = new FileInfo( Application.persistentDataPath + "/bscache/XMLs/items.xml");
         
         // A missing items.xml forces a copy even when the item list came from the cache.
         if (theSourceFile2 == null || theSourceFile2.Exists == false)
@@ -261,11 +261,11 @@ public class BookShelfAssetsLoader : MonoBehaviour
         
         if (itemsXmlUpdated)
         {
-            theSourceFile2 = new System.IO.FileInfo(Application.persistentDataPath + "/bscache/XMLs/items_PARALEL.xml");
+            theSourceFile2 = new FileInfo(Application.persistentDataPath + "/bscache/XMLs/items_PARALEL.xml");
             if (theSourceFile2 != null && theSourceFile2.Exists)
             {
                 // Overwrites items.xml with the freshly fetched list, replacing any earlier file.
-                System.IO.File.Copy(Application.persistentDataPath + "/bscache/XMLs/items_PARALEL.xml", Application.persistentDataPath + "/bscache/XMLs/items.xml", true);
+                File.Copy(Application.persistentDataPath + "/bscache/XMLs/items_PARALEL.xml", Application.persistentDataPath + "/bscache/XMLs/items.xml", true);
                 bookShelfItemUpdated = true;
             }
         }
@@ -307,12 +307,12 @@ public class BookShelfAssetsLoader : MonoBehaviour
 	/// </summary>
 	public virtual bool isBookShelfUpdated () 
 	{
-		return this.bookShelfUpdated;
+		return bookShelfUpdated;
 	}
 	
 	public virtual  void bookShelfUpdateRecieved () 
 	{
-		this.bookShelfUpdated = false;
+		bookShelfUpdated = false;
 	}
 	
 	/// <summary>
