@@ -302,7 +302,7 @@ public class BookShelfAssetsLoader : MonoBehaviour
 
 	
 	/// <summary>
-	/// Polled by the shelf. The shelf acknowledges with bookShelfUpdateRecieved, which clears the
+	/// Polled by the shelf. The shelf acknowledges with bookShelfUpdateReceived, which clears the
 	/// flag until the next fetch finds changes.
 	/// </summary>
 	public virtual bool isBookShelfUpdated () 
@@ -310,7 +310,7 @@ public class BookShelfAssetsLoader : MonoBehaviour
 		return bookShelfUpdated;
 	}
 	
-	public virtual  void bookShelfUpdateRecieved () 
+	public virtual  void bookShelfUpdateReceived () 
 	{
 		bookShelfUpdated = false;
 	}

@@ -76,7 +76,7 @@ public partial class BookShelfContent : MonoBehaviour
 			if (assetLoaderScript.isBookShelfUpdated())
 			{
 				print("!!!!!!!!!!!!!!!BookShelfUpdated!!!!!!!!!!!!!!");
-				assetLoaderScript.bookShelfUpdateRecieved();
+				assetLoaderScript.bookShelfUpdateReceived();
 				fillProductsArray(true);
 			}
 			yield return new WaitForSeconds(0.5f);
