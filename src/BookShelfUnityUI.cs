@@ -86,7 +86,7 @@ public class BookShelfUnityUI:MonoBehaviour{
 		if(Screen.height>400) screenScale=1f;
 		if(Screen.height>1000) screenScale=2f;
 		
-		float factor=((this.canvasScaler.referenceResolution.y/Screen.height)*screenScale);
+		float factor=((canvasScaler.referenceResolution.y/Screen.height)*screenScale);
 		
 
 		Vector2 sizeHalf=new Vector2();
@@ -102,7 +102,7 @@ public class BookShelfUnityUI:MonoBehaviour{
 
 
 		
-		HorizontalLayoutGroup bookShelfContentPanelLayoutGroup=(HorizontalLayoutGroup)this.contentPanel.gameObject.GetComponent(typeof(HorizontalLayoutGroup));
+		HorizontalLayoutGroup bookShelfContentPanelLayoutGroup=(HorizontalLayoutGroup)contentPanel.gameObject.GetComponent(typeof(HorizontalLayoutGroup));
 
 
 		float bookShelfPanelNewHeight=(256*factor);
@@ -126,7 +126,7 @@ public class BookShelfUnityUI:MonoBehaviour{
 		bookShelfContentPanelLayoutGroup.padding.left=(int)(bookShelfContentPanelLayoutGroup.padding.left*factor);
 		bookShelfContentPanelLayoutGroup.padding.right=(int)(bookShelfContentPanelLayoutGroup.padding.right*factor);
 
-		this.bookShelfPanel.anchoredPosition=Vector2.zero;
+		bookShelfPanel.anchoredPosition=Vector2.zero;
 
 		// Width starts at zero; the layout group and content are left to size the shelf.
 		float bookShelfPanelWidth=0;
@@ -180,7 +180,7 @@ public class BookShelfUnityUI:MonoBehaviour{
 
 		}
 		
-		Image bookShelfBackgroundImage=(Image)this.bookShelfPanel.GetComponent(typeof(Image));
+		Image bookShelfBackgroundImage=(Image)bookShelfPanel.GetComponent(typeof(Image));
 		
 		bookShelfBackgroundImage.sprite=bookShelfBackground;
 		
@@ -231,7 +231,7 @@ public class BookShelfUnityUI:MonoBehaviour{
 			BookShelfItem bookShelfItemScript=(BookShelfItem)bookShelfItem.GetComponent(typeof(BookShelfItem));
 			
 			bookShelfItemScript.productIndex=j;
-			bookShelfItemScript.bookShelf=this.gameObject;
+			bookShelfItemScript.bookShelf=gameObject;
 
 			RawImage myImage=(RawImage)bookShelfItemScript.mainPicture.GetComponent(typeof(RawImage));
 			
@@ -287,12 +287,12 @@ public class BookShelfUnityUI:MonoBehaviour{
 	public virtual void displayParentGate(int productIndex){
 
 		//show the parent gate
-		GameObject parenGateInstance=Instantiate(parentGatePrefab) as GameObject;
+		GameObject parentGateInstance=Instantiate(parentGatePrefab) as GameObject;
 		
-		parenGateInstance.transform.SetParent(canvas,false);
-		parenGateInstance.transform.localScale=Vector3.one;
+		parentGateInstance.transform.SetParent(canvas,false);
+		parentGateInstance.transform.localScale=Vector3.one;
 
-		BookShelfParentGate bookShelfParentGate=(BookShelfParentGate)parenGateInstance.GetComponent(typeof(BookShelfParentGate));
+		BookShelfParentGate bookShelfParentGate=(BookShelfParentGate)parentGateInstance.GetComponent(typeof(BookShelfParentGate));
 
 		bookShelfParentGate.product=products[productIndex];
 	}
@@ -330,10 +330,9 @@ public class BookShelfUnityUI:MonoBehaviour{
 		}
 		
 		//Failsafe if at the end of the loop it has not reached the end value
-		float value=0f;
 		Vector2 tempOrigFinal=bookShelfPanel.anchoredPosition;//Store the default anchoredPosition
 		
-		tempOrigFinal.y=value;
+		tempOrigFinal.y=0f;
 		
 		bookShelfPanel.anchoredPosition=tempOrigFinal;
 	}
