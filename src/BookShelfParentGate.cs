@@ -33,7 +33,7 @@ public class BookShelfParentGate:MonoBehaviour{
 
 			icon.material=iconMaterialInstantiated;
 		}
-		else Destroy(icon.gameObject.transform.parent.gameObject);
+		else Destroy(icon.transform.parent.gameObject);
 
 
 		parentsOnly.text=TextLocalization.GetString("ParentsOnly");
@@ -79,10 +79,10 @@ public class BookShelfParentGate:MonoBehaviour{
 	/// </summary>
 	public virtual void displayNoConnectionDialogue(){
 		GameObject dialogue=Instantiate(noInternetPrefab) as GameObject;
-		dialogue.transform.SetParent(this.transform.parent,false);
+		dialogue.transform.SetParent(transform.parent,false);
 		dialogue.transform.localScale=Vector3.one;
 
-		Destroy(this.gameObject);
+		Destroy(gameObject);
 	}
 
 
