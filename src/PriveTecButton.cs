@@ -27,23 +27,17 @@ public class PriveTecButton : MonoBehaviour
     /// </summary>
     public virtual void Awake()
     {
-        float a;
         Color previousColor1;
-        float b;
         Color previousColor2;
-        float c;
         Color previousColor3;
-        a = 0;
         previousColor1 = glowGuiTexture.color;
-        previousColor1.a = a;
+        previousColor1.a = 0;
         glowGuiTexture.color = previousColor1;
-        b = 0;
         previousColor2 = guiTexture.color;
-        previousColor2.a = b;
+        previousColor2.a = 0;
         guiTexture.color = previousColor2;
-        c = 0;
         previousColor3 = moreFromGuiText.color;
-        previousColor3.a = c;
+        previousColor3.a = 0;
         moreFromGuiText.color = previousColor3;
     }
 
@@ -75,7 +69,7 @@ public class PriveTecButton : MonoBehaviour
         float startValue1;
         float differenceInValue1;
         float totalTime1;
-        if (!(bouncing)) {
+        if (!bouncing) {
             bounceID++;
             currentBounceID = bounceID;
             bouncing = true;
@@ -138,9 +132,8 @@ public class PriveTecButton : MonoBehaviour
                     yield return null;
                 }
                 // Snaps to exactly 10, since the last eased frame may stop short of the end value.
-                float mainY3 = 10;
                 Rect previousPixelInset5 = guiTexture.pixelInset;
-                previousPixelInset5.y = mainY3;
+                previousPixelInset5.y = 10;
                 guiTexture.pixelInset = previousPixelInset5;
                 Rect previousPixelInset6 = glowGuiTexture.pixelInset;
                 previousPixelInset6.y = guiTexture.pixelInset.y - glowY;
@@ -155,9 +148,8 @@ public class PriveTecButton : MonoBehaviour
             }
             // Reached only after a tap; restores rest positions and clears bouncing so bounce can
             // be started again.
-            float mainY4 = 10;
             Rect previousPixelInset7 = guiTexture.pixelInset;
-            previousPixelInset7.y = mainY4;
+            previousPixelInset7.y = 10;
             guiTexture.pixelInset = previousPixelInset7;
             Rect previousPixelInset8 = glowGuiTexture.pixelInset;
             previousPixelInset8.y = guiTexture.pixelInset.y - glowY;
@@ -191,16 +183,14 @@ public class PriveTecButton : MonoBehaviour
         // glow starts before glowTweenValue rises, so the glow fades in with the button instead of
         // popping.
         StartCoroutine_Auto(glow());
-        float alpha = 1;
         Color previousColor = moreFromGuiText.color;
-        previousColor.a = alpha;
+        previousColor.a = 1;
         moreFromGuiText.color = previousColor;
         // The shadow exists only after adjustPosAndScale; it gets 30% alpha against the label's
         // full alpha.
         if (moreFromGuiTextShadow != null) {
-            float alpha2 = 0.3f;
             Color previousColor2 = moreFromGuiTextShadow.guiText.color;
-            previousColor2.a = alpha2;
+            previousColor2.a = 0.3f;
             moreFromGuiTextShadow.guiText.color = previousColor2;
         }
         while (elapsedTime < totalTime) {
@@ -215,9 +205,8 @@ public class PriveTecButton : MonoBehaviour
         // Final values set outright, because the loop exits with elapsedTime under 1 and never
         // reaches the end value.
         glowTweenValue = 1;
-        float alpha4 = 0.5f;
         Color previousColor4 = guiTexture.color;
-        previousColor4.a = alpha4;
+        previousColor4.a = 0.5f;
         guiTexture.color = previousColor4;
     }
 
@@ -247,7 +236,6 @@ public class PriveTecButton : MonoBehaviour
     public virtual void adjustPosAndScale()
     {
         float originalWidth;
-        float alpha = 0;
         Color previousColor = glowGuiTexture.color;
         float height;
         Rect previousPixelInset;
@@ -255,7 +243,6 @@ public class PriveTecButton : MonoBehaviour
         Rect previousPixelInset2;
         float posX;
         Rect previousPixelInset3;
-        int posY;
         Rect previousPixelInset4;
         float glowWid;
         Rect previousPixelInset5;
@@ -269,7 +256,7 @@ public class PriveTecButton : MonoBehaviour
         Vector3 previousLocalPosition;
         float posYTextShadow;
         Vector2 previousPixelOffset;
-        previousColor.a = alpha;
+        previousColor.a = 0;
         glowGuiTexture.color = previousColor;
         height = Screen.height * size;
         previousPixelInset = guiTexture.pixelInset;
@@ -284,9 +271,8 @@ public class PriveTecButton : MonoBehaviour
         previousPixelInset3 = guiTexture.pixelInset;
         previousPixelInset3.x = posX;
         guiTexture.pixelInset = previousPixelInset3;
-        posY = 10;
         previousPixelInset4 = guiTexture.pixelInset;
-        previousPixelInset4.y = posY;
+        previousPixelInset4.y = 10;
         guiTexture.pixelInset = previousPixelInset4;
         glowGuiTexture.pixelInset = guiTexture.pixelInset;
         originalWidth = guiTexture.pixelInset.width;
