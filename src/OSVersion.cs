@@ -6,7 +6,6 @@ public static partial class OSVersion {
 	/// </summary>
 	public static float GetIOSVersion (string iOSVerName) {
 		float iOSVerFloat = -1.0f;
-		int iOSVerInt = -1;
 		string buffer = string.Empty;
 		int i;
 		
