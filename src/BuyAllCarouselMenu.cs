@@ -168,7 +168,7 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 		Debug.Log("Tapped BuyAll");
 
 		IAPManager.Instance.requestedIAPElement = IAPManager.Instance.iapElementsDict["BuyAll"];
-		UIMenu.Instance.DisplayIAPPArentGate();
+		UIMenu.Instance.DisplayIAPParentGate();
 	}
 
 	public void RestorePurchasesTapped(){

@@ -65,7 +65,7 @@ public class TwoOptionsPanel : MonoBehaviour
         // purchase starts.
         IAPManager.Instance.requestedIAPElement = IAPManager.Instance.iapElementsDict ["BuyAll"];
 
-        UIMenu.Instance.DisplayIAPPArentGate ();
+        UIMenu.Instance.DisplayIAPParentGate ();
     }
 
     public void BuyIAPButtonTapped ()
@@ -74,7 +74,7 @@ public class TwoOptionsPanel : MonoBehaviour
 
         IAPManager.Instance.requestedIAPElement = IAPManager.Instance.iapElementsDict [initRequestedIAPItemKey];
 
-        UIMenu.Instance.DisplayIAPPArentGate ();
+        UIMenu.Instance.DisplayIAPParentGate ();
     }
 
     public void RestorePurchasesTapped ()

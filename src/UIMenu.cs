@@ -70,7 +70,7 @@ public class UIMenu : MonoBehaviour
         // Instance is set in Awake so that other objects' Start methods can reach it. The object
         // survives scene loads, so this singleton lives for the whole app.
         Instance = this;
-        DontDestroyOnLoad (this.gameObject);
+        DontDestroyOnLoad (gameObject);
         openDialogues = new List<GameObject> ();
     }
 
@@ -228,7 +228,7 @@ public class UIMenu : MonoBehaviour
         mainMenuRect.offsetMax = mainMenuRect.offsetMax.WithYSetTo (0);
     }
 
-    public void DisplayIAPPArentGate ()
+    public void DisplayIAPParentGate ()
     {
         // While a purchase is running, a progress panel is shown instead of a second parent gate.
         if (IAPManager.Instance.purchaseInProgress) {
@@ -260,17 +260,17 @@ public class UIMenu : MonoBehaviour
         purchaseFailedGO.transform.SetParent (canvasRect, false);
     }
 
-    public void RegisterDialogue (GameObject gialogueGO)
+    public void RegisterDialogue (GameObject dialogueGO)
     {
         // Duplicates are ignored, so each dialogue occupies one stack slot.
-        if (!openDialogues.Contains (gialogueGO))
-            openDialogues.Add (gialogueGO);
+        if (!openDialogues.Contains (dialogueGO))
+            openDialogues.Add (dialogueGO);
     }
 
-    public void UnregisterDialogue (GameObject gialogueGO)
+    public void UnregisterDialogue (GameObject dialogueGO)
     {
-        if (openDialogues.Contains (gialogueGO))
-            openDialogues.Remove (gialogueGO);
+        if (openDialogues.Contains (dialogueGO))
+            openDialogues.Remove (dialogueGO);
         // Trailing destroyed entries are trimmed, so Update finds a live dialogue on top whenever
         // one exists.
         while (openDialogues.Count > 0 && openDialogues [openDialogues.Count - 1] == null) {
