@@ -54,7 +54,7 @@ public class TwoOptionsPanel : MonoBehaviour
 
         // Registering puts this panel on the dialogue stack, so the back key in UIMenu.Update
         // closes it through fadeTapped.
-        UIMenu.Instance.RegisterDialogue (this.gameObject);
+        UIMenu.Instance.RegisterDialogue (gameObject);
     }
 
     public void BuyAllButtonTapped ()
@@ -96,9 +96,9 @@ public class TwoOptionsPanel : MonoBehaviour
     {
         UIMenu.Instance.ResetMainMenuRect ();
 
-        UIMenu.Instance.UnregisterDialogue (this.gameObject);
+        UIMenu.Instance.UnregisterDialogue (gameObject);
 
-        Destroy (this.gameObject);
+        Destroy (gameObject);
     }
 
 }
