@@ -74,10 +74,10 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 		Destroy(breadcrumbToggle.gameObject);
 	}
 	
-    public IEnumerator DoCarousel(int p){
+    public IEnumerator DoCarousel(int startIndex){
 		doCarouselID++;
 		int internalID = doCarouselID;
-		int index = p;
+		int index = startIndex;
 
 		float startTime = 0;
 
@@ -100,9 +100,8 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 			// above it.
 			activeImage.rectTransform.SetAsFirstSibling();
 			activeImage.sprite = carouselSprites[index%carouselSprites.Length];
-			float a = 1;
 			Color c = activeImage.color;
-			c.a = a;
+			c.a = 1;
 			activeImage.color = c;
 			
 			startTime = Time.realtimeSinceStartup;
@@ -111,11 +110,10 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 				toggles[i].isOn = i== (index%carouselSprites.Length);
 			
 			while(Time.realtimeSinceStartup - startTime < fadeDuration && doCarouselID == internalID){
-				float alph;
 				c = inactiveImage.color;
 				// Alpha goes from 1 to 0 over fadeDuration; with 0.67, about 0.335 seconds in
 				// gives 0.5.
-				c.a = alph = Mathf.Lerp(1, 0, (Time.realtimeSinceStartup-startTime)/fadeDuration);
+				c.a = Mathf.Lerp(1, 0, (Time.realtimeSinceStartup-startTime)/fadeDuration);
 				inactiveImage.color = c;
 				
 				yield return null;
@@ -138,13 +136,13 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 		// Waits one frame so the layout has sized the rects before they are measured.
 		yield return null;
 
-		float p = 0;
+		float sectionsHeight = 0;
 		for(int i = 0; i < vertSpaceRects.Length; i++)
-			p += vertSpaceRects[i].sizeDelta.y;
+			sectionsHeight += vertSpaceRects[i].sizeDelta.y;
 
 		// Height is the sum of the sections, plus spacing between each pair, plus top and bottom
 		// padding.
-		float newHeight = p  + 
+		float newHeight = sectionsHeight + 
 			mainPanelLayoutGroup.spacing*(vertSpaceRects.Length - 1) +
 			mainPanelLayoutGroup.padding.top + mainPanelLayoutGroup.padding.bottom
 		;
@@ -156,8 +154,7 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 		float yMax = UIMenu.Instance.canvasScaler.referenceResolution.y-30f;
 
 		if(mainPanelRect.sizeDelta.y > yMax){
-			float height = yMax;
-			mainPanelRect.sizeDelta = new Vector2(mainPanelRect.sizeDelta.x, height);
+			mainPanelRect.sizeDelta = new Vector2(mainPanelRect.sizeDelta.x, yMax);
 		} else {
 			scrollRect.verticalScrollbar.gameObject.SetActive(false);
 			scrollRect.enabled = false;
@@ -199,7 +196,7 @@ public class BuyAllCarouselMenu : MonoBehaviour {
 
 		string bullets = TextLocalization.GetString("BuyAll_Bullets");
 		// Bullets come as one string separated by '#'; each becomes a copy of the template row.
-		string[] bulletStringArr = bullets.Split("#"[0]);
+		string[] bulletStringArr = bullets.Split('#');
 
 		for(int i = 0; i < bulletStringArr.Length; i++){
 			RectTransform rt = Instantiate(bulletPointRect) as RectTransform;
