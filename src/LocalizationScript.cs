@@ -26,12 +26,12 @@ public class LocalizationScript : MonoBehaviour
     /// </summary>
     public virtual void Awake()
     {
-        DontDestroyOnLoad(this.gameObject);
-        SystemLanguage mysl;
+        DontDestroyOnLoad(gameObject);
+        SystemLanguage systemLanguage;
         // These product versions default to Japanese unless the player has stored a choice.
         if ((versionController.version == ProductVersion.iOS_SE || versionController.version == ProductVersion.Google_SE))
         {
-            this.overrideLanguage = true;
+            overrideLanguage = true;
             language = Languages.ja;
         }
         // A stored player choice takes priority over the override and the system language.
@@ -48,9 +48,9 @@ public class LocalizationScript : MonoBehaviour
             {
                 langTagName = "pt-BR";
             }
-            Debug.LogWarning((object)("User select '" + langTagName + "' language, loading '" + langTagName + "' strings..."));
+            Debug.LogWarning("User select '" + langTagName + "' language, loading '" + langTagName + "' strings...");
         }
-else if (this.overrideLanguage)
+else if (overrideLanguage)
         {
             langTagName = language.ToString();
             if (langTagName == "zh_Hans")
@@ -64,60 +64,60 @@ else if (this.overrideLanguage)
         }
 else
         {
-            mysl = Application.systemLanguage;
-            if (mysl == SystemLanguage.English)
+            systemLanguage = Application.systemLanguage;
+            if (systemLanguage == SystemLanguage.English)
             {
                 langTagName = Languages.en.ToString();
             }
-else if (mysl == SystemLanguage.French)
+else if (systemLanguage == SystemLanguage.French)
             {
                 langTagName = Languages.fr.ToString();
             }
-else if (mysl == SystemLanguage.Italian)
+else if (systemLanguage == SystemLanguage.Italian)
             {
                 langTagName = Languages.it.ToString();
             }
-else if (mysl == SystemLanguage.German)
+else if (systemLanguage == SystemLanguage.German)
             {
                 langTagName = Languages.de.ToString();
             }
-else if (mysl == SystemLanguage.Spanish)
+else if (systemLanguage == SystemLanguage.Spanish)
             {
                 langTagName = Languages.es.ToString();
             }
-else if (mysl == SystemLanguage.Danish)
+else if (systemLanguage == SystemLanguage.Danish)
             {
                 langTagName = Languages.da.ToString();
             }
-else if (mysl == SystemLanguage.Japanese)
+else if (systemLanguage == SystemLanguage.Japanese)
             {
                 langTagName = Languages.ja.ToString();
             }
-else if (mysl == SystemLanguage.Korean)
+else if (systemLanguage == SystemLanguage.Korean)
             {
                 langTagName = Languages.ko.ToString();
             }
-else if (mysl == SystemLanguage.Chinese)
+else if (systemLanguage == SystemLanguage.Chinese)
             {
                 langTagName = "zh-Hans";
             }
-else if (mysl == SystemLanguage.Portuguese)
+else if (systemLanguage == SystemLanguage.Portuguese)
             {
                 langTagName = "pt-BR";
             }
-else if (mysl == SystemLanguage.Polish)
+else if (systemLanguage == SystemLanguage.Polish)
             {
                 langTagName = Languages.pl.ToString();
             }
-else if (mysl == SystemLanguage.Russian)
+else if (systemLanguage == SystemLanguage.Russian)
             {
                 langTagName = Languages.ru.ToString();
             }
-else if (mysl == SystemLanguage.Turkish)
+else if (systemLanguage == SystemLanguage.Turkish)
             {
                 langTagName = Languages.tu.ToString();
             }
-else if (mysl == SystemLanguage.Arabic)
+else if (systemLanguage == SystemLanguage.Arabic)
             {
                 langTagName = Languages.ar.ToString();
             }
@@ -125,7 +125,7 @@ else
             {
                 // fallback to English
                 langTagName = Languages.en.ToString();
-                Debug.LogError((object)("Defaulting to English, because " + UnityEngine.Application.systemLanguage.ToString() + " is not added to the enum list of 'languages' in this script."));
+                Debug.LogError("Defaulting to English, because " + Application.systemLanguage.ToString() + " is not added to the enum list of 'languages' in this script.");
             }
         }
         // Must be set before strings are loaded, so GetLocalisedName agrees with the loaded text.
@@ -133,9 +133,9 @@ else
 
         XMLNode xmlNode = null;
         var parser = new XMLParser();
-        xmlNode = parser.Parse(this.xmlDoc.text);
+        xmlNode = parser.Parse(xmlDoc.text);
         if (xmlNode["strings"] == null)
-            Debug.LogError((object)"Bad XML Document. There is no 'strings' root node!");
+            Debug.LogError("Bad XML Document. There is no 'strings' root node!");
         else
         {
             // Reads the string nodes under the first 'strings' element.
@@ -143,7 +143,7 @@ else
             var stringNodes = xmlStringNodes.ToBuiltin(typeof(XMLNode)) as XMLNode[];
             if (stringNodes.Length < 1)
             {
-                Debug.LogError((object)"Bad XML Document. There are no 'string' nodes!");
+                Debug.LogError("Bad XML Document. There are no 'string' nodes!");
             }
             else
             {
@@ -172,7 +172,7 @@ else
                             strings = xmlStringNode["en"] as UnityScript.Lang.Array;
                             strTranslated = (strings[0] as XMLNode)["_text"] as string;
                             allStrings.Add(strID, strTranslated);
-                            Debug.LogError((object)("'" + strID + "' doesn't have a '" + langTagName + "' string, falling back to English!"));
+                            Debug.LogError("'" + strID + "' doesn't have a '" + langTagName + "' string, falling back to English!");
                         }
                     }
                 }
@@ -186,7 +186,7 @@ else
     public virtual void switchLanguage(Languages lang)
     {
         PlayerPrefs.SetString("TextLocalization", lang.ToString());
-        this.Awake();
+        Awake();
     }
 
     public virtual void Main()
