@@ -17,12 +17,12 @@ public static class TextLocalization
 		string str;
 		if (LocalizationScript.allStrings == null)
 		{
-			Debug.LogError((object)"Bad XML Document or Localization not initialized!!!");
+			Debug.LogError("Bad XML Document or Localization not initialized!!!");
 			str = string.Empty;
 		}
 		else if (LocalizationScript.allStrings.ContainsKey(stringID) == false)
 		{
-			Debug.LogError((object)("There is no '" + stringID + "' key in the XML document."));
+			Debug.LogError("There is no '" + stringID + "' key in the XML document.");
 			str = string.Empty;
 		}
 else
@@ -32,7 +32,7 @@ else
 				str = tmp;
 			else
 			{
-				Debug.LogError((object)("There is '" + stringID + "' key in the XML document but the string is empty!"));
+				Debug.LogError("There is '" + stringID + "' key in the XML document but the string is empty!");
 				str = string.Empty;
 			}
 		}
