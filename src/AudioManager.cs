@@ -79,11 +79,11 @@ public class AudioManager : MonoBehaviour {
 	}
 	
 	public void  PlayOneShotRandom ( string[] clipPaths ,   float volume ){
-		int randomNumberPicked = UnityEngine.Random.Range(0, clipPaths.Length);
+		int randomNumberPicked = Random.Range(0, clipPaths.Length);
 		// Rerolls until the index differs from the previous pick, so the same clip never plays
 		// twice in a row when there is more than one.
 		while(randomNumberPicked == lastRandomNumber && clipPaths.Length > 1){
-			randomNumberPicked = UnityEngine.Random.Range(0, clipPaths.Length);
+			randomNumberPicked = Random.Range(0, clipPaths.Length);
 		}
 		lastRandomNumber = randomNumberPicked;
 		PlayOneShot( clipPaths[randomNumberPicked], volume);
