@@ -24,7 +24,6 @@ public class SplahScreen : MonoBehaviour {
 		int animFadeID = fadeID;
 
 		float elapsed = 0;
-		float currA = 0;
 		int i = 0;
 
 		while (elapsed < duration && fadeID == animFadeID) {
@@ -32,8 +31,7 @@ public class SplahScreen : MonoBehaviour {
 				var color = splashGraphics[i].color;
 				// The curve always runs from alpha 1 down to 0, whatever targetAlpha is;
 				// targetAlpha is only applied once the loop ends.
-				currA = Tween.QuadOut(elapsed, 1, -1, duration);
-				color.a = currA;
+				color.a = Tween.QuadOut(elapsed, 1, -1, duration);
 				splashGraphics[i].color = color;
 			}
 			elapsed += Time.deltaTime;
@@ -45,8 +43,7 @@ public class SplahScreen : MonoBehaviour {
 
 		for (i = 0; i < splashGraphics.Length; i++) {
 			var color = splashGraphics[i].color;
-			currA = targetAlpha;
-			color.a = currA;
+			color.a = targetAlpha;
 			splashGraphics[i].color = color;
 		}
 	}
@@ -90,7 +87,7 @@ public class SplahScreen : MonoBehaviour {
             splashGraphics[0].gameObject.SetActive(false);
             splashGraphics[1].gameObject.SetActive(true);
             Color color = splashGraphics[1].color;
-            float currA = color.a = 1f;
+            color.a = 1f;
             splashGraphics[1].color = color;
             splashGraphics[2].gameObject.SetActive(false);
             splashGraphics[3].gameObject.SetActive(false);
