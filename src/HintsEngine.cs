@@ -62,7 +62,7 @@ public class HintsEngine : MonoBehaviour
 		
 		Vector2 midpoint;
 		float aCoeff;
-		float time = Time.time;
+		float startTime = Time.time;
 		float deltaTime = 0;
 		
 		while(deltaTime < 5 && draggedGO != null && draggedGO.tag != "DraggedObject")
@@ -95,27 +95,25 @@ public class HintsEngine : MonoBehaviour
 				pivotPt += (Vector2)fromGameCoord;
 			}
 			
-			float fromToArcLength = Vector2.Angle((Vector2)(fromGameCoord - (Vector3)pivotPt), (Vector2)(toGameCoord - (Vector3)pivotPt));
-			float arcLength = fromToArcLength * 0.0174532925F * vectorMagn;
+			float arcAngle = Vector2.Angle((Vector2)(fromGameCoord - (Vector3)pivotPt), (Vector2)(toGameCoord - (Vector3)pivotPt));
+			float arcLength = arcAngle * Mathf.Deg2Rad * vectorMagn;
 			float neededPairCount = arcLength * dotDensity;
 			if(neededPairCount > dotPool.Length) neededPairCount = dotPool.Length;
 			
-			float angle = fromToArcLength / neededPairCount;
+			float angle = arcAngle / neededPairCount;
 			
 			if(fromGameCoord.x < toGameCoord.x && fromGameCoord.y > toGameCoord.y
 				|| fromGameCoord.x >= toGameCoord.x && fromGameCoord.y <= toGameCoord.y)
 			{
-				angle*=1;// positive
 				vectorMagn*=-1; // negative
 			}
 			else
 			{
 				angle*=-1; // negative
-				vectorMagn*=1;// positive
 			}
 			
 			float alphaTarget;
-			float sinus12;
+			float fadeProgress;
 			float colorMagn;
 			Vector3 myRot;
 			if(fromGameCoord.y < toGameCoord.y)
@@ -128,13 +126,13 @@ public class HintsEngine : MonoBehaviour
 					dotPool[pairCnt].transform.position = pivotPt + (Vector2)myRot;
 					
 					alphaTarget = Tween.QuadInOut(Mathf.Clamp(deltaTime, 0, 3.5f) - 1.5f, 0, 1, 2);
-					sinus12 = Tween.Linear(deltaTime - 1.5f, 0, 1, 1.75f);
-					colorMagn = pairCnt * 1f/neededPairCount;
+					fadeProgress = Tween.Linear(deltaTime - 1.5f, 0, 1, 1.75f);
+					colorMagn = pairCnt/neededPairCount;
 					
 					if(colorMagn < alphaTarget && deltaTime > 1.5f)
 					{
 						Color myColor = dotPool[pairCnt].renderer.material.color;
-						myColor.a = 1 - sinus12 + colorMagn;
+						myColor.a = 1 - fadeProgress + colorMagn;
 						dotPool[pairCnt].renderer.material.color = myColor;
 					}
 					else
@@ -146,9 +144,9 @@ public class HintsEngine : MonoBehaviour
 				}
 				
 				if(fromGameCoord.x < toGameCoord.x)
-					drawHand(5f - deltaTime, pivotPt, -fromToArcLength, vectorMagn);
+					drawHand(5f - deltaTime, pivotPt, -arcAngle, vectorMagn);
 				else
-					drawHand(5f - deltaTime, pivotPt, fromToArcLength, vectorMagn);
+					drawHand(5f - deltaTime, pivotPt, arcAngle, vectorMagn);
 			}
 			else
 			{
@@ -160,13 +158,13 @@ public class HintsEngine : MonoBehaviour
 					dotPool[pairCnt].transform.position = pivotPt + (Vector2)myRot;
 					
 					alphaTarget = Tween.QuadInOut(Mathf.Clamp(deltaTime, 0, 3.5f) - 1.5f, 0, 1, 2);
-					sinus12 = Tween.Linear(deltaTime - 1.5f, 0, 1, 1.75f);
-					colorMagn = (neededPairCount - pairCnt)*1f/neededPairCount;
+					fadeProgress = Tween.Linear(deltaTime - 1.5f, 0, 1, 1.75f);
+					colorMagn = (neededPairCount - pairCnt)/neededPairCount;
 					
 					if(colorMagn < alphaTarget && deltaTime > 1.5f)
 					{
 						Color myColor = dotPool[pairCnt].renderer.material.color;
-						myColor.a = 1 - sinus12 + colorMagn;
+						myColor.a = 1 - fadeProgress + colorMagn;
 						dotPool[pairCnt].renderer.material.color = myColor;
 					}
 					else
@@ -178,9 +176,9 @@ public class HintsEngine : MonoBehaviour
 				}
 				
 				if(fromGameCoord.x < toGameCoord.x)
-					drawHand(deltaTime, pivotPt, fromToArcLength, vectorMagn);
+					drawHand(deltaTime, pivotPt, arcAngle, vectorMagn);
 				else
-					drawHand(deltaTime, pivotPt, -fromToArcLength, vectorMagn);
+					drawHand(deltaTime, pivotPt, -arcAngle, vectorMagn);
 			}
 			
 			for(pairCnt = ((int)neededPairCount); pairCnt < dotPool.Length; ++ pairCnt)
@@ -190,7 +188,7 @@ public class HintsEngine : MonoBehaviour
 				dotPool[pairCnt].transform.position = dotPosition;
 			}
 			
-			deltaTime = Time.time - time;
+			deltaTime = Time.time - startTime;
 			yield return null;
 		}
 		
@@ -212,23 +210,20 @@ public class HintsEngine : MonoBehaviour
 	{
 		if (time < 1)
 		{	
-			float alpha = time;
 			Color myColor = objectRenderer.material.color;
-			myColor.a = alpha;
+			myColor.a = time;
 			objectRenderer.material.color = myColor;
 		}
 		else if(time < 4)
 		{
-			float alpha = 1;
 			Color myColor = objectRenderer.material.color;
-			myColor.a = alpha;
+			myColor.a = 1;
 			objectRenderer.material.color = myColor;
 		}
 		else
 		{
-			float alpha = 5-time;
 			Color myColor = objectRenderer.material.color;
-			myColor.a = alpha;
+			myColor.a = 5-time;
 			objectRenderer.material.color = myColor;
 		}
 	}
