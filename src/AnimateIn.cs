@@ -7,13 +7,6 @@ using System.Collections;
 [System.Serializable]
 public class AnimateIn : MonoBehaviour 
 {
-	public AnimateIn()//<-- constructor
-	{
-		animateFrom = 0.67f;
-		duration = 0.3f;
-		overshoot = 1.7f;
-	}
-	
 	public float animateFrom = 0.67f;
 	public float duration = 0.3f;
 	public float overshoot = 1.7f;
@@ -24,19 +17,19 @@ public class AnimateIn : MonoBehaviour
 	}
 
 	
-	public virtual System.Collections.IEnumerator animateIn (){
+	public virtual IEnumerator animateIn (){
 		animateInID++;
 		int internalAnimID = animateInID;
 	
-		RectTransform rectTransform = this.gameObject.GetComponent(typeof(RectTransform)) as RectTransform;
-		float changeInValue = 1-this.animateFrom;
+		RectTransform rectTransform = gameObject.GetComponent(typeof(RectTransform)) as RectTransform;
+		float changeInValue = 1-animateFrom;
 		float time = 0;
 		// Uses real time so the pop still plays when timeScale is 0.
 		float startTime = Time.realtimeSinceStartup;
 		
-		while(time < this.duration && animateInID == internalAnimID)
+		while(time < duration && animateInID == internalAnimID)
 		{
-			rectTransform.localScale = Vector3.one*Tween.BackOut(time, this.animateFrom, changeInValue, this.duration, this.overshoot);
+			rectTransform.localScale = Vector3.one*Tween.BackOut(time, animateFrom, changeInValue, duration, overshoot);
 			
 			time = Time.realtimeSinceStartup - startTime;
 			yield return null;
