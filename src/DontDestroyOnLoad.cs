@@ -7,6 +7,6 @@ public class DontDestroyOnLoad : MonoBehaviour
 	public virtual void Awake()
 	{
 		// Keeps this object alive across scene loads.
-		DontDestroyOnLoad(this.gameObject);
+		DontDestroyOnLoad(gameObject);
 	}
 }

@@ -13,15 +13,15 @@ public class LocalizedText:MonoBehaviour{
 		// An empty key leaves the texts unchanged.
 		if(string.IsNullOrEmpty(key)) return;
 
-		if(this.texts==null ||  this.texts.Length==0){
+		if(texts==null ||  texts.Length==0){
 			Text text=(Text)gameObject.GetComponent(typeof(Text));
 			
 			if(text!=null) texts=new Text[]{text};
 		}
 		
-		string str=TextLocalization.GetString(this.key);
+		string str=TextLocalization.GetString(key);
 		
-		for(int i=0;!ReferenceEquals(this.texts,null) && i<this.texts.Length;i++)texts[i].text=str;
+		for(int i=0;!ReferenceEquals(texts,null) && i<texts.Length;i++)texts[i].text=str;
 
 	}
 
