@@ -3,10 +3,6 @@ using UnityEngine;
 [System.Serializable]
 public class ExitDialogue:MonoBehaviour{
 
-	public ExitDialogue(){
-
-	}
-
 	public virtual void Start(){
 		UIMenu.Instance.RegisterDialogue(gameObject);
 

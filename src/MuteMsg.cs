@@ -2,11 +2,6 @@ using UnityEngine;
 
 [System.Serializable]
 public class MuteMsg:MonoBehaviour{
-	public MuteMsg () {
-
-
-	}
-
 	public virtual void Start () {
 	
 	}

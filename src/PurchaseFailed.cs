@@ -3,7 +3,6 @@ using UnityEngine;
 [System.Serializable]
 public class PurchaseFailed : MonoBehaviour {
 	
-	public PurchaseFailed (){}
 	public virtual void Update (){
 		// Fires on release, so holding the back key does not close it repeatedly.
 		if(Input.GetKeyUp(KeyCode.Escape)){
