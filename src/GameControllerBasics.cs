@@ -51,8 +51,8 @@ public class GameControllerBasics : MonoBehaviour
 	}
 
 	public virtual IEnumerator makeTrapDoor(Transform holeTransform, Transform shapeTransform){
-		Transform plattform = holeTransform.Find("Plattform");
-		plattform.SetParent(shapeTransform);
+		Transform platform = holeTransform.Find("Plattform");
+		platform.SetParent(shapeTransform);
 		float holeDepth = -2.5f;
 		float time = 0;
 		float duration = 1f;
