@@ -40,14 +40,14 @@ public class GameControllerBasics : MonoBehaviour
 	private int camAnimID;
 
 	public virtual IEnumerator addBalloonsAndFlyUp(){
-		this.caterpillarScript.makeObjOfInterestNull();
-		this.StartCoroutine(this.endSeqAnimateCamera());
+		caterpillarScript.makeObjOfInterestNull();
+		StartCoroutine(endSeqAnimateCamera());
 		yield return new WaitForSeconds(2);
-		for(int i = 0; i < this.noOfHoles ; i++){
+		for(int i = 0; i < noOfHoles ; i++){
 			yield return new WaitForSeconds(0.3f);
-			this.caterpillarScript.addBalloons(1,balloonScale);
+			caterpillarScript.addBalloons(1,balloonScale);
 		}
-		this.StartCoroutine(this.caterpillarScript.flyUp());
+		StartCoroutine(caterpillarScript.flyUp());
 	}
 
 	public virtual IEnumerator makeTrapDoor(Transform holeTransform, Transform shapeTransform){
@@ -146,12 +146,11 @@ public class GameControllerBasics : MonoBehaviour
 
 
 		if(initWalkIn) caterpillarScript.walkIn();
-		this.StartCoroutine(cameraPanIn());
+		StartCoroutine(cameraPanIn());
 
 		int colorIndex;
 
-		this.caterpillarScript.addBalloons
-		(initBalloonAmount,balloonScale);
+		caterpillarScript.addBalloons(initBalloonAmount,balloonScale);
 		colorIndex = UnityEngine.Random.Range(0, holeTextures.Length);
 		// There can be no more distinct shapes than holes, because each hole gets one shape from
 		// pickedShapeIndexes.
@@ -184,7 +183,7 @@ public class GameControllerBasics : MonoBehaviour
 			tmpHoles[i] = new Vector3(5.25f, 0, -2.05f*(noOfHoles-1) + i*4.1f);
 		}
 		
-		this.shuffleArray(tmpHoles);
+		shuffleArray(tmpHoles);
 		
 		
 		for(i = 0; i < noOfHoles; i++){
