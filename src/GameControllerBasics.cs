@@ -161,7 +161,7 @@ public class GameControllerBasics : MonoBehaviour
 		// Picks every index from 0 up to the total shape count once, so each shape gets its own
 		// reference position in the loops below.
 		int[] randomShapeIndexes = RandomExtras.PickNumbers(0, noOfHoles + noOfShapeDistractors + noOfColorDistractors, 
-		                                                         noOfHoles + noOfShapeDistractors + noOfColorDistractors) as int[];
+		                                                         noOfHoles + noOfShapeDistractors + noOfColorDistractors);
 		string str = string.Empty;
 		foreach(int num in randomShapeIndexes) str += num + ", ";
 		print ("pickedPosIndexes: "+str);
@@ -190,7 +190,7 @@ public class GameControllerBasics : MonoBehaviour
 			
 			// Spreads holes evenly over the picked shapes: with 4 holes and 2 shapes, holes 0 and
 			// 1 take shape 0, and holes 2 and 3 take shape 1.
-			percent = i * 1f / (noOfHoles * 1f);
+			percent = i * 1f / noOfHoles;
 			pickedIndex = Mathf.FloorToInt (pickedShapeIndexes.Length * percent);
 			pickedShapeIndex = pickedShapeIndexes[pickedIndex];
 			// Each hole steps to the next colour and wraps around, so holes cycle through the
@@ -256,7 +256,7 @@ public class GameControllerBasics : MonoBehaviour
 			// Colour distractors reuse shapes already in play, including any shape distractors,
 			// spread over pickedShapeIndexes; the colour index keeps advancing, so usually their
 			// colour differs from a matching hole.
-			percent = i * 1f / (noOfColorDistractors * 1f);
+			percent = i * 1f / noOfColorDistractors;
 			pickedIndex = Mathf.FloorToInt (pickedShapeIndexes.Length * percent);
 			pickedShapeIndex = pickedShapeIndexes[pickedIndex];
 			
@@ -399,7 +399,7 @@ public class GameControllerBasics : MonoBehaviour
 			}
 			// The hint stops for good once the shape has been placed and removed from shapes.
 			if(shapes.Contains(goToDrag) && goToDrag.tag != "DraggedObject")
-			HintsEngine.Instance.startDragHintCoroutine(fromGO.transform.position, toGO.transform.position + Vector3.up*1f, goToDrag);
+			HintsEngine.Instance.startDragHintCoroutine(fromGO.transform.position, toGO.transform.position + Vector3.up, goToDrag);
 			else break;
 		}
 	}
