@@ -160,10 +160,10 @@ public class GameControllerBasics : MonoBehaviour
 		                                                       noOfDifferentShapes);
 		// Picks every index from 0 up to the total shape count once, so each shape gets its own
 		// reference position in the loops below.
-		int[] randomShapeIndexes = RandomExtras.PickNumbers(0, noOfHoles + noOfShapeDistractors + noOfColorDistractors, 
+		int[] pickedPosIndexes = RandomExtras.PickNumbers(0, noOfHoles + noOfShapeDistractors + noOfColorDistractors, 
 		                                                         noOfHoles + noOfShapeDistractors + noOfColorDistractors);
 		string str = string.Empty;
-		foreach(int num in randomShapeIndexes) str += num + ", ";
+		foreach(int num in pickedPosIndexes) str += num + ", ";
 		print ("pickedPosIndexes: "+str);
 
 		shapes = new List<GameObject>(noOfHoles + noOfShapeDistractors + noOfColorDistractors);
@@ -176,14 +176,14 @@ public class GameControllerBasics : MonoBehaviour
 		for(i = 0; i < noOfShapeDistractors + noOfColorDistractors; i++){
 			shapes.Add(null);
 		}
-		Vector3 [] tmpHoles = new Vector3[noOfHoles];
+		Vector3 [] holePositions = new Vector3[noOfHoles];
 		for(i = 0; i < noOfHoles; i++){
 			// Holes are spaced 4.1 units apart and centred on z = 0; for 3 holes the z values are
 			// -4.1, 0 and 4.1.
-			tmpHoles[i] = new Vector3(5.25f, 0, -2.05f*(noOfHoles-1) + i*4.1f);
+			holePositions[i] = new Vector3(5.25f, 0, -2.05f*(noOfHoles-1) + i*4.1f);
 		}
 		
-		shuffleArray(tmpHoles);
+		shuffleArray(holePositions);
 		
 		
 		for(i = 0; i < noOfHoles; i++){
@@ -203,7 +203,7 @@ public class GameControllerBasics : MonoBehaviour
 			// refPosTransforms is indexed by hole count minus one, so it needs an entry for every
 			// noOfHoles in use.
 			if(useRefsForHoles) holes[i].transform.position = refPosTransforms[noOfHoles-1].refHolesTransforms[i].position;
-			else holes[i].transform.position = tmpHoles[i];
+			else holes[i].transform.position = holePositions[i];
 			// Link the color and shape indices to the hole objects.
 			LinkShapesAndHoles lh = (LinkShapesAndHoles)holes[i].GetComponent(typeof(LinkShapesAndHoles));
 			if(matchColor){
@@ -218,7 +218,7 @@ public class GameControllerBasics : MonoBehaviour
 			shapes[i] = (GameObject)Instantiate (shapePrefabsPool[pickedShapeIndex]);
 			// refPosTransforms is indexed here by total shape count minus one, so it needs an
 			// entry for up to 9 shapes.
-			shapes[i].transform.position = refPosTransforms[shapes.Count-1].refShapeTransforms[randomShapeIndexes[i]].position;
+			shapes[i].transform.position = refPosTransforms[shapes.Count-1].refShapeTransforms[pickedPosIndexes[i]].position;
 			// The shape takes the same colour index as its hole, so shapeTextures and holeTextures
 			// must line up and shapeTextures must be at least as long.
 			shapes[i].renderer.material.mainTexture = shapeTextures[colorIndex];
@@ -241,7 +241,7 @@ public class GameControllerBasics : MonoBehaviour
 			pickedShapeIndexes = pickedShapeIndexes.Concat(new int[]{distractorShapeIndex}).ToArray();
 
 			shapes[i+noOfHoles] = (GameObject)Instantiate(shapePrefabsPool[distractorShapeIndex]);
-			shapes[i+noOfHoles].transform.position = refPosTransforms[shapes.Count-1].refShapeTransforms[randomShapeIndexes[i+noOfHoles]].position;
+			shapes[i+noOfHoles].transform.position = refPosTransforms[shapes.Count-1].refShapeTransforms[pickedPosIndexes[i+noOfHoles]].position;
 			colorIndex++;
 			colorIndex%= holeTextures.Length;
 			shapes[i+noOfHoles].renderer.material.mainTexture = shapeTextures[colorIndex];
@@ -262,7 +262,7 @@ public class GameControllerBasics : MonoBehaviour
 			
 			//Instantiate the shape object
 			shapes[slot] = (GameObject)Instantiate (shapePrefabsPool[pickedShapeIndex]);
-			shapes[slot].transform.position = refPosTransforms[shapes.Count-1].refShapeTransforms[randomShapeIndexes[slot]].position;
+			shapes[slot].transform.position = refPosTransforms[shapes.Count-1].refShapeTransforms[pickedPosIndexes[slot]].position;
 			colorIndex++;
 			colorIndex%= holeTextures.Length;
 			shapes[slot].renderer.material.mainTexture = shapeTextures[colorIndex];
@@ -279,16 +279,16 @@ public class GameControllerBasics : MonoBehaviour
 			int s1ShapeIndex = s1.shapeIndex;
 			int s1ColorIndex = s1.colorIndex;
 			DragObject dragObject = (DragObject)s1GO.GetComponent(typeof(DragObject));
-			foreach(GameObject s2GO in holes){
-				LinkShapesAndHoles s2 = (LinkShapesAndHoles)s2GO.GetComponent(typeof(LinkShapesAndHoles));
+			foreach(GameObject holeGO in holes){
+				LinkShapesAndHoles holeLink = (LinkShapesAndHoles)holeGO.GetComponent(typeof(LinkShapesAndHoles));
 				// A shape can snap to any hole of the same shape, but it only fits a hole whose
 				// colour also matches. When matchColor is off, both colour indices keep their
 				// default, so shape alone decides.
-				if(s1ShapeIndex == s2.shapeIndex){
-					dragObject.availableSnapPoints.Add(s2GO);
+				if(s1ShapeIndex == holeLink.shapeIndex){
+					dragObject.availableSnapPoints.Add(holeGO);
 					
-					if(s1ColorIndex == s2.colorIndex){
-						dragObject.fittingSnapPoints.Add(s2GO);
+					if(s1ColorIndex == holeLink.colorIndex){
+						dragObject.fittingSnapPoints.Add(holeGO);
 					} 
 				}
 			}
