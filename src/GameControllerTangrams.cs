@@ -75,7 +75,7 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		if (AudioManager.Instance != null) AudioManager.Instance.PlayOneShotRandom(AudioManager.Instance.shapeNotesPaths, 1);
 	}
 	
-	public virtual System.Collections.IEnumerator addBalloonsAndFlyUp (){
+	public virtual IEnumerator addBalloonsAndFlyUp (){
 		caterpillarScript.makeObjOfInterestNull();
 
 		StartCoroutine(endSeqAnimateCamera());
@@ -91,7 +91,7 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 	}
 	
 	private int camAnimID;
-	public virtual System.Collections.IEnumerator cameraPanIn (){
+	public virtual IEnumerator cameraPanIn (){
 		camAnimID++;
 		int internalAnimID = camAnimID;
 		
@@ -121,7 +121,7 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		return -1;
 	}
 	
-	public virtual System.Collections.IEnumerator endSeqAnimateCamera (){
+	public virtual IEnumerator endSeqAnimateCamera (){
 		// A zero end position means no end-of-level camera move.
 		if (this.endSeqCamPos == Vector3.zero) yield break;
 		
