@@ -33,15 +33,15 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		if (initWalkIn) caterpillarScript.walkIn();
 		StartCoroutine(cameraPanIn());
 		
-		caterpillarScript.addBalloons(this.initBalloonAmount, this.balloonScale);
+		caterpillarScript.addBalloons(initBalloonAmount, balloonScale);
 		// Remembered before holes shrinks, so the balloon reward gives one per original hole.
-		this.holesCount = this.holes.Count;
+		holesCount = holes.Count;
 	}
 	
 	public virtual void shapePutToHole (ShapeAndHole shapeAndHole){
-		if (this.holes.Contains(shapeAndHole.hole) == true) 
+		if (holes.Contains(shapeAndHole.hole)) 
 		{
-			this.holes.Remove(shapeAndHole.hole);
+			holes.Remove(shapeAndHole.hole);
 		} 
 		else 
 		{
@@ -53,7 +53,7 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		
 			
 		//remove hole from all possible snap points
-		foreach (GameObject shape in this.shapes)
+		foreach (GameObject shape in shapes)
 		{
 			var ds = shape.GetComponent(typeof(DragObject)) as DragObject;
 			if (ds.availableSnapPoints.Contains(shapeAndHole.hole))
@@ -66,12 +66,12 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		shapeAndHole.shape.transform.position = shapeAndHole.hole.transform.position - Vector3.up*0.1f;
 		
 		//actions based on complete
-		if (this.reward == Reward.Balloon) {
-			this.caterpillarScript.addBalloons(1, this.balloonScale);
-			if (this.holes.Count < 1) StartCoroutine(this.caterpillarScript.flyUp());	
+		if (reward == Reward.Balloon) {
+			caterpillarScript.addBalloons(1, balloonScale);
+			if (holes.Count < 1) StartCoroutine(caterpillarScript.flyUp());	
 		}
 		// Fires only on the drop that empties holes.
-		if (this.reward == Reward.Balloons && this.holes.Count < 1) StartCoroutine(addBalloonsAndFlyUp() );
+		if (reward == Reward.Balloons && holes.Count < 1) StartCoroutine(addBalloonsAndFlyUp() );
 		if (AudioManager.Instance != null) AudioManager.Instance.PlayOneShotRandom(AudioManager.Instance.shapeNotesPaths, 1);
 	}
 	
@@ -81,13 +81,13 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		StartCoroutine(endSeqAnimateCamera());
 		yield return new WaitForSeconds(2f);
 
-		for (int i = 0; i < this.holesCount; i++) 
+		for (int i = 0; i < holesCount; i++) 
 		{
 			yield return new WaitForSeconds(0.3f);
-			this.caterpillarScript.addBalloons(1, this.balloonScale);
+			caterpillarScript.addBalloons(1, balloonScale);
 		}
 
-		StartCoroutine(this.caterpillarScript.flyUp());
+		StartCoroutine(caterpillarScript.flyUp());
 	}
 	
 	private int camAnimID;
@@ -123,7 +123,7 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 	
 	public virtual IEnumerator endSeqAnimateCamera (){
 		// A zero end position means no end-of-level camera move.
-		if (this.endSeqCamPos == Vector3.zero) yield break;
+		if (endSeqCamPos == Vector3.zero) yield break;
 		
 		camAnimID++;
 		int internalAnimID = camAnimID;
@@ -146,12 +146,12 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		while(time < duration && camAnimID == internalAnimID)
 		{
 			float t = Tween.QuadInOut(time, 0, 1f, duration);
-			cameraTransform.position = Vector3.Slerp(startPos, this.endSeqCamPos, t);
+			cameraTransform.position = Vector3.Slerp(startPos, endSeqCamPos, t);
 			lookAtPos = cameraLookAtTarget.position;
 			lookAtPos.x = cameraTransform.position.x;
 			cameraLookAtTarget.position = lookAtPos;
 			cameraTransform.LookAt(cameraLookAtTarget);
-			Camera.main.fieldOfView = Tween.QuadInOut(time, startFOV, this.endSeqCamFOV-startFOV, duration);
+			Camera.main.fieldOfView = Tween.QuadInOut(time, startFOV, endSeqCamFOV-startFOV, duration);
 			
 			time += Time.deltaTime;
 			yield return null;
@@ -159,12 +159,12 @@ public class GameControllerTangrams : MonoBehaviour //<-- Class
 		
 		if (camAnimID == internalAnimID)
 		{
-			cameraTransform.position = this.endSeqCamPos;
+			cameraTransform.position = endSeqCamPos;
 			lookAtPos = cameraLookAtTarget.position;
 			lookAtPos.x = cameraTransform.position.x;
 			cameraLookAtTarget.position = lookAtPos;
 			cameraTransform.LookAt(cameraLookAtTarget);
-			Camera.main.fieldOfView = this.endSeqCamFOV;
+			Camera.main.fieldOfView = endSeqCamFOV;
 		}
 		
 		Destroy(cameraLookAtTargetGO);
