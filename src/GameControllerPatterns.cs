@@ -47,8 +47,8 @@ public class GameControllerPatterns : MonoBehaviour
 				go.collider.enabled = false;
 			} else {
 				GameObject holeGO = (GameObject) Instantiate(holePrefab, pos, Quaternion.identity);
-				PatternIndex pi2 = holeGO.GetComponent<PatternIndex>();
-				pi2.patternIndex = fullPattern[i];
+				PatternIndex holePattern = holeGO.GetComponent<PatternIndex>();
+				holePattern.patternIndex = fullPattern[i];
 				holes = holes.Concat(new GameObject[] { holeGO }).ToArray();
 				// A null entry marks an unfilled slot, which keeps items aligned with pattern
 				// positions; the fill check in shapePutToHole relies on these nulls.
@@ -72,8 +72,8 @@ public class GameControllerPatterns : MonoBehaviour
 			int index = (draggableObjectIndexes != null && draggableObjectIndexes.Length > 0)? draggableObjectIndexes[i % draggableObjectIndexes.Length] : fullPattern[fullPattern.Count-1 - i];
 			DragObject dr = draggingItems[i].GetComponent<DragObject>();
 			for (int j = 0; j < holes.Length; j++) {
-				PatternIndex pi1 = holes[j].GetComponent<PatternIndex>();
-				int pattern = pi1.patternIndex;
+				PatternIndex holePattern = holes[j].GetComponent<PatternIndex>();
+				int pattern = holePattern.patternIndex;
 				dr.availableSnapPoints.Add(holes[j]);
 				// Every hole is a snap target, but only holes with a matching pattern index count
 				// as fitting.
@@ -110,9 +110,9 @@ public class GameControllerPatterns : MonoBehaviour
 		}
 
 		shapeAndHole.shape.transform.position = shapeAndHole.hole.transform.position;
-		DragObject[] draggingItems = (DragObject[]) GameObject.FindObjectsOfType(typeof(DragObject));
+		DragObject[] dragObjects = (DragObject[]) GameObject.FindObjectsOfType(typeof(DragObject));
 		// Drops the filled hole from every draggable so no other shape can snap to it.
-		foreach (DragObject doa in draggingItems) if (doa.availableSnapPoints.Contains(shapeAndHole.hole)) doa.availableSnapPoints.Remove(shapeAndHole.hole);
+		foreach (DragObject dragObject in dragObjects) if (dragObject.availableSnapPoints.Contains(shapeAndHole.hole)) dragObject.availableSnapPoints.Remove(shapeAndHole.hole);
 		shapeAndHole.hole.SetActive(false);
 		int holeIndex = -1;
 		for (int i = 0; i < holes.Length; i++) {
@@ -180,9 +180,9 @@ public class GameControllerPatterns : MonoBehaviour
 		yield return new WaitForSeconds(1f);
 
 		GameObject caterpillarGO = GameObject.FindGameObjectWithTag("Caterpillar");
-		CaterpillarAI Cai = caterpillarGO.GetComponent<CaterpillarAI>();
+		CaterpillarAI caterpillarScript = caterpillarGO.GetComponent<CaterpillarAI>();
 		Animation caterpillarAnimation = caterpillarGO.GetComponent<Animation>();
-		Renderer CatRenderer = caterpillarGO.transform.Find("Cat_Body").renderer;
+		Renderer bodyRenderer = caterpillarGO.transform.Find("Cat_Body").renderer;
 		caterpillarAnimation.Play("EatOut", PlayMode.StopAll);
 		caterpillarAnimation["EatOut"].speed = 0.67f;
 		items[items.Length - 1].SendMessage("createHole");
@@ -194,11 +194,11 @@ public class GameControllerPatterns : MonoBehaviour
 		caterpillarGO.transform.eulerAngles = caterpillarEuler;
 		caterpillarGO.transform.Translate(Vector3.forward * 2.305f);
 		// Hidden for one second while the hole is created, then shown again.
-		CatRenderer.enabled = false;
+		bodyRenderer.enabled = false;
 		caterpillarGO.SendMessage("switchShadows", false);
 		yield return new WaitForSeconds(1f);
 
-		CatRenderer.enabled = true;
+		bodyRenderer.enabled = true;
 		caterpillarGO.SendMessage("switchShadows", true);
 		yield return new WaitForSeconds(1f);
 		stopWiggle();
@@ -212,10 +212,10 @@ public class GameControllerPatterns : MonoBehaviour
 		Camera.main.SendMessage("enableInput", true);
 	}
 
-	virtual public IEnumerator updateBalloonPos(Transform refTransform, Transform baloonTransform) {
+	virtual public IEnumerator updateBalloonPos(Transform refTransform, Transform balloonTransform) {
 		while (true) {
 			// Follows the reference every frame until the coroutine is stopped from outside.
-			baloonTransform.position = refTransform.position + Vector3.back * 0.4f;
+			balloonTransform.position = refTransform.position + Vector3.back * 0.4f;
 			yield return null;
 		}
 	}
