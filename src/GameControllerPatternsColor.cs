@@ -64,11 +64,11 @@ using System.Linq;
 			PatternIndex pi = null as PatternIndex;
 			int pattern;
 			pattern = 0;
-			Vector3 pos = new UnityEngine.Vector3( 0, 0, 0);
+			Vector3 pos = new Vector3( 0, 0, 0);
 			for (i=0; i<this.fullPattern.Count; i++)
 			{
 				// Centres the row on x=0: with 5 entries and spacing 3, x runs -6, -3, 0, 3, 6.
-				pos = new UnityEngine.Vector3(-(this.fullPattern.Count-1)*this.spacing*0.5f + i*this.spacing, 0, 0);
+				pos = new Vector3(-(this.fullPattern.Count-1)*this.spacing*0.5f + i*this.spacing, 0, 0);
 				
 				var newItem = null as GameObject;
 				// Only the first Count-puzzleLength entries get a visible disk; the rest become
@@ -133,7 +133,7 @@ using System.Linq;
 			{
 				// Draggables line up in front of the row at z around -15, alternate items pushed
 				// forward or back by up to 3 units for a scattered look.
-				Vector3 posV = new UnityEngine.Vector3(-(this.draggingItems.Length-1)*this.spacing*0.5f + i*this.spacing, 0, -15f + (i%2*2-1)*UnityEngine.Random.Range(0f, 3f));
+				Vector3 posV = new Vector3(-(this.draggingItems.Length-1)*this.spacing*0.5f + i*this.spacing, 0, -15f + (i%2*2-1)*UnityEngine.Random.Range(0f, 3f));
 				this.draggingItems[i].transform.position = posV;
 			}
 			
@@ -216,7 +216,7 @@ using System.Linq;
 		/// Zooms to a random disk, knocks it, has the caterpillar hit it, then loads the next
 		/// level; input stays frozen throughout.
 		/// </summary>
-		public virtual System.Collections.IEnumerator endSequence (){
+		public virtual IEnumerator endSequence (){
 			//freeze input
 			Camera.main.SendMessage("enableInput", false);
 
@@ -298,14 +298,14 @@ using System.Linq;
 			caterpillar.SendMessage("loadNextLevel");
 		}
 		
-		public virtual System.Collections.IEnumerator updateBalloonPos (Transform refTransform, Transform baloonTransform){
+		public virtual IEnumerator updateBalloonPos (Transform refTransform, Transform baloonTransform){
 			while (true) {
 				baloonTransform.position = refTransform.position + Vector3.back*0.4f;
 				yield return null;
 			}
 		}
 		
-		public virtual System.Collections.IEnumerator jumpItem (Transform itemTransform){
+		public virtual IEnumerator jumpItem (Transform itemTransform){
 			float startValue = 0;
 			float changeInValue = 1;
 			float time = Time.deltaTime;
@@ -340,7 +340,7 @@ using System.Linq;
 			itemTransform.position = itemPos;
 		}
 		
-		public virtual System.Collections.IEnumerator rotateItem (Transform itemTransform){
+		public virtual IEnumerator rotateItem (Transform itemTransform){
 			float startValue = itemTransform.eulerAngles.y;
 			// Spins to 675 degrees, which is -45 modulo 360, matching the final snap below.
 			float changeInValue = -startValue + 675;
@@ -403,7 +403,7 @@ using System.Linq;
 		/// <summary>
 		/// Each call takes a new id; a later call or stopWiggle ends earlier loops.
 		/// </summary>
-		public virtual System.Collections.IEnumerator startWiggle (Transform refTransform){
+		public virtual IEnumerator startWiggle (Transform refTransform){
 			float wiggleAmount = 3f;
 
 			wiggleID++;
@@ -428,7 +428,7 @@ using System.Linq;
 				randomCircleValue = UnityEngine.Random.insideUnitCircle*wiggleAmount; //delta in degrees
 				// Targets stay within wiggleAmount degrees of the starting angles, so the wiggle
 				// does not drift.
-				targetValue = new UnityEngine.Vector3(randomCircleValue.x, 0, randomCircleValue.y) + initValue;
+				targetValue = new Vector3(randomCircleValue.x, 0, randomCircleValue.y) + initValue;
 				changeInValue = targetValue - startValue;
 				duration = UnityEngine.Random.Range(0.05f, 0.1f);
 				while(time < duration && wiggleID == internalID)
@@ -452,7 +452,7 @@ using System.Linq;
 		/// Slides the camera 6 units in from the left over 4 seconds; a newer camera animation
 		/// cancels it.
 		/// </summary>
-		public virtual System.Collections.IEnumerator cameraPanIn (){
+		public virtual IEnumerator cameraPanIn (){
 			camID++;
 			int internalAnimID = camID;
 			
