@@ -61,16 +61,15 @@ using System.Linq;
 			patternIndexes = RandomExtras.PickNumbers(0, 3, 3);
 			
 			int i = 0;
-			PatternIndex pi = null as PatternIndex;
-			int pattern;
-			pattern = 0;
+			PatternIndex pi = null;
+			int pattern = 0;
 			Vector3 pos = new Vector3( 0, 0, 0);
 			for (i=0; i<this.fullPattern.Count; i++)
 			{
 				// Centres the row on x=0: with 5 entries and spacing 3, x runs -6, -3, 0, 3, 6.
 				pos = new Vector3(-(this.fullPattern.Count-1)*this.spacing*0.5f + i*this.spacing, 0, 0);
 				
-				var newItem = null as GameObject;
+				GameObject newItem = null;
 				// Only the first Count-puzzleLength entries get a visible disk; the rest become
 				// holes.
 				if (i < this.fullPattern.Count - this.puzzleLength)
@@ -150,7 +149,7 @@ using System.Linq;
 		/// Accepts a drop only into a hole not yet filled; otherwise the shape is sent back.
 		/// </summary>
 		public virtual void shapePutToHole (ShapeAndHole shapeAndHole){
-			if (holesList.Contains(shapeAndHole.hole) == true)
+			if (holesList.Contains(shapeAndHole.hole))
 			{
 				holesList.Remove(shapeAndHole.hole);
 			} 
@@ -202,13 +201,13 @@ using System.Linq;
 			// Hole k maps to the k-th slot of the trailing puzzleLength item slots.
 			if (index > -1) this.items[this.items.Length-this.puzzleLength+index] = shapeAndHole.shape;
 			
-			var bRes = true;
+			var itemsFilled = true;
 			foreach (GameObject go in this.items) 
 			{
-				if (go == null) bRes = false;
+				if (go == null) itemsFilled = false;
 			}
 			
-			if (bRes == true) StartCoroutine(endSequence() );
+			if (itemsFilled) StartCoroutine(endSequence() );
 			AudioManager.Instance.PlayOneShotRandom(AudioManager.Instance.shapeNotesPaths, 1);
 		}
 		
@@ -256,7 +255,7 @@ using System.Linq;
 			if (AudioManager.Instance != null) AudioManager.Instance.PlayOneShot("sfx/knockDownDisk", 1f);
 			this.items[ballIndex].rigidbody.AddForceAtPosition(Vector3.right*0.5f, this.items[ballIndex].transform.position + Vector3.right + Vector3.up, ForceMode.Impulse);
 			yield return new WaitForSeconds(0.25f);
-			this.items[ballIndex].rigidbody.AddForceAtPosition(Vector3.left*1f, this.items[ballIndex].transform.position + Vector3.right + Vector3.up, ForceMode.Impulse);
+			this.items[ballIndex].rigidbody.AddForceAtPosition(Vector3.left, this.items[ballIndex].transform.position + Vector3.right + Vector3.up, ForceMode.Impulse);
 			
 			yield return new WaitForSeconds(0.75f);
 	
@@ -264,8 +263,8 @@ using System.Linq;
 			GameObject caterpillar = GameObject.FindGameObjectWithTag("Caterpillar");
 			CaterpillarAI caterpillarScript = caterpillar.GetComponent(typeof(CaterpillarAI)) as CaterpillarAI;
 			Animation anim = caterpillar.GetComponent(typeof(Animation)) as Animation;
-			GameObject satBGgo = caterpillar.transform.Find("Cat_Body").gameObject;
-			Renderer satBGrend = satBGgo.renderer;
+			GameObject bodyGO = caterpillar.transform.Find("Cat_Body").gameObject;
+			Renderer bodyRenderer = bodyGO.renderer;
 			dragObject.dynamicShadow.SetActive(false);
 			
 			anim.Play("HitTheBall", PlayMode.StopAll);
@@ -282,11 +281,11 @@ using System.Linq;
 			// Steps the caterpillar back from the disk so the hit animation lines up with it.
 			caterpillar.transform.Translate(Vector3.forward*-2.305f);
 			// Body and shadows are hidden for one frame to mask the jump to the new pose.
-			satBGrend.enabled = false;
+			bodyRenderer.enabled = false;
 			caterpillar.SendMessage("switchShadows", false);
 			yield return null;
 			
-			satBGrend.enabled = true;
+			bodyRenderer.enabled = true;
 			caterpillar.SendMessage("switchShadows", true);
 			yield return new WaitForSeconds(0.2f);
 			
@@ -298,9 +297,9 @@ using System.Linq;
 			caterpillar.SendMessage("loadNextLevel");
 		}
 		
-		public virtual IEnumerator updateBalloonPos (Transform refTransform, Transform baloonTransform){
+		public virtual IEnumerator updateBalloonPos (Transform refTransform, Transform balloonTransform){
 			while (true) {
-				baloonTransform.position = refTransform.position + Vector3.back*0.4f;
+				balloonTransform.position = refTransform.position + Vector3.back*0.4f;
 				yield return null;
 			}
 		}
