@@ -8,7 +8,7 @@ public class GameControllerGarden : MonoBehaviour {
 	public CaterpillarAI caterpillarScript;
 	public GameObject[] dragShapes;
 	Dictionary<GameObject, int> holesDictionary;
-	public System.Collections.Generic.List<GameObject> flowerPrefabs;
+	public List<GameObject> flowerPrefabs;
 	private int shapeCounter = 0;
 
 	public static int shapeNoteIndex = 0;
@@ -29,7 +29,7 @@ public class GameControllerGarden : MonoBehaviour {
 		// Writes the flower order array to the log between square brackets, each value followed by
 		// a comma and a space.
 		StartCoroutine(cameraPanIn());
-		GameControllerGarden.shapeNoteIndex = 0;
+		shapeNoteIndex = 0;
 	}
 
 	public IEnumerator shapePutToHole(ShapeAndHole shapeAndHole){
@@ -69,14 +69,14 @@ public class GameControllerGarden : MonoBehaviour {
 		// drop take 1.7 seconds.
 		var magnitude = Mathf.Abs(duration.y);
 		if(AudioManager.Instance != null){
-			if(GameControllerGarden.shapeNoteIndex == 0) AudioManager.Instance.PlayOneShot("sfx/grassCircle01", 1.0f);
-			if(GameControllerGarden.shapeNoteIndex == 1) AudioManager.Instance.PlayOneShot("sfx/grassCircle02", 1.0f);
-			if(GameControllerGarden.shapeNoteIndex == 2) AudioManager.Instance.PlayOneShot("sfx/grassCircle03", 1.0f);
+			if(shapeNoteIndex == 0) AudioManager.Instance.PlayOneShot("sfx/grassCircle01", 1.0f);
+			if(shapeNoteIndex == 1) AudioManager.Instance.PlayOneShot("sfx/grassCircle02", 1.0f);
+			if(shapeNoteIndex == 2) AudioManager.Instance.PlayOneShot("sfx/grassCircle03", 1.0f);
 		}
-		GameControllerGarden.shapeNoteIndex++;
+		shapeNoteIndex++;
 		// The grass sound cycles through three notes; the index is static and Start resets it to
 		// 0.
-		if(GameControllerGarden.shapeNoteIndex > 2) GameControllerGarden.shapeNoteIndex = 0;
+		if(shapeNoteIndex > 2) shapeNoteIndex = 0;
 
 		while(time < magnitude){
 			shapeAndHole.shape.transform.position = Tween.QuadOut(time, holePos, duration, magnitude);
@@ -86,13 +86,13 @@ public class GameControllerGarden : MonoBehaviour {
 		shapeAndHole.shape.transform.position = lerpTarget;
 		if(flowerAmount >= 3){
 			//spawn tree @ hole's pos
-			GameObject fl = (GameObject)Object.Instantiate(flowerPrefabs[GameControllerGarden.flowerSpawnIndexes[GameControllerGarden.flowersSpawned % GameControllerGarden.flowerSpawnIndexes.Length]]);
+			GameObject fl = (GameObject)Object.Instantiate(flowerPrefabs[flowerSpawnIndexes[flowersSpawned % flowerSpawnIndexes.Length]]);
 			fl.transform.position = shapeAndHole.hole.transform.position;
 			float randomAngle = 180 + Random.Range(-25f, 25f);
 			var eulers = fl.transform.eulerAngles;
 			eulers.y = randomAngle;
 			fl.transform.eulerAngles = eulers;
-			GameControllerGarden.flowersSpawned++;
+			flowersSpawned++;
 			//lookat to the new flower
 			StartCoroutine(caterpillarScript.lookAtObjectOfInterest(fl.transform.position + Vector3.up * 5));
 			if(AudioManager.Instance != null) AudioManager.Instance.PlayOneShotRandom(new string[]{"sfx/flowerBloom01", "sfx/flowerBloom02", "sfx/flowerBloom03"}, 0.3f);
@@ -107,7 +107,7 @@ public class GameControllerGarden : MonoBehaviour {
 	}
 
 	public IEnumerator cameraPanIn(){
-		Transform cameraTransform = Camera.main.transform;;
+		Transform cameraTransform = Camera.main.transform;
 		float time = 0;
 		float duration = 4;
 		Vector3 startPos = cameraTransform.position;
