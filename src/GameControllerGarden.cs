@@ -40,7 +40,7 @@ public class GameControllerGarden : MonoBehaviour {
 		shapeCounter++;
 		// Snapshot of the counter before the yields below, so a later placement that bumps
 		// shapeCounter does not change this call's last-shape check.
-		var shapeNot = shapeCounter;
+		var shapeNumber = shapeCounter;
 		//dictionary
 		if(holesDictionary == null) holesDictionary = new Dictionary<GameObject, int>();
 		if(!holesDictionary.ContainsKey(shapeAndHole.hole)) holesDictionary.Add(shapeAndHole.hole, 0);
@@ -64,10 +64,10 @@ public class GameControllerGarden : MonoBehaviour {
 		// h*(4-count) + 0.3h, so counts 1, 2 and 3 give -2.7h, -1.7h and -0.7h.
 		Vector3 lerpTarget = holePos - Vector3.up * shapeY * (4 - holesDictionary[shapeAndHole.hole]) + Vector3.up * shapeY * 0.3f;
 		float time = 0;
-		var duration = lerpTarget - holePos;
+		var drop = lerpTarget - holePos;
 		// The drop distance in units also serves as the tween length in seconds, so 1.7 units of
 		// drop take 1.7 seconds.
-		var magnitude = Mathf.Abs(duration.y);
+		var duration = Mathf.Abs(drop.y);
 		if(AudioManager.Instance != null){
 			if(shapeNoteIndex == 0) AudioManager.Instance.PlayOneShot("sfx/grassCircle01", 1.0f);
 			if(shapeNoteIndex == 1) AudioManager.Instance.PlayOneShot("sfx/grassCircle02", 1.0f);
@@ -78,8 +78,8 @@ public class GameControllerGarden : MonoBehaviour {
 		// 0.
 		if(shapeNoteIndex > 2) shapeNoteIndex = 0;
 
-		while(time < magnitude){
-			shapeAndHole.shape.transform.position = Tween.QuadOut(time, holePos, duration, magnitude);
+		while(time < duration){
+			shapeAndHole.shape.transform.position = Tween.QuadOut(time, holePos, drop, duration);
 			time += Time.deltaTime;
 			yield return null;
 		}
@@ -98,7 +98,7 @@ public class GameControllerGarden : MonoBehaviour {
 			if(AudioManager.Instance != null) AudioManager.Instance.PlayOneShotRandom(new string[]{"sfx/flowerBloom01", "sfx/flowerBloom02", "sfx/flowerBloom03"}, 0.3f);
 
 			//also lookat camera if last shape
-			if(shapeNot >= dragShapes.Length){
+			if(shapeNumber >= dragShapes.Length){
 				yield return new WaitForSeconds(3.5f);
 				StartCoroutine(caterpillarScript.lookAtObjectOfInterest(Camera.main.transform));
 				caterpillarScript.loadNextLevel();
