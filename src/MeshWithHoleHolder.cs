@@ -14,6 +14,6 @@ public class MeshWithHoleHolder : MonoBehaviour //render objects that hold holes
 	/// Swaps in the mesh with the hole cut out.
 	/// </summary>
 	public virtual void createHole (){
-		(this.gameObject.GetComponent(typeof(MeshFilter)) as MeshFilter).mesh = this.meshWithHole;
+		(gameObject.GetComponent(typeof(MeshFilter)) as MeshFilter).mesh = meshWithHole;
 	}
 }
