@@ -220,30 +220,30 @@ using System.Linq;
 			Camera.main.SendMessage("enableInput", false);
 
             int ballIndex = UnityEngine.Random.Range(0, this.items.Length);
-			Vector3 cP = Camera.main.transform.position;
-            Vector3 p = new Vector3(this.items[ballIndex].transform.position.x, cP.y, cP.z);
+			Vector3 startCamPos = Camera.main.transform.position;
+            Vector3 targetCamPos = new Vector3(this.items[ballIndex].transform.position.x, startCamPos.y, startCamPos.z);
 
-            Vector3 dP = p - cP;
+            Vector3 changeCam = targetCamPos - startCamPos;
             float cTime = Time.deltaTime;
             float d = 2.0f;
-            float sOrtSize = Camera.main.orthographicSize;
-            float eOrtSize = 5f;
-            float sizeDif = eOrtSize - sOrtSize;
+            float startCamSize = Camera.main.orthographicSize;
+            float endCamSize = 5f;
+            float changeSize = endCamSize - startCamSize;
 
 			// Bumping camID stops any running pan-in so it cannot fight this camera move.
 			camID++;
 			while(cTime < d)
 			{
 				// Starts from deltaTime rather than 0 so the first frame already moves.
-				Camera.main.transform.position = Tween.QuadInOut(cTime, cP, dP, d);
-				Camera.main.orthographicSize = Tween.QuadInOut(cTime, sOrtSize, sizeDif, d);
+				Camera.main.transform.position = Tween.QuadInOut(cTime, startCamPos, changeCam, d);
+				Camera.main.orthographicSize = Tween.QuadInOut(cTime, startCamSize, changeSize, d);
 				
 				cTime+=Time.deltaTime;
 				yield return null;
 			}
 
-			Camera.main.transform.position = p;
-			Camera.main.orthographicSize = eOrtSize;
+			Camera.main.transform.position = targetCamPos;
+			Camera.main.orthographicSize = endCamSize;
 			
 			//puzzle pop
 			this.items[ballIndex].rigidbody.isKinematic = false;
