@@ -274,20 +274,20 @@ public class GameControllerBasics : MonoBehaviour
 		}
 		
 		// Link shapes to holes.
-		foreach(GameObject s1GO in shapes){
-			LinkShapesAndHoles s1 = (LinkShapesAndHoles)s1GO.GetComponent(typeof(LinkShapesAndHoles));
-			int s1ShapeIndex = s1.shapeIndex;
-			int s1ColorIndex = s1.colorIndex;
-			DragObject dragObject = (DragObject)s1GO.GetComponent(typeof(DragObject));
+		foreach(GameObject shapeGO in shapes){
+			LinkShapesAndHoles shapeLink = (LinkShapesAndHoles)shapeGO.GetComponent(typeof(LinkShapesAndHoles));
+			int shapeIndex = shapeLink.shapeIndex;
+			int shapeColorIndex = shapeLink.colorIndex;
+			DragObject dragObject = (DragObject)shapeGO.GetComponent(typeof(DragObject));
 			foreach(GameObject holeGO in holes){
 				LinkShapesAndHoles holeLink = (LinkShapesAndHoles)holeGO.GetComponent(typeof(LinkShapesAndHoles));
 				// A shape can snap to any hole of the same shape, but it only fits a hole whose
 				// colour also matches. When matchColor is off, both colour indices keep their
 				// default, so shape alone decides.
-				if(s1ShapeIndex == holeLink.shapeIndex){
+				if(shapeIndex == holeLink.shapeIndex){
 					dragObject.availableSnapPoints.Add(holeGO);
 					
-					if(s1ColorIndex == holeLink.colorIndex){
+					if(shapeColorIndex == holeLink.colorIndex){
 						dragObject.fittingSnapPoints.Add(holeGO);
 					} 
 				}
