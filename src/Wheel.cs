@@ -22,7 +22,7 @@ public class Wheel : MonoBehaviour
     /// </summary>
     int flickSpinID;
     int calculateRotDeltaID;
-    int deccelerateID;
+    int decelerateID;
 
     public Wheel ()
     {
@@ -39,7 +39,7 @@ public class Wheel : MonoBehaviour
         // A new touch cancels any spin still in progress.
         flickSpinID++;
         calculateRotDeltaID++;
-        deccelerateID++;
+        decelerateID++;
 
         distFromCamera = (transform.position - Camera.main.transform.position).magnitude;
         Vector3 touchWorld = Camera.main.ScreenToWorldPoint (new Vector3 (argumentTouch.touch.position.x, argumentTouch.touch.position.y, distFromCamera));
@@ -73,7 +73,7 @@ public class Wheel : MonoBehaviour
         // Stops velocity sampling, so the value from the last drag step becomes the flick speed.
         calculateRotDeltaID++;
 
-        StartCoroutine (deccelerate ());
+        StartCoroutine (decelerate ());
 
         while (spinVelocity != 0 && internalID == flickSpinID) {
             transform.localEulerAngles = transform.localEulerAngles.WithZSetTo (transform.localEulerAngles.z - spinVelocity * Time.deltaTime);
@@ -96,16 +96,16 @@ public class Wheel : MonoBehaviour
         }
     }
 
-    public IEnumerator deccelerate ()
+    public IEnumerator decelerate ()
     {
-        deccelerateID++;
-        int internalID = deccelerateID;
+        decelerateID++;
+        int internalID = decelerateID;
 
         float absSpinVelocity = Mathf.Abs (spinVelocity);
 
         // Friction is subtracted once per fixed step. At 150 with friction 4, this takes 38 steps.
         // Setting the velocity to 0 at the end also ends the flickSpin loop.
-        while (deccelerateID == internalID && absSpinVelocity > 0) {
+        while (decelerateID == internalID && absSpinVelocity > 0) {
             spinVelocity = Mathf.Sign (spinVelocity) * absSpinVelocity;
             yield return new WaitForFixedUpdate ();
             absSpinVelocity -= friction;
@@ -119,7 +119,7 @@ public class Wheel : MonoBehaviour
     /// </summary>
     public void stopAllCoroutines ()
     {
-        deccelerateID++;
+        decelerateID++;
         calculateRotDeltaID++;
         flickSpinID++;
     }
