@@ -41,7 +41,7 @@ public class ToyTrain : MonoBehaviour {
 	public float trainSpeed = 1.0f;
 	
 	float trainLength;
-	float visibleTreshold;
+	float visibleThreshold;
 	
 	List<GameObject> allShapes;
 	
@@ -55,7 +55,7 @@ public class ToyTrain : MonoBehaviour {
 	float worldFingerTravelled;
 	float prevWorldFingerTravelled;
 	
-	int calculateAvarageTrainSpeedID;
+	int calculateAverageTrainSpeedID;
 	
 	List<float> speeds;
 	
@@ -77,7 +77,7 @@ public class ToyTrain : MonoBehaviour {
 		while(Camera.main.WorldToScreenPoint((-i*wagonLength + wagonEndTransformDist)*Vector3.right).x > 0) i++;
 		
 		// The left wrap point is half a wagon past the first position that is off-screen.
-		visibleTreshold = -i*wagonLength + wagonEndTransformDist + wagonLength*0.5f;
+		visibleThreshold = -i*wagonLength + wagonEndTransformDist + wagonLength*0.5f;
 		Transform newWagonTransform;
 		
 		for(i = 0; i < allShapes.Count; i++){
@@ -95,7 +95,7 @@ public class ToyTrain : MonoBehaviour {
 			wagons[i].shape.SendMessage("Start");
 			
 			newWagonPosition = wagons[i].transform.position;
-			newWagonPosition.x = visibleTreshold + i*wagonLength;
+			newWagonPosition.x = visibleThreshold + i*wagonLength;
 			wagons[i].transform.position = newWagonPosition;
 		}
 		
@@ -119,13 +119,13 @@ public class ToyTrain : MonoBehaviour {
 			
 			// Wagons that pass the right bound, which mirrors the left threshold, wrap back by the
 			// length of the train.
-			while(wagons[i].transform.position.x > -visibleTreshold + 0.5f) {
+			while(wagons[i].transform.position.x > -visibleThreshold + 0.5f) {
 				wagonPosition = wagons[i].transform.position;
 				wagonPosition.x = wagons[i].transform.position.x - trainLength;
 				wagons[i].transform.position = wagonPosition;
 			}
 			
-			while(wagons[i].transform.position.x < visibleTreshold){
+			while(wagons[i].transform.position.x < visibleThreshold){
 				wagonPosition = wagons[i].transform.position;
 				wagonPosition.x = wagons[i].transform.position.x + trainLength;
 				wagons[i].transform.position = wagonPosition;
@@ -136,18 +136,18 @@ public class ToyTrain : MonoBehaviour {
 				if(Mathf.Abs(targetTrainSpeed) < Mathf.Abs(trainSpeed*1.2f) && !wagons[i].IsEmpty()) {
 					int[] sortedIndexes = getSortedIndexesOfWagons();
 					
-					int kAmount = -1;
-					// kAmount stays at -1 when no wagon matches, and the indexing that follows
+					int insertIndex = -1;
+					// insertIndex stays at -1 when no wagon matches, and the indexing that follows
 					// would then go out of range.
 					for(var k = sortedIndexes.Length - 2; k > -1; k--) {
 						if(!wagons[sortedIndexes[k]].IsEmpty() || wagons[sortedIndexes[k]].IsVisible()) {
-							kAmount = k + 1;
+							insertIndex = k + 1;
 							break;
 						}
 					}
 					
-					Vector3 frontPos = wagons[sortedIndexes[kAmount]].transform.position;
-					for(var k = kAmount; k < sortedIndexes.Length; k++){
+					Vector3 frontPos = wagons[sortedIndexes[insertIndex]].transform.position;
+					for(var k = insertIndex; k < sortedIndexes.Length; k++){
 						Vector3 shiftedPosition = wagons[sortedIndexes[k]].transform.position;
 						shiftedPosition.x = wagons[sortedIndexes[k]].transform.position.x + wagonLength;
 						wagons[sortedIndexes[k]].transform.position = shiftedPosition;
@@ -194,13 +194,13 @@ public class ToyTrain : MonoBehaviour {
 		
 		dragging = true;
 		
-		StartCoroutine(calculateAvarageTrainSpeed(0.1f)); // Interval is for how long the average should be calculated
+		StartCoroutine(calculateAverageTrainSpeed(0.1f)); // Interval is for how long the average should be calculated
 	}
 	
 	public virtual void OnFingerDrag(ArgumentTouch argumentTouch) {
-		Vector3 snapPointWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, distFromCamera));
+		Vector3 fingerWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, distFromCamera));
 		
-		worldFingerTravelled = snapPointWorldPos.x - initWorldTapPos.x;
+		worldFingerTravelled = fingerWorldPos.x - initWorldTapPos.x;
 		worldDragDelta = worldFingerTravelled - prevWorldFingerTravelled;
 		prevWorldFingerTravelled = worldFingerTravelled;
 		
@@ -212,16 +212,16 @@ public class ToyTrain : MonoBehaviour {
 	public virtual void OnFingerUp(ArgumentTouch argumentTouch) {
 		dragging = false;
 		
-		calculateAvarageTrainSpeedID += 1; // Kill the coroutine by increasing the id
+		calculateAverageTrainSpeedID += 1; // Kill the coroutine by increasing the id
 		
 		// The release speed is the average over about the last 0.1 s, so a quick flick keeps its
 		// momentum. An empty list gives division by zero, which produces NaN.
 		targetTrainSpeed = getAverageValue(speeds);
 	}
 	
-	public virtual IEnumerator calculateAvarageTrainSpeed(float interval) { // Works by saving list over speeds currently calculated in Update()
-		calculateAvarageTrainSpeedID += 1;
-		int internalID = calculateAvarageTrainSpeedID;
+	public virtual IEnumerator calculateAverageTrainSpeed(float interval) { // Works by saving list over speeds currently calculated in Update()
+		calculateAverageTrainSpeedID += 1;
+		int internalID = calculateAverageTrainSpeedID;
 		
 		speeds = new List<float>();
 		var deltaTimes = new List<float>();
@@ -229,7 +229,7 @@ public class ToyTrain : MonoBehaviour {
 		var i = 0;
 		float sum = 0;
 		
-		while(calculateAvarageTrainSpeedID == internalID){
+		while(calculateAverageTrainSpeedID == internalID){
 			speeds.Add(targetTrainSpeed);
 			deltaTimes.Add(Time.deltaTime);
 			
@@ -265,6 +265,6 @@ public class ToyTrain : MonoBehaviour {
 		}
 		
 		// An empty list gives NaN here, since 0/0 in float arithmetic has no value.
-		return sum/(floatList.Count*1.0f);
+		return sum/floatList.Count;
 	}
 }
