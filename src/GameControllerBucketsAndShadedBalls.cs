@@ -45,11 +45,11 @@ public class GameControllerBucketsAndShadedBalls : MonoBehaviour
 		shuffleTransformPositions(refPosTransforms);
 		// Positions are split evenly among the buckets plus one extra share left for decoys; e.g.
 		// 12 positions, 3 buckets gives 3 balls per bucket.
-		int noOfShapesPickedFromMaterials = (int)Mathf.Floor(refPosTransforms.Length * 1) / (labelRenderers.Length + 1);
+		int noOfShapesPickedFromMaterials = refPosTransforms.Length / (labelRenderers.Length + 1);
 		for(i = 0; i < labelRenderers.Length; i++)
 		{
 			int[] shapeIndices = RandomExtras.PickNumbers(0, shadedMaterials.Length, noOfShapesPickedFromMaterials);
-			(labelRenderers[i].material as Material).mainTexture = labelTextures[(int)(chosenColors[i])];
+			labelRenderers[i].material.mainTexture = labelTextures[chosenColors[i]];
 			Bucket bucketScript = (labelRenderers[i].gameObject.transform.parent.gameObject.GetComponent(typeof(Bucket))) as Bucket;
 			bucketScript.noOfFittingShapes = noOfShapesPickedFromMaterials;
 			bucketScript.balloonTexture = balloonTextures[chosenColors[i]];
@@ -57,7 +57,7 @@ public class GameControllerBucketsAndShadedBalls : MonoBehaviour
 			int j = 0;
 			for(j = 0; j < noOfShapesPickedFromMaterials; j++)
 			{
-				GameObject newShape = UnityEngine.Object.Instantiate(ballPrefab) as GameObject;
+				GameObject newShape = Instantiate(ballPrefab) as GameObject;
 				allBalls.Add(newShape);
 				// allBalls.Count - 1 is the index of the ball just added, so matching balls take
 				// the shuffled positions in order.
@@ -77,15 +77,15 @@ public class GameControllerBucketsAndShadedBalls : MonoBehaviour
 		//fill the remaining positions with distractor balls
 		for(i = allBalls.Count; i < refPosTransforms.Length; i++)
 		{
-			GameObject newShape = UnityEngine.Object.Instantiate(ballPrefab) as GameObject;
+			GameObject newShape = Instantiate(ballPrefab) as GameObject;
 			newShape.transform.position = new Vector3(refPosTransforms[i].position.x, newShape.transform.position.y, refPosTransforms[i].position.z);
 			newShape.GetComponent<Renderer>().material = distractorMaterial;
-			int distractedColorIndex = chosenColors[0];
+			int distractorColorIndex = chosenColors[0];
 			// Starts on a chosen shade so the loop runs at least once, drawing until the index
 			// matches no bucket shade.
-			while(indexOf(distractedColorIndex, chosenColors) != -1)
-				distractedColorIndex = UnityEngine.Random.Range(0, distractorTextures.Length);
-			newShape.GetComponent<Renderer>().material.mainTexture = distractorTextures[distractedColorIndex];
+			while(indexOf(distractorColorIndex, chosenColors) != -1)
+				distractorColorIndex = UnityEngine.Random.Range(0, distractorTextures.Length);
+			newShape.GetComponent<Renderer>().material.mainTexture = distractorTextures[distractorColorIndex];
 			DragObject dragObject = (newShape.GetComponent(typeof(DragObject)) as DragObject);
 			dragObject.availableSnapPoints.AddRange(snapPoints);
 			dragObject.snapOffset = Vector3.up * 1;
@@ -149,14 +149,10 @@ public class GameControllerBucketsAndShadedBalls : MonoBehaviour
 		duration = 0.2f;
 		float startYPos = shapeAndHole.shape.transform.position.y;
 		while(time < duration)
-		{float height;
-			float fallHeight = height = Tween.Linear(time, startYPos , -2.5f, duration);
-			Vector3 newPos;
-			Vector3 tempVec6;
-			Vector3 tempVec7 = tempVec6 = shapeAndHole.shape.transform.position;
-			float fallHeightFinal;
-			tempVec7.y = fallHeightFinal = fallHeight;
-			newPos = shapeAndHole.shape.transform.position = tempVec7;
+		{
+			Vector3 newPos = shapeAndHole.shape.transform.position;
+			newPos.y = Tween.Linear(time, startYPos , -2.5f, duration);
+			shapeAndHole.shape.transform.position = newPos;
 			time += Time.deltaTime;
 			yield return null;
 		}
@@ -165,14 +161,14 @@ public class GameControllerBucketsAndShadedBalls : MonoBehaviour
 		allBalls.Remove(shapeAndHole.shape);
 		
 
-		UnityEngine.Object.Destroy(shapeAndHole.shape);
+		Destroy(shapeAndHole.shape);
 		shapeAndHole.hole.transform.parent.SendMessage("shapeThrownIn");
 		if(allBalls.Count < 1)
 			StartCoroutine(makeTrapDoor(shapeAndHole.hole.transform.parent.position));
 	}
 	public virtual IEnumerator makeTrapDoor(Vector3 targetPos)
 	{
-		GameObject lid = UnityEngine.Object.Instantiate(lidPrefab) as GameObject;
+		GameObject lid = Instantiate(lidPrefab) as GameObject;
 		lid.transform.position = targetPos;
 		Transform lidJoint = lid.transform.Find("Joint");
 		float time = 0;
