@@ -16,16 +16,16 @@ public class GameControllerBridge : MonoBehaviour {
 	public void Start(){
 		if(initWalkIn) StartCoroutine(caterpillarScript.walkIn(0.2f));
 		StartCoroutine(cameraPanIn());
-		MeshSwitch[] temp = (MeshSwitch[])FindObjectsOfType(typeof(MeshSwitch));
+		MeshSwitch[] meshSwitches = (MeshSwitch[])FindObjectsOfType(typeof(MeshSwitch));
 		Debug.LogWarning("randomMeshIndex before: " + randomMeshIndex);
 		// A value of -1 means a new starting mesh is drawn; the index then advances by one each
 		// load.
 		if( randomMeshIndex == -1 ) randomMeshIndex = Random.Range(0, 3);
 		Debug.LogWarning("randomMeshIndex after: " + randomMeshIndex);
 		// Modulo 3 keeps the index in 0..2 after it has been incremented on earlier loads.
-		foreach(MeshSwitch ms in temp) ms.switchMesh( randomMeshIndex % 3);
-		GameObject ob = (GameObject)Object.Instantiate(fruitPrefabs[Random.Range(0, fruitPrefabs.Length)]);
-		ob.transform.position = fruitPos.position;
+		foreach(MeshSwitch ms in meshSwitches) ms.switchMesh( randomMeshIndex % 3);
+		GameObject fruit = Instantiate(fruitPrefabs[Random.Range(0, fruitPrefabs.Length)]);
+		fruit.transform.position = fruitPos.position;
 		randomMeshIndex++;
 		cyclesCount++;
 		// After three loads the cycle resets so the next load draws a new random start.
@@ -68,7 +68,7 @@ public class GameControllerBridge : MonoBehaviour {
 	}
 
 	public IEnumerator cameraPanIn(){
-		Transform cameraTransform = Camera.main.transform;;
+		Transform cameraTransform = Camera.main.transform;
 		float time = 0;
 		float duration = 4;
 		Vector3 startPos = cameraTransform.position;
