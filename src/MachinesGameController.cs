@@ -281,18 +281,16 @@ public class MachinesGameController : MonoBehaviour { // Controls both the door 
 		levelExitObstacle.enabled = false;
 		
 		while(time < duration){
-			var lerpY = Tween.QuadInOut(time, 0.0f, 120.0f, duration);
 			var lerpDoorRotation = door.localEulerAngles;
-			lerpDoorRotation.y = lerpY;
+			lerpDoorRotation.y = Tween.QuadInOut(time, 0.0f, 120.0f, duration);
 			door.localEulerAngles = lerpDoorRotation;
 			time += Time.deltaTime;
 			yield return null;
 		}
 		
 		// Snaps the door to its fully open 120 degrees after the tween stops short of it.
-		var lerpY2 = 120.0f;
 		var lerpDoorRotation2 = door.localEulerAngles;
-		lerpDoorRotation2.y = lerpY2;
+		lerpDoorRotation2.y = 120.0f;
 		door.localEulerAngles = lerpDoorRotation2;
 			
 		// Waits until the caterpillar reports arrival, or until it is within sqrt(3) (about 1.73
