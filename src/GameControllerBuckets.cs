@@ -144,7 +144,7 @@ public class GameControllerBuckets : MonoBehaviour
 		
 		var lidJoint = lidObject.transform.Find("Joint");
 		
-		var time = (float) 0;
+		var time = 0F;
 		var duration = 1.0F;
 		
 		var startEulerAngles = new Vector3(0, 30.809F, 0);
@@ -169,7 +169,7 @@ public class GameControllerBuckets : MonoBehaviour
 	public virtual IEnumerator cameraPanIn()
 	{
 		var cameraTransform = Camera.main.transform;
-		var time = (float) 0;
+		var time = 0F;
 		var duration = 4.0F;
 		
 		// Starts six units left of the scene's camera position and eases back to it.
