@@ -40,7 +40,7 @@ newBalloon.transform.localPosition = Vector3.zero;
 Balloon newBalloonScript = (Balloon)newBalloon.GetComponent(typeof(Balloon));
 newBalloonScript.targetSize = balloonScale;
 newBalloonScript.forceTexture = balloonTexture;
-if ((listOfBalloons == null)) listOfBalloons = new List<GameObject>();
+if (listOfBalloons == null) listOfBalloons = new List<GameObject>();
 listOfBalloons.Add(newBalloon);
     StartCoroutine(wiggleBucket());
 shapeCounter = shapeCounter + 1;
