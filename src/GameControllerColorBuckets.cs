@@ -50,7 +50,7 @@ public class GameControllerColorBuckets : MonoBehaviour
 		prevColorIndexes = colorIndexes;
 
 		// how many shapes per bucket
-		int noOfShapesPerBucket = (int)Mathf.Floor(refTransforms.Length*1f/(labelRenderers.Length+1f));
+		int noOfShapesPerBucket = (int)Mathf.Floor(refTransforms.Length/(labelRenderers.Length+1f));
 
 		//fill the buckets level
 		for(int i=0;i< labelRenderers.Length;++i)
@@ -118,17 +118,17 @@ public class GameControllerColorBuckets : MonoBehaviour
 		}
 		
 		//make sure no shapes are on top of a snap point
-		List<GameObject> shapeToRemove = new List<GameObject>();
+		List<GameObject> shapesToRemove = new List<GameObject>();
 		foreach(GameObject shape in shapes)
 		{
 			DragObject dragObject = shape.GetComponent(typeof(DragObject)) as DragObject;
 			if(dragObject.fittingSnapPoints.Count == 0)
 			{
-				shapeToRemove.Add(shape);
+				shapesToRemove.Add(shape);
 			}
 		}
 		
-		foreach(GameObject shape in shapeToRemove)
+		foreach(GameObject shape in shapesToRemove)
 		{
 			shapes.Remove(shape);
 		}
