@@ -69,38 +69,38 @@ public static class Geometry {
 	public static Vector3 RandomPointOnMesh(Mesh mesh) {
 		int randomTriNum = Random.Range(0, mesh.triangles.Length/3);
 
-		Vector3 azd = mesh.vertices[mesh.triangles[randomTriNum*3]];
-		Vector3 bzd = mesh.vertices[mesh.triangles[randomTriNum*3+1]];
-		Vector3 czd = mesh.vertices[mesh.triangles[randomTriNum*3+2]];
+		Vector3 a = mesh.vertices[mesh.triangles[randomTriNum*3]];
+		Vector3 b = mesh.vertices[mesh.triangles[randomTriNum*3+1]];
+		Vector3 c = mesh.vertices[mesh.triangles[randomTriNum*3+2]];
 
 		// here, we make a perspective where we need to check if our randomly chosen point is inside a triangle. 
 		// randomIn3D is a point that is assigned like so... Random point on a line in a first vertex -> then Random point on a line from second vertex, that point in space is our randomIn3D.
-		Vector3 azd_to_bzd = bzd-azd;
-		Vector3 azd_to_czd = czd-azd;
+		Vector3 aToB = b-a;
+		Vector3 aToC = c-a;
 
 		// Both weights stay in 0.1..0.9, so the point lies inside the parallelogram spanned by the
 		// two edges and never on its border.
 		Vector3 randIn3D = 
-			azd + 
-			azd_to_czd * Random.Range(0.1f, 0.9f) + 
-			azd_to_bzd * Random.Range(0.1f, 0.9f);
+			a + 
+			aToC * Random.Range(0.1f, 0.9f) + 
+			aToB * Random.Range(0.1f, 0.9f);
 
 		// so we do calculations with vectors based on a projection
 
 		// first, we calculate three vectors, that we will perspect
-		Vector3 czd_to_bzd = bzd-czd;
-		Vector3 czd_to_rand = randIn3D-czd;
-		Vector3 czd_to_azd = azd-czd;
+		Vector3 cToB = b-c;
+		Vector3 cToRand = randIn3D-c;
+		Vector3 cToA = a-c;
 
 
-		Vector3 crosczbTOred = Vector3.Cross(czd_to_bzd, czd_to_rand).normalized;
-		Vector3 crosczbTOcza = Vector3.Cross(czd_to_bzd, czd_to_azd).normalized;
+		Vector3 randSide = Vector3.Cross(cToB, cToRand).normalized;
+		Vector3 aSide = Vector3.Cross(cToB, cToA).normalized;
 
-		// Opposite sides of edge czd-bzd give normalized crosses about 2 apart (sqrMagnitude near
+		// Opposite sides of edge c-b give normalized crosses about 2 apart (sqrMagnitude near
 		// 4), same side gives near 0; 0.5 separates the two cases.
-		if ((crosczbTOred-crosczbTOcza).sqrMagnitude >= 0.5f) {		// if they are not same => the point is OUTSIDE the triangle!!!!!!! SO we make it BE inside.
-			Vector3 pointOnSide = czd + czd_to_bzd*0.5f;
-			// Mirrors the point through the midpoint of edge czd-bzd, which maps the outer half of
+		if ((randSide-aSide).sqrMagnitude >= 0.5f) {		// if they are not same => the point is OUTSIDE the triangle!!!!!!! SO we make it BE inside.
+			Vector3 pointOnSide = c + cToB*0.5f;
+			// Mirrors the point through the midpoint of edge c-b, which maps the outer half of
 			// the parallelogram back onto the triangle.
 			randIn3D = pointOnSide + (pointOnSide - randIn3D);
 		} 
@@ -304,15 +304,15 @@ public static class Geometry {
 		if (Vector3.Cross(aToc, aTob).z*Vector3.Cross(aToc, aTop).z >= 0) {
 			
 			Vector3 cTob = b - c;
-			Vector3 cTos = a - c;
+			Vector3 cToa = a - c;
 			Vector3 cTop = p - c;
-			if (Vector3.Cross(cTob, cTos).z*Vector3.Cross(cTob, cTop).z >= 0) {
+			if (Vector3.Cross(cTob, cToa).z*Vector3.Cross(cTob, cTop).z >= 0) {
 				
-				Vector3 bTos = a - b;
+				Vector3 bToa = a - b;
 				Vector3 bToc = c - b;
 				Vector3 bTop = p - b;
 
-				if (Vector3.Cross(bTos, bToc).z*Vector3.Cross(bTos, bTop).z >= 0)
+				if (Vector3.Cross(bToa, bToc).z*Vector3.Cross(bToa, bTop).z >= 0)
 					return true;
 			}
 		}
