@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
@@ -36,17 +37,17 @@ public class Line {
 	/// <summary>
 	/// Rounds each axis to the given number of decimals, e.g. 2 turns 1.236 into 1.24.
 	/// </summary>
-	public virtual void RoundVertices (int floats) {
-		float devider = Mathf.Pow(10, floats);
-		float whatToMultipleBy = 1f / devider;
+	public virtual void RoundVertices (int decimals) {
+		float scale = Mathf.Pow(10, decimals);
+		float inverseScale = 1f / scale;
 		for (int i=0; i<vertices.Length; i++) {
-			vertices[i] *= devider;
+			vertices[i] *= scale;
 			
 			vertices[i].x = Mathf.Round(vertices[i].x);
 			vertices[i].y = Mathf.Round(vertices[i].y);
 			vertices[i].z = Mathf.Round(vertices[i].z);
 			
-			vertices[i] *= whatToMultipleBy;
+			vertices[i] *= inverseScale;
 		}
 	}
 	
@@ -71,7 +72,7 @@ public class Line {
 	/// crossing flag keeps only the last test done for it.
 	/// </summary>
 	public virtual void FindCrossingLinesIndexes () {
-		System.Collections.Generic.List<int> crossingLinesIndex = new System.Collections.Generic.List<int>();
+		List<int> crossingLinesIndex = new List<int>();
 
 		for (int i=0; i<segments.Length; i++) {
 			for (int j=0; j<segments.Length; j++) {
