@@ -97,7 +97,7 @@ public static class IntersectTest
 		if(outline.vertices.Length < 3)
 			return false;
 		
-		int windingNumber = 0;
+		int crossingCount = 0;
 		
 		// Even-odd rule: this counts edges that pass the point on one side of it, and an odd count
 		// means inside.
@@ -114,7 +114,7 @@ public static class IntersectTest
 				{
 				if(line.a.z > line.b.z)
 					{
-					windingNumber++;
+					crossingCount++;
 					continue;
 					}
 				else
@@ -126,7 +126,7 @@ public static class IntersectTest
 				{
 				if(line.a.z < line.b.z)
 					{
-					windingNumber++;
+					crossingCount++;
 					continue;
 					}
 				else
@@ -137,7 +137,7 @@ public static class IntersectTest
 			}
 		
 		
-		if(windingNumber % 2 == 0)
+		if(crossingCount % 2 == 0)
 			return false;
 		else
 			return true;
@@ -213,11 +213,11 @@ public static class IntersectTest
 		Vector3 AC = lineSegment.a - dirLine.a;
 		Vector3 AD = lineSegment.b - dirLine.a;
 		
-		float ABe_AC = Vector3.Cross(AB, AC).y;
-		float ABe_AD = Vector3.Cross(AB, AD).y;
+		float crossAC = Vector3.Cross(AB, AC).y;
+		float crossAD = Vector3.Cross(AB, AD).y;
 		
 		// Collinear segments always count as not crossing, even if they overlap.
-		if(ABe_AC == 0 && ABe_AD == 0)
+		if(crossAC == 0 && crossAD == 0)
 			{
 			//they are on the same line...could be anywhere
 			return false;
