@@ -10,10 +10,10 @@ public static class DebugExtension {
 	public static void DrawBounds(MyBounds bounds, Color color, float time) {
 
 		
-		UnityEngine.Debug.DrawLine(bounds.min, new Vector3(bounds.min.x, 0, bounds.max.z), color, time, false);
-		UnityEngine.Debug.DrawLine(new Vector3(bounds.min.x, 0, bounds.max.z), bounds.max, color, time, false);
-		UnityEngine.Debug.DrawLine(bounds.max, new Vector3(bounds.max.x, 0, bounds.min.z), color, time, false);
-		UnityEngine.Debug.DrawLine(new Vector3(bounds.max.x, 0, bounds.min.z), bounds.min, color, time, false);
+		Debug.DrawLine(bounds.min, new Vector3(bounds.min.x, 0, bounds.max.z), color, time, false);
+		Debug.DrawLine(new Vector3(bounds.min.x, 0, bounds.max.z), bounds.max, color, time, false);
+		Debug.DrawLine(bounds.max, new Vector3(bounds.max.x, 0, bounds.min.z), color, time, false);
+		Debug.DrawLine(new Vector3(bounds.max.x, 0, bounds.min.z), bounds.min, color, time, false);
 		
 	}
 	public static void DrawPoint(Vector3 position, Color color, float scale) {
@@ -27,7 +27,7 @@ public static class DebugExtension {
 
 	public static void DrawLine (Line line, Color color1, Color color2) {
 		for (int i=0; i<line.vertices.Length; i++)
-			Debug.DrawLine(line.vertices[i], line.vertices[(i+1)%line.vertices.Length], Color.Lerp(color1, color2, i*1f / (line.vertices.Length*1f)));
+			Debug.DrawLine(line.vertices[i], line.vertices[(i+1)%line.vertices.Length], Color.Lerp(color1, color2, (float)i / line.vertices.Length));
 	}
 
 	/// <summary>
@@ -37,10 +37,10 @@ public static class DebugExtension {
 		int i=0;
 		if (close) {
 			for (i=0; i<lineVerts.Length; i++)
-				Debug.DrawLine(lineVerts[i], lineVerts[(i+1)%lineVerts.Length], Color.Lerp(color1, color2, i*1f / (lineVerts.Length*1f)));
+				Debug.DrawLine(lineVerts[i], lineVerts[(i+1)%lineVerts.Length], Color.Lerp(color1, color2, (float)i / lineVerts.Length));
 		} else {
 			for (i=0; i<lineVerts.Length-1; i++)
-				Debug.DrawLine(lineVerts[i], lineVerts[(i+1)%lineVerts.Length], Color.Lerp(color1, color2, i*1f / (lineVerts.Length*1f)));
+				Debug.DrawLine(lineVerts[i], lineVerts[(i+1)%lineVerts.Length], Color.Lerp(color1, color2, (float)i / lineVerts.Length));
 		}
 	}
 
@@ -48,10 +48,10 @@ public static class DebugExtension {
 		int i=0;
 		if (close) {
 			for (i=0; i<lineVerts.Count; i++)
-				Debug.DrawLine(lineVerts[i], lineVerts[(i+1)%lineVerts.Count], Color.Lerp(color1, color2, i*1f / (lineVerts.Count*1f)));
+				Debug.DrawLine(lineVerts[i], lineVerts[(i+1)%lineVerts.Count], Color.Lerp(color1, color2, (float)i / lineVerts.Count));
 		} else {
 			for (i=0; i<lineVerts.Count-1; i++)
-				Debug.DrawLine(lineVerts[i], lineVerts[i+1], Color.Lerp(color1, color2, i*1f / (lineVerts.Count*1f)));
+				Debug.DrawLine(lineVerts[i], lineVerts[i+1], Color.Lerp(color1, color2, (float)i / lineVerts.Count));
 		}
 	}
 }
