@@ -5,8 +5,8 @@ public static class ObjectFinding {
 	/// Searches the object itself and all children, depth first, returning the first name match.
 	/// </summary>
 	public static GameObject FindInChildren (GameObject go, string name) {
-		var mts = go.GetComponentsInChildren(typeof(Transform));
-		foreach (Transform x in mts) {
+		var transforms = go.GetComponentsInChildren(typeof(Transform));
+		foreach (Transform x in transforms) {
 			if (x.gameObject.name == name)
 				return x.gameObject;
 		}
@@ -14,8 +14,8 @@ public static class ObjectFinding {
 	}
 	
 	public static Transform FindTransformInChildren (GameObject go, string name) {
-		var mts = go.GetComponentsInChildren(typeof(Transform));
-		foreach (Transform x in mts) {
+		var transforms = go.GetComponentsInChildren(typeof(Transform));
+		foreach (Transform x in transforms) {
 			if (x.gameObject.name == name)
 				return x.gameObject.transform;
 		}
@@ -29,7 +29,6 @@ public static class ObjectFinding {
 	public static GameObject[] FindGameObjectsWithLayer (int layer) {
 		var objects = GameObject.FindObjectsOfType(typeof(GameObject)) as GameObject[];
 		var result = new UnityScript.Lang.Array();
-		GameObject[] r = null;
 		foreach (GameObject o in objects) {
 			if (o.layer == layer) {
 				result.Add(o);
@@ -38,8 +37,7 @@ public static class ObjectFinding {
 		if (result.length == 0) {
 			return null;
 		} else {
-			r = result.ToBuiltin(typeof(GameObject)) as GameObject[];
-			return r;
+			return result.ToBuiltin(typeof(GameObject)) as GameObject[];
 		}
 	}
 
