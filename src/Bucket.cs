@@ -129,8 +129,4 @@ yield return null;
 
 transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
 }
-
-public virtual void Main()
-{
-}
 }

@@ -19,8 +19,4 @@ public class Demo : MonoBehaviour
 		print(TextLocalization.GetString("BookshelfSwipeUp"));
 		GameObject.Find("LocalizationInit").SendMessage("switchLanguage", Languages.en);
 	}
-
-	public virtual void Main()
-	{
-	}
 }

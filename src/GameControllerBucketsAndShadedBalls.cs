@@ -235,7 +235,4 @@ public class GameControllerBucketsAndShadedBalls : MonoBehaviour
 			transforms[r].position = tmp;
 		}
 	}
-	public virtual void Main()
-	{
-	}
 }

@@ -188,8 +188,4 @@ else
         PlayerPrefs.SetString("TextLocalization", lang.ToString());
         Awake();
     }
-
-    public virtual void Main()
-    {
-    }
 }

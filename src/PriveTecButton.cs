@@ -366,8 +366,4 @@ public class PriveTecButton : MonoBehaviour
         }
         return value;
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -58,8 +58,4 @@ public class UIFade : MonoBehaviour
             print("Escape Released");
         }
     }
-
-    public virtual void Main()
-    {
-    }
 }

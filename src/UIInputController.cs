@@ -468,8 +468,4 @@ else
 		}
 		return topButton;
 	}
-
-	public virtual void Main()
-	{
-	}
 }
