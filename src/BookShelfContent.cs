@@ -356,11 +356,11 @@ public partial class BookShelfContent : MonoBehaviour
 									// A GameID that is missing or not an integer becomes 0.
 									// Staging reads one "Default" entry, while Production is read
 									// per platform.
-									if (!Int32.TryParse(stagingGameID, out tempProduct.swerveStagingDefaultGameID))
+									if (!Int32.TryParse(stagingGameID, out tempProduct.swrveStagingDefaultGameID))
 									{
-										tempProduct.swerveStagingDefaultGameID = 0;
+										tempProduct.swrveStagingDefaultGameID = 0;
 									}
-									tempProduct.swerveStagingDefaultAPIKey = ((((((productNode["Swrve"] as Array)[0] as Hashtable)["Staging"] as Array)[0] as Hashtable)["Default"] as Array)[0] as Hashtable)["@APIKey"] as string;
+									tempProduct.swrveStagingDefaultAPIKey = ((((((productNode["Swrve"] as Array)[0] as Hashtable)["Staging"] as Array)[0] as Hashtable)["Default"] as Array)[0] as Hashtable)["@APIKey"] as string;
 								}
 								else
 								{
@@ -382,11 +382,11 @@ public partial class BookShelfContent : MonoBehaviour
 								if (((((productNode["Swrve"] as Array)[0] as Hashtable)["Production"] as Array)[0] as Hashtable)[platformForHTTP] != null)
 								{
 									string productionGameID = ((((((productNode["Swrve"] as Array)[0] as Hashtable)["Production"] as Array)[0] as Hashtable)[platformForHTTP] as Array)[0] as Hashtable)["@GameID"] as string;
-									if (!Int32.TryParse(productionGameID, out tempProduct.swerveProductionGameID))
+									if (!Int32.TryParse(productionGameID, out tempProduct.swrveProductionGameID))
 									{
-										tempProduct.swerveProductionGameID = 0;
+										tempProduct.swrveProductionGameID = 0;
 									}
-									tempProduct.swerveProductionAPIKey = ((((((productNode["Swrve"] as Array)[0] as Hashtable)["Production"] as Array)[0] as Hashtable)[platformForHTTP] as Array)[0] as Hashtable)["@APIKey"] as string;
+									tempProduct.swrveProductionAPIKey = ((((((productNode["Swrve"] as Array)[0] as Hashtable)["Production"] as Array)[0] as Hashtable)[platformForHTTP] as Array)[0] as Hashtable)["@APIKey"] as string;
 								}
 								else
 								{

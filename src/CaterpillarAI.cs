@@ -872,10 +872,10 @@ public class CaterpillarAI : MonoBehaviour
     
     public virtual void  loadNextLevel ()
     {
-        StartCoroutine (fadeOutAndLoadNextlevel());
+        StartCoroutine (fadeOutAndLoadNextLevel());
     }
     
-    public virtual IEnumerator  fadeOutAndLoadNextlevel ()
+    public virtual IEnumerator  fadeOutAndLoadNextLevel ()
     {
         GameObject.FindGameObjectWithTag("UICamera").SendMessage("fadeOutWhite", 1.5f);
         AudioManager.Instance.PlayOneShotRandomCarriedBetweenScenes(AudioManager.Instance.whiteFadeAudioClips, 1f);

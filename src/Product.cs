@@ -11,10 +11,10 @@ public class Product {
 	public string url;        
 	public int appleID;
 	public string urlScheme;
-    public int swerveStagingDefaultGameID;
-    public string swerveStagingDefaultAPIKey;
-    public int swerveProductionGameID;
-    public string swerveProductionAPIKey;
+    public int swrveStagingDefaultGameID;
+    public string swrveStagingDefaultAPIKey;
+    public int swrveProductionGameID;
+    public string swrveProductionAPIKey;
 	public string strapImageName; 
 	public bool isInstalledOnDevice;
 	
