@@ -20,7 +20,7 @@ namespace Player
 
         static GameOptions options;
 
-        /// <summary>Level builders by index; each issue's levels add theirs.</summary>
+        /// <summary>Level builders by index.</summary>
         static readonly Dictionary<int, Action<Level>> levels = new Dictionary<int, Action<Level>>
         {
             [1] = l => Basics(l, false),
